@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+public static class UIClickChecker
+{
+	public static bool WasAButton ()
+	{
+		GameObject pointCasterObject = EventSystem.current.currentSelectedGameObject;
+		if (EventSystem.current.IsPointerOverGameObject () && pointCasterObject) {
+			bool wasButton = pointCasterObject.GetComponent<Button> () != null;
+			return wasButton;
+		}
+
+		return false;
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class AnimationEvent : MonoBehaviour {
+	
+	public event System.Action animationEvent;
+	public void AnimationEventEmitted(){
+		if (animationEvent != null)
+			animationEvent ();
+	}
+}
