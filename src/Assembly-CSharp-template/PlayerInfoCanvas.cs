@@ -26,25 +26,25 @@ namespace Tapitalist
             bankButton.onClick.AddListener(() =>
             {
                 GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-                GameLoader.Instance.PushScreen(GameScreen.Id.Bank);
+                GameLoader.Instance.PushScreen((int)ScreenName.Bank);
             });
 
             marketButton.onClick.AddListener(() =>
             {
                 GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-                GameLoader.Instance.PushScreen(GameScreen.Id.Market);
+                GameLoader.Instance.PushScreen((int)ScreenName.Market);
             });
 
             managersButton.onClick.AddListener(() =>
             {
                 GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-                GameLoader.Instance.PushScreen(GameScreen.Id.Managers);
+                GameLoader.Instance.PushScreen((int)ScreenName.Managers);
             });
 
             zeroButton.onClick.AddListener(() =>
             {
                 GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-                GameLoader.Instance.PushScreen(GameScreen.Id.Home);
+                GameLoader.Instance.PushScreen((int)ScreenName.Zero);
             });
 
             zeroButton.onClick.AddListener(() =>
@@ -55,13 +55,13 @@ namespace Tapitalist
             homeButton.onClick.AddListener(() =>
             {
                 GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-                GameLoader.Instance.PushScreen(GameScreen.Id.City);
+                GameLoader.Instance.PushScreen((int)ScreenName.HomeLocation);
             });
 
             settingsButton.onClick.AddListener(() =>
             {
                 GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-                GameLoader.Instance.PushScreen(GameScreen.Id.Settings);
+                GameLoader.Instance.PushScreen((int)ScreenName.Settings);
             });
 
             FacebookConnetion.Instance.loggedIn += SetUpFacebookBtn;

@@ -53,7 +53,7 @@ public class ManagerNotifications : MonoBehaviour {
 	}
 
 	private void CheckConditions() {
-		if(TutorialManager.Instance.Step <= TutorialManager.TutorialSteps.BuySecondBusiness)
+		if(TutorialManager.Instance.Step <= TutorialManager.TutorialStep.FirstLockedDialog)
 			return;
 
 		for (int i = 0; i < listOfManagersByPrice.Count; i ++) { // проходимся по крупам бизнессов

@@ -30,7 +30,7 @@ public class ZeroNotifications : MonoBehaviour {
 	}
 
 	public void AddStar() {
-		if (GameLoader.Instance.gameLevels[1].activated != 1 || TutorialManager.Instance.Step < TutorialManager.TutorialSteps.MergeThirdBusinesses)
+		if (GameLoader.Instance.gameLevels[1].activated != 1 || TutorialManager.Instance.Step < TutorialManager.TutorialStep.TeachToResetGameProgress_1)
 			return;
 		
 		int needStars = Zero.Instance.CalculateNeededStars();

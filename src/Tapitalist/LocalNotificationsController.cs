@@ -191,7 +191,7 @@ public class LocalNotificationsController : MonoBehaviour {
 	}
 
 	private void SendTutorialNotifications() {
-		if(TutorialManager.Instance == null || TutorialManager.Instance.Step > TutorialManager.TutorialSteps.TreasureHuntStart)
+		if(TutorialManager.Instance == null || TutorialManager.Instance.Step > TutorialManager.TutorialStep.SecondLocation_RebuyGame)
 			return;
 
 		string phraseInFirstNotification = LanguageManager.Instance.GetTextValue("notificationFirstTutorial");

@@ -1247,7 +1247,7 @@ namespace Tapitalist
 			}
 		}
 
-		public void RepaintLockSprite(object sender, Player.StringEventArgs e)
+		public void RepaintLockSprite(object sender = null, Player.StringEventArgs e = null)
 		{
 			if(business.state != Business.State.NotActive)
 				return;
@@ -1354,7 +1354,7 @@ namespace Tapitalist
                 RepaintText(true);
                 UpdateIncomeText((business.timer > 0) ? false : true);
 			}
-			if(boosterType == Booster.BoosterType.Booster2X)
+			if(boosterType == Booster.BoosterType.BoosterAcceleration)
 			{
 				if(isStarted)
 				{
@@ -1411,7 +1411,7 @@ namespace Tapitalist
 			{
 				managerWallet.gameObject.SetActive(false);
 			}
-			if(business.gameLevel == 0 && business.name == Business.Name.HomeMade)
+			if(business.gameLevel == 0 && business.name == Business.Name.Hotdog)
 			{
 				buildingRendereres = null;
 				business.state++;

@@ -611,7 +611,7 @@ namespace Tapitalist
 			double timePassed = MyUtils.ToUnixTime(DateTime.Now) - lastSeen;
 			foreach (Business b in businesses.Values)
 			{
-				if (b.state < Business.State.PASSIVEINCOME)
+				if (b.state < Business.State.Level1)
 					continue;
 				if (b.HasManager)
 				{

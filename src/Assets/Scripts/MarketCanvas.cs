@@ -417,7 +417,7 @@ public sealed class MarketCanvas : MonoBehaviour
     private void ShowSecondCondition(Stuff.Category category)
     {
         if (Tapitalist.GameLoader.Instance.currentBusinessSignal.stuffCategory == category
-            && Tapitalist.GameLoader.Instance.currentBusinessSignal.state == Tapitalist.BusinessState.Closed
+            && Tapitalist.GameLoader.Instance.currentBusinessSignal.state == Tapitalist.Business.State.NotActive
             && GameLoader.Instance.isMovedFromBusiness)
         {
             if (IsTutorialSecondCondition() && Tapitalist.GameLoader.Instance.currentBusinessSignal.openingPriceBacks > GameLoader.Instance.player.Balance) {

@@ -16,6 +16,9 @@ public class Stuff {
         SwimmingPool, EntertainmentArea, Minibar, SecurityService, Boat, Decor,
         Tile, Bush, Chopper, Android, Plane }
 
+    // диапазоны structureId: дороги и кусты [StartDecor, EndDecor), трейлер 1200
+    public enum StuffID { StartDecor = 701, EndDecor = 900, Trailer = 1200 }
+
     public Stuff (int id, long price, int goldPrice, Structures.PurchseStatus purchased,
                   List<Structures.Position> position, int quantity, Category category) {
         structureId = id;

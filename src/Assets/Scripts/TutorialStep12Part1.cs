@@ -12,7 +12,7 @@ public class TutorialStep12Part1 : MonoBehaviour
     [SerializeField]
     Text walletCapacityText;
 
-    const Tapitalist.Manager.Name MANAGER_NAME = Tapitalist.Manager.Name.Mustard;
+    const Manager.Name MANAGER_NAME = Manager.Name.Mustard;
 
 	void Start ()
     {
@@ -32,7 +32,7 @@ public class TutorialStep12Part1 : MonoBehaviour
     {
         if (Tapitalist.GameLoader.Instance.managers[MANAGER_NAME].IsAttachedToBizz)
         {
-            Tapitalist.Manager manager = Tapitalist.GameLoader.Instance.managers[MANAGER_NAME];
+            Manager manager = Tapitalist.GameLoader.Instance.managers[MANAGER_NAME];
             float money = (float)manager.moneyBox / manager.capacity;
 
             if (money < 0.1f) return (money * 100).ToString("N2") + "%";

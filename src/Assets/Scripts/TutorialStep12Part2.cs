@@ -24,7 +24,7 @@ public class TutorialStep12Part2 : MonoBehaviour
 
         TutorialManager.Instance.DidFinishTutorialStep();
         
-        Tapitalist.GameLoader.Instance.PushScreen((int)ScreenFabric.ScreenTypes.ManagersMenu);
+        Tapitalist.GameLoader.Instance.PushScreen((int)Tapitalist.ScreenName.Managers);
         UICanvas.Instance.gameObject.SetActive(false);
     }
 }

@@ -22,9 +22,9 @@ public class TutorialStep12Part3 : MonoBehaviour
     [SerializeField]
     Image managerFace;
 
-    Tapitalist.Manager manager;
+    Manager manager;
     readonly Tapitalist.Business.Name busName;
-    Tapitalist.Manager.Name managerName;
+    Manager.Name managerName;
 
     void Start()
     {
@@ -46,7 +46,7 @@ public class TutorialStep12Part3 : MonoBehaviour
         step0.SetActive(true);
         step0part2.SetActive(true);
 
-        manager.purchased = (int)Tapitalist.Manager.PurchaseState.Bronze;
+        manager.purchased = (int)Manager.PurchaseState.Bronze;
 
         GameResources.Instance.PlaySound(GameResources.SoundsType.HelloTutorial);
         buyGoldButton.onClick.AddListener(BuyGoldButtonClicked);
@@ -63,7 +63,7 @@ public class TutorialStep12Part3 : MonoBehaviour
     void BuyGoldButtonClicked()
     {
         GameResources.Instance.PlaySound(GameResources.SoundsType.SpendGold);
-        manager.purchased = (int)Tapitalist.Manager.PurchaseState.Gold;
+        manager.purchased = (int)Manager.PurchaseState.Gold;
         manager.capacity *= 2;
 
         TutorialManager.Instance.DidFinishTutorialStep();

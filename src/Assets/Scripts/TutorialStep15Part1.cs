@@ -25,7 +25,7 @@ public class TutorialStep15Part1 : MonoBehaviour
 
         GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
         TutorialManager.Instance.DidFinishTutorialStep();
-        Tapitalist.GameLoader.Instance.PushScreen((int)ScreenFabric.ScreenTypes.Menu);
+        Tapitalist.GameLoader.Instance.PushScreen((int)Tapitalist.ScreenName.Menu);
         UICanvas.Instance.gameObject.SetActive(false);
     }
 }

@@ -30,7 +30,7 @@ public class TutorialStep15Part2 : MonoBehaviour
 
         GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
         TutorialManager.Instance.DidFinishTutorialStep();
-        Tapitalist.GameLoader.Instance.PushScreen((int)ScreenFabric.ScreenTypes.Region);
+        Tapitalist.GameLoader.Instance.PushScreen((int)Tapitalist.ScreenName.Zero);
 
         UICanvas.Instance.gameObject.SetActive(false);
     }

@@ -1344,7 +1344,7 @@ namespace OilEvent
                 UpdateIncomeText(business.timer <= 0f);
             }
 
-            if (boosterType == Booster.BoosterType.Booster2X)
+            if (boosterType == Booster.BoosterType.BoosterAcceleration)
             {
                 if (isStarted)
                 {
@@ -1431,13 +1431,13 @@ namespace OilEvent
         private const string TUTORIAL_SORTING_LAYER = "GameplayUI";
         private const int TUTORIAL_SORTING_ORDER = 10;
         
-        public void ChangeDrawOrder(bool isTutorial)
+        public void ChangeDrawOrder(bool bringOntop)
         {
             SpriteRenderer[] renderers = GetComponentsInChildren<SpriteRenderer>();
 
             foreach (SpriteRenderer renderer in renderers)
             {
-                if (isTutorial)
+                if (bringOntop)
                 {
                     renderer.sortingLayerName = TUTORIAL_SORTING_LAYER;
                     renderer.sortingOrder = TUTORIAL_SORTING_ORDER;
@@ -1450,7 +1450,7 @@ namespace OilEvent
             }
             
             ParticleSystemRenderer particleRenderer = cashParticleSystem.GetComponent<ParticleSystemRenderer>();
-            if (isTutorial)
+            if (bringOntop)
             {
                 particleRenderer.sortingLayerName = TUTORIAL_SORTING_LAYER;
                 particleRenderer.sortingOrder = TUTORIAL_SORTING_ORDER;

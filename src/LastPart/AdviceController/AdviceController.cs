@@ -50,7 +50,7 @@ public class AdviceController : MonoBehaviour {
     }
 
     private void ManagerBusinessWasTapped(Business business, EventArgs e) {
-        if(TutorialManager.Instance != null && TutorialManager.Instance.Step > Tutorial_Step.FE5flashClickOnBusiness && !TutorialManager.Instance.IsPlayingTutorialStep && isManagerTap && managerBusiness == business) {
+        if(TutorialManager.Instance != null && TutorialManager.Instance.Step > TutorialManager.TutorialStep.SecondLocation_RebuyGame && !TutorialManager.Instance.IsPlayingTutorialStep && isManagerTap && managerBusiness == business) {
             isManagerTap = false;
             managerBusiness = null;
             StartCountingTime();
@@ -60,7 +60,7 @@ public class AdviceController : MonoBehaviour {
     }
     
     private void ResetAdvice() {
-        if (TutorialManager.Instance != null && TutorialManager.Instance.Step > Tutorial_Step.FE5flashClickOnBusiness && GameLoader.Instance.IsMainLocationShowed() && !TutorialManager.Instance.IsPlayingTutorialStep) {
+        if (TutorialManager.Instance != null && TutorialManager.Instance.Step > TutorialManager.TutorialStep.SecondLocation_RebuyGame && GameLoader.Instance.IsMainLocationShowed() && !TutorialManager.Instance.IsPlayingTutorialStep) {
             isManagerTap = false;
             managerBusiness = null;
             StartCountingTime();
@@ -76,7 +76,7 @@ public class AdviceController : MonoBehaviour {
     }
 
     private void LocationShowHandler(bool isActive) {
-        if (isActive && (TutorialManager.Instance != null && TutorialManager.Instance.Step > Tutorial_Step.FE5flashClickOnBusiness) && !TutorialManager.Instance.IsPlayingTutorialStep) {
+        if (isActive && (TutorialManager.Instance != null && TutorialManager.Instance.Step > TutorialManager.TutorialStep.SecondLocation_RebuyGame) && !TutorialManager.Instance.IsPlayingTutorialStep) {
             isAdvicesAvailable = true;
             StartCountingTime();
             if (isFirstTime) {
@@ -94,7 +94,7 @@ public class AdviceController : MonoBehaviour {
     }
 
     private void TutorialShowHandler(bool isActive) {
-        if (!isActive && (TutorialManager.Instance != null && TutorialManager.Instance.Step > Tutorial_Step.FE5flashClickOnBusiness) && GameLoader.Instance.IsMainLocationShowed()) {
+        if (!isActive && (TutorialManager.Instance != null && TutorialManager.Instance.Step > TutorialManager.TutorialStep.SecondLocation_RebuyGame) && GameLoader.Instance.IsMainLocationShowed()) {
             isAdvicesAvailable = true;
             StartCountingTime();
             if (isFirstTime) {
@@ -236,7 +236,7 @@ public class AdviceController : MonoBehaviour {
         int currentLocation = GameLoader.Instance.currentLocationFocus;
         long notEnough = 0;
         foreach (Business business in GameLoader.Instance.businesses.Values) {
-            if (business.openingPriceBacks <= GameLoader.Instance.player.Balance && business.state == Business.State.Undiscovered && business.gameLevel >= currentLocation && business.backsPaid <= 0 && GameLoader.Instance.gameLevels[business.gameLevel].activated >= 1) {
+            if (business.openingPriceBacks <= GameLoader.Instance.player.Balance && business.state == Business.State.NotActive && business.gameLevel >= currentLocation && business.backsPaid <= 0 && GameLoader.Instance.gameLevels[business.gameLevel].activated >= 1) {
                 if(business.number != 0 && GameLoader.Instance.gameLevels[business.gameLevel].ActivatedBusinesses == 0) {
                     continue;
                 }
@@ -248,7 +248,7 @@ public class AdviceController : MonoBehaviour {
                     notEnough = lastBusiness.openingPriceBacks;
                 }
             }
-            if (business.stuffGoldPaid == 0 && business.stuffCategory != Stuff.Category.None && business.gameLevel >= currentLocation && GameLoader.Instance.gameLevels[business.gameLevel].activated >= 1 && GameLoader.Instance.gameLevels[business.gameLevel].ActivatedBusinesses >= 1 && business.state == Business.State.Undiscovered && !GameLoader.Instance.IsStuffCategoryBought(business.stuffCategory)) {
+            if (business.stuffGoldPaid == 0 && business.stuffCategory != Stuff.Category.None && business.gameLevel >= currentLocation && GameLoader.Instance.gameLevels[business.gameLevel].activated >= 1 && GameLoader.Instance.gameLevels[business.gameLevel].ActivatedBusinesses >= 1 && business.state == Business.State.NotActive && !GameLoader.Instance.IsStuffCategoryBought(business.stuffCategory)) {
                 long price = MarketCanvas.GetPriceOfCheapestStuff(business.stuffCategory);
                 if (price > GameLoader.Instance.player.Balance) {
                     continue;
@@ -278,7 +278,7 @@ public class AdviceController : MonoBehaviour {
         Business lastBusiness = null;
         int currentLocation = GameLoader.Instance.currentLocationFocus;
         foreach (Business business in GameLoader.Instance.businesses.Values) {
-            if (business.levels[business.currentLevel].price <= GameLoader.Instance.player.Balance && business.state >= Business.State.Discovered && business.gameLevel == currentLocation && business.currentLevel < business.levels.Length - 1 && GameLoader.Instance.busRetrieverScript.GetBusinessWrapperByName(business.name).IsPanelActive()) {
+            if (business.levels[business.currentLevel].price <= GameLoader.Instance.player.Balance && business.state >= Business.State.Level1 && business.gameLevel == currentLocation && business.currentLevel < business.levels.Length - 1 && GameLoader.Instance.busRetrieverScript.GetBusinessWrapperByName(business.name).IsPanelActive()) {
                 if (lastBusiness == null) {
                     lastBusiness = business;
                 }else if(lastBusiness.levels[lastBusiness.currentLevel].price < business.levels[business.currentLevel].price){
@@ -301,7 +301,7 @@ public class AdviceController : MonoBehaviour {
         long reward = -1;
         int currentLocation = GameLoader.Instance.currentLocationFocus;
         foreach (Business business in GameLoader.Instance.businesses.Values) {
-            if (business.state >= Business.State.Discovered && business.timer <= 0 && !business.HasManager && business.gameLevel == currentLocation) {
+            if (business.state >= Business.State.Level1 && business.timer <= 0 && !business.HasManager && business.gameLevel == currentLocation) {
                 if(reward <= 0) {
                     lastBusiness = business;
                     reward = lastBusiness.levels[business.currentLevel].reward;
@@ -335,7 +335,7 @@ public class AdviceController : MonoBehaviour {
         Manager lastManager = null;
         int currentLocation = GameLoader.Instance.currentLocationFocus;
         foreach (Business business in GameLoader.Instance.businesses.Values) {
-            if (business.HasManager && business.state >= Business.State.Discovered && business.gameLevel == currentLocation) {
+            if (business.HasManager && business.state >= Business.State.Level1 && business.gameLevel == currentLocation) {
                 lastManager = GameLoader.Instance.managers[business.managerName];
                 if((float)lastManager.moneyBox / (float)lastManager.capacity < MANAGER_MIN_PERCENTS) {
                     continue;
@@ -408,7 +408,7 @@ public class AdviceController : MonoBehaviour {
     private bool CheckBoosterAdviceConditions() {
         bool areBoostersNotActivated = !GameLoader.Instance.booster2X.IsActive && !GameLoader.Instance.booster300Percents.IsActive && !GameLoader.Instance.boosterPercent.IsActive;
         bool canBoostersShow = GameLoader.Instance.IsMainLocationShowed() && !TutorialManager.Instance.IsPlayingTutorialStep;
-        bool tutorialCondition = TutorialManager.Instance.Step > Tutorial_Step.TowerClicked;
+        bool tutorialCondition = TutorialManager.Instance.Step > TutorialManager.TutorialStep.Booster2X;
         return areBoostersNotActivated && canBoostersShow && tutorialCondition;
     }
 

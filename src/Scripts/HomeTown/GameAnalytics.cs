@@ -473,7 +473,7 @@ public class GameAnalytics : MonoBehaviour
 
         foreach (var item in Tapitalist.GameLoader.Instance.businesses.Values)
         {
-            if (item.state >= Structures.PurchseStatus.menuOnly)
+            if (item.state >= Tapitalist.Business.State.Level1)
                 count++;
         }
 

@@ -71,7 +71,7 @@ namespace OilEvent
         void MainButtonPressed()
         {
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-            GameLoader.Instance.PushScreen(ScreenType.GreatOilWar);
+            GameLoader.Instance.PushScreen((int)ScreenName.EventLocation);
         }
 
         void OnDestroy()

@@ -109,27 +109,27 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
         playerAvatarButton.onClick.AddListener( () =>
         {
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-            GameLoader.Instance.PushScreen(SceneType.playerInfo);
+            GameLoader.Instance.PushScreen((int)ScreenName.PlayerInfo);
         } );
         bankButton.onClick.AddListener( () =>
         {
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-            GameLoader.Instance.PushScreen(SceneType.bank);
+            GameLoader.Instance.PushScreen((int)ScreenName.Bank);
         });
         playerGoldButton.onClick.AddListener( () =>
         {
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-            GameLoader.Instance.PushScreen(SceneType.bank);
+            GameLoader.Instance.PushScreen((int)ScreenName.Bank);
         });
         menuButton.onClick.AddListener( () =>
         {
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-            GameLoader.Instance.PushScreen(SceneType.menu);
+            GameLoader.Instance.PushScreen((int)ScreenName.Menu);
         } );
         homeLocationButton.onClick.AddListener(() =>
         {
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-            GameLoader.Instance.PushScreen(SceneType.playerInfo);
+            GameLoader.Instance.PushScreen((int)ScreenName.PlayerInfo);
         });
         SpawnHomeLocationBtnArrow();
         booster2XButton.onClick.AddListener(() => { TryActivateBooster(0); });
@@ -199,7 +199,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
             Discount.discountEvent += DeactivateFirstSellOut;
         }
 
-        if (GameLoader.Instance.scenesStack.Peek() != SceneType.location || GameLoader.Instance.ModalIsShowing)
+        if (GameLoader.Instance.scenesStack.Peek() != (int)ScreenName.Locations || GameLoader.Instance.ModalIsShowing)
         {
             gameObject.SetActive(false);
         }
@@ -391,7 +391,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
             discountObject.GetComponentInChildren<Button>().onClick.AddListener(() =>
             {
                 GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-                GameLoader.Instance.PushScreen(SceneType.bank);
+                GameLoader.Instance.PushScreen((int)ScreenName.Bank);
             });
             EnableFreeGoldButton(false);
         }
@@ -454,7 +454,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
                     GameLoader.Instance.player.Expenditure = 0;
                     GameLoader.Instance.player.Balance += GameLoader.Instance.player.levels[i].reward;
                     GameLoader.Instance.player.CurrentPlayerLevel = i + 1;
-                    if (GameLoader.Instance.scenesStack.Peek() == SceneType.location)
+                    if (GameLoader.Instance.scenesStack.Peek() == (int)ScreenName.Locations)
                     {
                         GameLoader.Instance.ShowModal(ModalName.NewPlayerLevel);
                     }
@@ -509,7 +509,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
     }
 
     private void SpawnHomeLocationBtnArrow(){
-        if (TutorialManager.Instance.Step > TutorialStep.location3Unlock) {
+        if (TutorialManager.Instance.Step > TutorialManager.TutorialStep.TeachToBuyStuff) {
             if (!TutorialManager.Instance.IsHomeLocationTutorialCompleted ()) {
                 GameObject arrow = Instantiate (Resources.Load<GameObject> ("Modals/homeLocationBtnArrow"), this.homeLocationButton.transform, false);
             }

@@ -38,7 +38,7 @@ public class ManagerChangeBusiness : MonoBehaviour {
 		this.manager = GameLoader.Instance.managers [ManagersCanvas.Instance.managerName];
 		foreach (Business bus in GameLoader.Instance.businesses.Values) {
 			Business.Name managerCategoryBizzName = bus.name;
-			if (bus.number == manager.category && bus.state >= Business.BUSINESS_STATE.ACTIVATED) {
+			if (bus.number == manager.category && bus.state >= Business.State.Level1) {
 				GameObject prefab = Instantiate(itemListSetBusinessPrefab, new Vector3(0, 0, 100), Quaternion.identity, contentListPanel);
 				prefab.GetComponent<Button> ().onClick.AddListener (() => ItemClicked(managerCategoryBizzName));
 				prefab.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("business" + bus.name.ToString());

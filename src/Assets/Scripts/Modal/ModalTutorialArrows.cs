@@ -69,7 +69,7 @@ public class ModalTutorialArrows
 
     private bool IsTutorial()
     {
-        return TutorialManager.Instance.Step <= Tutorial.TutorialSteps.EndStep;
+        return TutorialManager.Instance.Step <= TutorialManager.TutorialStep.SecondLocation_RebuyGame;
     }
 
     private bool IsTutorialStepPlaying()

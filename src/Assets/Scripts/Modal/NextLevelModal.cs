@@ -104,7 +104,7 @@ public class NextLevelModal : MonoBehaviour
             GameAnalytics.Instance.SendLocationsOpened();
             GameResources.Instance.PlaySound(GameResources.SoundsType.SpendGold);
 
-            if (TutorialManager.Instance.Step <= Tutorial.TutorialSteps.Level0Base)
+            if (TutorialManager.Instance.Step <= TutorialManager.TutorialStep.Booster2X)
             {
                 TutorialManager.Instance.PlayLevel0IsDoneTutorial();
             }
@@ -115,7 +115,7 @@ public class NextLevelModal : MonoBehaviour
         }
         else
         {
-            GameLoader.Instance.PushScreen(GameLoader.Screen.Tap);
+            GameLoader.Instance.PushScreen((int)ScreenName.Bank);
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
 
             _playSound = false;

@@ -39,7 +39,7 @@ public class BuyBusinessModal3 : MonoBehaviour
     {
         get
         {
-            if (TutorialManager.Instance.Step <= TutorialStep.BuyBusiness_3)
+            if (TutorialManager.Instance.Step <= TutorialManager.TutorialStep.TeachToBuyBooster50Percents)
             {
                 return STUFF_GOLD_PRICE_TUTORIAL;
             }
@@ -175,7 +175,7 @@ public class BuyBusinessModal3 : MonoBehaviour
         GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
         MarketCanvas.businessCategory = business.stuffCategory;
         GameLoader.Instance.isMovedFromBusiness = true;
-        GameLoader.Instance.PushScreen(ScreenName.Market);
+        GameLoader.Instance.PushScreen((int)ScreenName.Market);
         GameLoader.Instance.restoreModal.value = ModalName.BuyBusinessModal3;
         GameLoader.Instance.CloseModal();
         UICanvas.Instance.gameObject.SetActive(false);
@@ -185,7 +185,7 @@ public class BuyBusinessModal3 : MonoBehaviour
     {
         if (GameLoader.Instance.player.Gold < stuffGoldPrice)
         {
-            GameLoader.Instance.PushScreen(ScreenName.Bank);
+            GameLoader.Instance.PushScreen((int)ScreenName.Bank);
             GameLoader.Instance.restoreModal.value = ModalName.BuyBusinessModal3;
             GameLoader.Instance.CloseModal();
             UICanvas.Instance.gameObject.SetActive(false);
@@ -204,7 +204,7 @@ public class BuyBusinessModal3 : MonoBehaviour
     {
         if (GameLoader.Instance.player.Gold < business.openingPriceGold)
         {
-            GameLoader.Instance.PushScreen(ScreenName.Bank);
+            GameLoader.Instance.PushScreen((int)ScreenName.Bank);
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
             GameLoader.Instance.restoreModal.value = ModalName.BuyBusinessModal3;
             GameLoader.Instance.CloseModal();

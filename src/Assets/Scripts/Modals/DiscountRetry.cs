@@ -23,7 +23,7 @@ public class DiscountRetry : MonoBehaviour
 
     void ProceedToBankButtonClicked()
     {
-        GameLoader.Instance.PushScreen(ScreenName.Bank);
+        GameLoader.Instance.PushScreen((int)ScreenName.Bank);
         Destroy(gameObject);
     }
 }

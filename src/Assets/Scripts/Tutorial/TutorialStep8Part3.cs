@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Tapitalist.Business;
+using Tapitalist;
+using static Tapitalist.Business;
 
 
 public class TutorialStep8Part3 : MonoBehaviour

@@ -32,7 +32,7 @@ public class LastLevel : MonoBehaviour
     private void ZeroClicked()
     {
         GameLoader.Instance.CloseModal();
-        GameLoader.Instance.PushScreen(SceneType.Shop);
+        GameLoader.Instance.PushScreen((int)ScreenName.Zero);
         GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
         Camera.main.GetComponent<TouchCamera>().enabled = false;
     }

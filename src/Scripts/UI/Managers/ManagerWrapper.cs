@@ -34,7 +34,7 @@ public class ManagerWrapper : MonoBehaviour
         GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
         if (ManagersCanvas.isCameFromBusiness && !isReassign)
         {
-            if (CurrentScene.sceneType == CurrentScene.SceneType.Tapitalist)
+            if (CurrentScene.sceneType == SceneType.Main)
             {
                 ManagerChangeBusiness.AssignManager(ManagersCanvas.GetBusinessName());
                 GameLoader.Instance.ClearScreenStack();
@@ -74,7 +74,7 @@ public class ManagerWrapper : MonoBehaviour
         }
         else
         {
-            GameLoader.Instance.PushScreen((int)Tapitalist.ScreenNames.Offers);
+            GameLoader.Instance.PushScreen((int)ScreenName.Bank);
         }
     }
 
@@ -135,7 +135,7 @@ public class ManagerWrapper : MonoBehaviour
             int index = 0;
             foreach (Business _biz in GameLoader.Instance.businesses.Values)
             {
-                if (_biz.number == _manager.category && _biz.state >= Business.State.Active)
+                if (_biz.number == _manager.category && _biz.state >= Business.State.Level1)
                 {
                     mascotPanel.GetChild(index).gameObject.SetActive(true);
                     mascotPanel.GetChild(index++).GetComponent<Image>().sprite = GameResources.Instance.GetBusinessIconByName(_biz.name);

@@ -14,6 +14,9 @@ public class Manager {
         Anonymous, Bond, Bangbang, Ripley, Nefario, Yn,
         OilyGuy = -1, Stonefeller = -2, MrMocker = -3 }
 
+    // значения purchased: купленные кошельки менеджера
+    public enum PurchaseState { Bronze = 1, Gold = 2 }
+
     public Manager(Name name, int number, int category, long capacity, long price, int priceGold, long moneyBox, int purchased) {
         this.name = name;
         this.number = number;

@@ -149,7 +149,7 @@ public class EventModalBehaviour : MonoBehaviour
         else
         {
             Tapitalist.GameLoader.Instance.CloseModal();
-            Tapitalist.GameLoader.Instance.PushScreen(Tapitalist.ScreenName.EventShop);
+            Tapitalist.GameLoader.Instance.PushScreen((int)Tapitalist.ScreenName.EventShop);
         }
     }
 

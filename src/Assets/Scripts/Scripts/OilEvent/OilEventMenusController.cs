@@ -80,13 +80,13 @@ namespace OilEvent
 			switch (boosterType)
 			{
 			case Booster.BoosterType.BoosterAcceleration:
-				BoosterModalBase.SetBooster(OilEventController.instance.booster2X, isStockExchangeCase: false);
+				BoosterModalBase.SetBooster(OilEventController.instance.booster2X, isMainLocation: false);
 				break;
 			case Booster.BoosterType.Booster100Percents:
-				BoosterModalBase.SetBooster(OilEventController.instance.boosterPercent, isStockExchangeCase: false);
+				BoosterModalBase.SetBooster(OilEventController.instance.boosterPercent, isMainLocation: false);
 				break;
 			case Booster.BoosterType.Booster300Percents:
-				BoosterModalBase.SetBooster(OilEventController.instance.booster300Percents, isStockExchangeCase: false);
+				BoosterModalBase.SetBooster(OilEventController.instance.booster300Percents, isMainLocation: false);
 				break;
 			}
 			ShowModal(ModalName.Booster2XFaster);

@@ -73,7 +73,7 @@ public sealed class PlayerWrapper: MonoBehaviour
                     GameLoader.Instance.player.Expenditure = 0;
                     GameLoader.Instance.player.Balance += GameLoader.Instance.player.levels[i].reward;
                     GameLoader.Instance.player.CurrentPlayerLevel = i + 1;
-                    if (GameLoader.Instance.scenesStack.Peek() == (int) ScreenIndex.location)
+                    if (GameLoader.Instance.scenesStack.Peek() == (int) ScreenName.Locations)
                     {
                         GameLoader.Instance.ShowModal(ModalName.NewPlayerLevel);
                     }

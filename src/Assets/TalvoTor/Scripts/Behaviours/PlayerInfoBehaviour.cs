@@ -62,7 +62,7 @@ public class PlayerInfoBehaviour : MonoBehaviour
         playerAvatarButton.onClick.AddListener(() =>
         {
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-            GameLoader.Instance.PushScreen(ScreenIndex.player);
+            GameLoader.Instance.PushScreen((int)ScreenName.PlayerInfo);
         });
         bankButton.onClick.AddListener(BankButtonClicked);
         goldButtonText = bankButton.GetComponentInChildren<Text>();
@@ -70,7 +70,7 @@ public class PlayerInfoBehaviour : MonoBehaviour
         homeButton.onClick.AddListener(() =>
         {
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-            GameLoader.Instance.PushScreen(ScreenIndex.player);
+            GameLoader.Instance.PushScreen((int)ScreenName.PlayerInfo);
         });
         locationButton.onClick.AddListener((() => { GameLoader.Instance.ClearScreenStack(); }));
         locationButton.onClick.AddListener((() => { GameLoader.Instance.LoadLocation(GameLoader.Instance.currentLocationFocus); }));
@@ -82,7 +82,7 @@ public class PlayerInfoBehaviour : MonoBehaviour
         footerBankButton.onClick.AddListener(() =>
         {
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-            GameLoader.Instance.PushScreen(ScreenIndex.bank);
+            GameLoader.Instance.PushScreen((int)ScreenName.Bank);
         });
         backButton.onClick.AddListener(() =>
         {
@@ -105,10 +105,10 @@ public class PlayerInfoBehaviour : MonoBehaviour
 
     private void BankButtonClicked()
     {
-        if (!GameLoader.Instance.scenesArray[(int)ScreenIndex.bank].activeSelf) //If we are not on the bank screen
+        if (!GameLoader.Instance.scenesArray[(int)ScreenName.Bank].activeSelf) //If we are not on the bank screen
         {
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-            GameLoader.Instance.PushScreen(ScreenIndex.bank);
+            GameLoader.Instance.PushScreen((int)ScreenName.Bank);
         }
     } 
 
@@ -122,7 +122,7 @@ public class PlayerInfoBehaviour : MonoBehaviour
         goldButtonText.text = MyUtils.FormatGoldReserve(GameLoader.Instance.player.Gold);
     }
 
-    public void SetActiveness(bool isActive, bool isMainMenu)
+    public void SetActiveness(bool isActive, bool isMainMenu = false)
     {
         gameObject.SetActive(isActive);
         SetUpArrows(false);

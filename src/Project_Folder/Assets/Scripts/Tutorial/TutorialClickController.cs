@@ -84,7 +84,7 @@ public class TutorialClickController : MonoBehaviour
                 {
                     break;
                 }
-                if (GameLoader.Instance.businesses[busNames[businessInd]].openingPriceBacks <= GameLoader.Instance.player.Balance && GameLoader.Instance.businesses[busNames[businessInd]].state == Business.State.Info)
+                if (GameLoader.Instance.businesses[busNames[businessInd]].openingPriceBacks <= GameLoader.Instance.player.Balance && GameLoader.Instance.businesses[busNames[businessInd]].state == Business.State.NotActive)
                 {
                     if (targetBusiness == null)
                     {
@@ -158,7 +158,7 @@ public class TutorialClickController : MonoBehaviour
                 }
                 upgradeBusines = GameLoader.Instance.businesses[busNames[businessInd]];
                 if (upgradeBusines.levels[upgradeBusines.currentLevel].price <= GameLoader.Instance.player.Balance 
-                    && upgradeBusines.state >= Business.State.Locked 
+                    && upgradeBusines.state >= Business.State.Level1 
                     && upgradeBusines.currentLevel == 0 && (GameLoader.Instance.busRetrieverScript.GetBusinessWrapperByName(upgradeBusines.name) != null) && GameLoader.Instance.busRetrieverScript.GetBusinessWrapperByName(upgradeBusines.name).IsPanelActive())
                 {
                     if (targetBusiness == null)
@@ -221,7 +221,7 @@ public class TutorialClickController : MonoBehaviour
                     continue;
                 }
 
-                if(clickableBusiness.state >= Business.State.Locked && clickableBusiness.timer <= 0 && !clickableBusiness.HasManager) // Business has no manager and finished count of income
+                if(clickableBusiness.state >= Business.State.Level1 && clickableBusiness.timer <= 0 && !clickableBusiness.HasManager) // Business has no manager and finished count of income
                 {
                     if (targetBusinessReward <= 0)
                     {

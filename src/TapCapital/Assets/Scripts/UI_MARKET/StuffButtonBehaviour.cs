@@ -94,7 +94,7 @@ public class StuffButtonBehaviour : MonoBehaviour
 
         if (isGold && GameLoader.Instance.player.Gold < price)
         {
-            GameLoader.Instance.PushScreen(GameScreen.Id.Bank);
+            GameLoader.Instance.PushScreen((int)ScreenName.Bank);
             return;
         }
 
@@ -177,7 +177,7 @@ public class StuffButtonBehaviour : MonoBehaviour
         {
             if (b.backsPaid != 1 && b.goldPaid != 1) continue;
             if (b.stuffCategory != stuff.category) continue;
-            if (b.state != Business.State.Idle) continue;
+            if (b.state != Business.State.NotActive) continue;
             b.state = Business.State.Building;
             if (GameLoader.Instance.booster2X.IsActive)
             {

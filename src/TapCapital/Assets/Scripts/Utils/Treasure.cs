@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Tapitalist;
 
 /// <summary>
 /// Объект, который описывает клада, а также его состояние.

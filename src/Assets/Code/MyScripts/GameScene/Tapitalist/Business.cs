@@ -48,7 +48,8 @@ namespace Tapitalist
             RocketRange = 29,
             OilPump = -10,
             GasPump = -11,
-            StockExchange = -12
+            StockExchange = -12,
+            OilTruck = -13
         }
 
         public enum State
@@ -83,7 +84,7 @@ namespace Tapitalist
         public long openingPriceBacks
         {
             get {
-                if (TutorialManager.Instance != null && TutorialManager.Instance.Step <= TutorialManager.TutorialSteps.LaunchFirstBusiness) {
+                if (TutorialManager.Instance != null && TutorialManager.Instance.Step <= TutorialManager.TutorialStep.FirstBuy) {
                     return _openingPriceBacks / 2;
                 }
                 return _openingPriceBacks;
@@ -93,7 +94,7 @@ namespace Tapitalist
         public int openingPriceGold
         {
             get {
-                if (TutorialManager.Instance.Step <= TutorialManager.TutorialSteps.TapFirstBusiness)
+                if (TutorialManager.Instance.Step <= TutorialManager.TutorialStep.Zero)
                 {
                     return TUTORIAL_OPENING_PRICE;
                 }

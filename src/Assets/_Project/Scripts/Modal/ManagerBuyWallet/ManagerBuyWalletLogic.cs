@@ -36,7 +36,7 @@ public class ManagerBuyWalletLogic
 
     public virtual void ShowBank()
     {
-        GameLoader.Instance.PushScreen(SceneType.Bank);
+        GameLoader.Instance.PushScreen((int)ScreenName.Bank);
     }
 
     public virtual void Close(ref bool onMainLocation, ref bool isPurchased, Manager manager)

@@ -81,7 +81,7 @@ public class SellOutController : MonoBehaviour
             {
                 newBuildings.Add(business);
             }
-            if(!business.HasManager && business.timer > BUSINESS_LONG_WAIT_SEC && business.state > Business.State.WaitBuilding && businessLongWaitList.Contains(business) == false)
+            if(!business.HasManager && business.timer > BUSINESS_LONG_WAIT_SEC && business.state > Business.State.Building && businessLongWaitList.Contains(business) == false)
             {
                 newLongWaitBusinesses.Add(business);
             }
@@ -131,7 +131,7 @@ public class SellOutController : MonoBehaviour
         var newExpensiveUpgrades = 0;
         foreach (var x in GameLoader.Instance.businesses.Values)
         {
-            if (!(x.state <= Business.State.WaitBuilding || x.levels[x.currentLevel].price <= GameLoader.Instance.player.Balance))
+            if (!(x.state <= Business.State.Building || x.levels[x.currentLevel].price <= GameLoader.Instance.player.Balance))
                 newExpensiveUpgrades++;
         }
         if (newExpensiveUpgrades >= UPGRADES_FOR_DEVELOP_EVENT 
@@ -211,14 +211,14 @@ public class SellOutController : MonoBehaviour
         }  
 
 
-        if (!CodelessIAPStoreListener.Instance.GetProduct(EventList[currentType].productID).availableToPurchase || currentType == TypesOfSellOut.none ||TutorialManager.Instance==null|| TutorialManager.Instance.Step <= TutorialSteps.GoToBusinessWindow || GameLoader.Instance.scenesStack.Count <= 0)
+        if (!CodelessIAPStoreListener.Instance.GetProduct(EventList[currentType].productID).availableToPurchase || currentType == TypesOfSellOut.none ||TutorialManager.Instance==null|| TutorialManager.Instance.Step <= TutorialManager.TutorialStep.FirstLockedDialog || GameLoader.Instance.scenesStack.Count <= 0)
         {
             return;
         }
 
         if (!GameLoader.Instance.modalsQueue.Contains(ModalName.SellOutModal))
         {
-            if (GameLoader.Instance.scenesStack.Peek() != Scene.BusinessView)
+            if (GameLoader.Instance.scenesStack.Peek() != (int)ScreenName.Locations)
             {
                 GameLoader.Instance.restoreModal.value = ModalName.SellOutModal;
             }

@@ -1,0 +1,161 @@
+// The player's typed commands: tap, drag, wait, show, tree, pause, resume, quit (design.md, "The host").
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using StandIn;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public class Commands
+    {
+        private readonly TextWriter output;
+
+        public Commands(TextWriter output)
+        {
+            this.output = output;
+        }
+
+        /// <summary>Runs one typed line; false when the player quits.</summary>
+        public bool Run(string line)
+        {
+            string[] words = line.Trim().Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#"))
+                return true;
+            string rest = words.Length > 1 ? words[1].Trim() : "";
+            switch (words[0])
+            {
+                case "tap":
+                    Tap(rest);
+                    break;
+                case "drag":
+                    float[] p = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+                    if (p.Length != 4)
+                        output.WriteLine("usage: drag X1 Y1 X2 Y2");
+                    else
+                        Drag(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]));
+                    break;
+                case "wait":
+                    Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture));
+                    break;
+                case "show":
+                    Show(rest);
+                    break;
+                case "tree":
+                    Tree(rest);
+                    break;
+                case "pause":
+                    Engine.ApplicationPause(true);
+                    Engine.Frame(Engine.FrameTime);
+                    break;
+                case "resume":
+                    Engine.ApplicationPause(false);
+                    Engine.Frame(Engine.FrameTime);
+                    break;
+                case "quit":
+                    Engine.ApplicationQuit();
+                    return false;
+                default:
+                    output.WriteLine("unknown command: " + words[0] + " (tap, drag, wait, show, tree, pause, resume, quit)");
+                    break;
+            }
+            return true;
+        }
+
+        /// <summary>The active object at a path of names from its root, joined with '/'.</summary>
+        public static GameObject Find(string path)
+        {
+            string[] parts = path.Trim('/').Split('/');
+            GameObject found = Engine.Roots.FirstOrDefault(r => r.activeInHierarchy && r.name == parts[0]);
+            for (int i = 1; i < parts.Length && found != null; i++)
+                found = found.transform.Cast<Transform>().Select(c => c.gameObject).FirstOrDefault(c => c.activeInHierarchy && c.name == parts[i]);
+            return found;
+        }
+
+        public static string PathOf(GameObject go)
+        {
+            string path = go.name;
+            for (Transform t = go.transform.parent; t != null; t = t.parent)
+                path = t.name + "/" + path;
+            return path;
+        }
+
+        public void Tap(string path)
+        {
+            GameObject go = Find(path);
+            if (go == null)
+            {
+                output.WriteLine("no active object at " + path);
+                return;
+            }
+            EventSystem.current.SetSelectedGameObject(go);
+            Button button = go.GetComponents<Button>().FirstOrDefault();
+            if (button != null)
+            {
+                if (button.interactable && button.enabled)
+                    button.onClick.Invoke();
+                else
+                    output.WriteLine("the button at " + path + " is not interactable");
+            }
+            else
+            {
+                foreach (Component c in go.GetComponents<Component>().ToList())
+                {
+                    Engine.Send(c, "OnMouseDown");
+                    Engine.Send(c, "OnMouseUpAsButton");
+                }
+            }
+            Engine.Frame(Engine.FrameTime);
+            EventSystem.current.SetSelectedGameObject(null);
+        }
+
+        public void Drag(Vector2 from, Vector2 to)
+        {
+            const int steps = 10;
+            for (int i = 0; i <= steps; i++)
+            {
+                Input.SetFinger(Vector2.Lerp(from, to, i / (float)steps), true);
+                Engine.Frame(Engine.FrameTime);
+            }
+            Input.SetFinger(to, false);
+            Engine.Frame(Engine.FrameTime);
+        }
+
+        private IEnumerable<GameObject> Under(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+                return Engine.Roots.Where(r => r.activeInHierarchy);
+            GameObject go = Find(path);
+            if (go == null)
+                output.WriteLine("no active object at " + path);
+            return go == null ? new GameObject[0] : new[] { go };
+        }
+
+        public void Show(string path)
+        {
+            foreach (GameObject root in Under(path))
+                foreach (Text t in root.GetComponentsInChildren<Text>())
+                    if (t.enabled && !string.IsNullOrEmpty(t.text))
+                        output.WriteLine(PathOf(t.gameObject) + ": " + t.text.Replace("\n", " "));
+        }
+
+        public void Tree(string path)
+        {
+            foreach (GameObject root in Under(path))
+                Print(root, 0);
+        }
+
+        private void Print(GameObject go, int depth)
+        {
+            string mark = go.GetComponents<Button>().Any() ? " [button]" : "";
+            output.WriteLine(new string(' ', depth * 2) + go.name + mark);
+            foreach (Transform c in go.transform.Cast<Transform>())
+                if (c.gameObject.activeSelf)
+                    Print(c.gameObject, depth + 1);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// интерфейс UI, к которому летят частицы наград модальных окон
+public interface IUITargetPosition
+{
+	Transform GetTargetPosition(ModalParticlesData.ParticlesTargertTransform targetTransform);
+}

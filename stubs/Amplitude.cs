@@ -1,0 +1,63 @@
+// Stand-in for the Amplitude analytics SDK (Amplitude.Instance), written from the game's callers (GameAnalytics.cs):
+// it records what it is asked on the host's log and keeps the events and user properties for tests to read.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using StandIn;
+
+public class Amplitude
+{
+    private static Amplitude instance;
+
+    /// <summary>The events logged, as "name {key=value, ...}".</summary>
+    public static readonly List<string> Events = new List<string>();
+
+    /// <summary>The user properties as last set (addUserProperty adds to the number kept).</summary>
+    public static readonly Dictionary<string, object> UserProperties = new Dictionary<string, object>();
+
+    public bool logging;
+
+    public static Amplitude Instance
+    {
+        get { return instance ?? (instance = new Amplitude()); }
+    }
+
+    public void init(string apiKey)
+    {
+        Engine.Record("amplitude: init");
+    }
+
+    public void logEvent(string evt)
+    {
+        logEvent(evt, null);
+    }
+
+    public void logEvent(string evt, IDictionary<string, object> properties)
+    {
+        string entry = evt;
+        if (properties != null && properties.Count > 0)
+            entry += " {" + string.Join(", ", properties.Select(p => p.Key + "=" + Convert.ToString(p.Value, CultureInfo.InvariantCulture))) + "}";
+        Events.Add(entry);
+        Engine.Record("amplitude: event " + entry);
+    }
+
+    public void setUserProperty(string property, int value)
+    {
+        UserProperties[property] = value;
+        Engine.Record("amplitude: set " + property + "=" + value.ToString(CultureInfo.InvariantCulture));
+    }
+
+    public void setUserProperty(string property, string value)
+    {
+        UserProperties[property] = value;
+        Engine.Record("amplitude: set " + property + "=" + value);
+    }
+
+    public void addUserProperty(string property, int value)
+    {
+        UserProperties.TryGetValue(property, out object old);
+        UserProperties[property] = (old is int n ? n : 0) + value;
+        Engine.Record("amplitude: add " + property + "+=" + value.ToString(CultureInfo.InvariantCulture));
+    }
+}
