@@ -36,6 +36,7 @@ namespace StandIn
         private static readonly Dictionary<string, (Action build, string name)> builders = new Dictionary<string, (Action, string)>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         private static List<Component> deferred;
+        private static bool building;
         private static readonly List<Type> filling = new List<Type>();
         private static readonly List<AsyncOperation> operations = new List<AsyncOperation>();
         private static int sceneIds = 1;
@@ -116,7 +117,7 @@ namespace StandIn
         internal static void Register(GameObject go)
         {
             go.scene = activeScene;
-            go.hostMade = deferred != null;
+            go.hostMade = building;
             objects.Add(go);
         }
 
@@ -376,6 +377,46 @@ namespace StandIn
 
         // A field of one of the game's own types (or a camera) takes the scene's object of that type; a field of an
         // engine type such as Button or Text belongs to its own object and gets a child of its own.
+        // Wakes what a scene or a clone brought, in the order it was made; the components that filling a field made
+        // wake just after the one whose field they fill, as parts of it.
+        private static void WakeAll(List<Component> made)
+        {
+            var order = new List<Component>();
+            deferred = new List<Component>();
+            try
+            {
+                Settle(made, order);
+            }
+            finally
+            {
+                deferred = null;
+            }
+            foreach (Component c in order)
+                Wake(c);
+        }
+
+        private static void Settle(List<Component> components, List<Component> order)
+        {
+            foreach (Component c in components)
+            {
+                List<Component> saved = deferred;
+                deferred = new List<Component>();
+                FillFields(c);
+                List<Component> parts = deferred;
+                deferred = saved;
+                order.Add(c);
+                filling.Add(c.GetType());
+                try
+                {
+                    Settle(parts, order);
+                }
+                finally
+                {
+                    filling.RemoveAt(filling.Count - 1);
+                }
+            }
+        }
+
         private static Component SceneObject(Type type)
         {
             if (type.Assembly == typeof(Engine).Assembly && type != typeof(Camera))
@@ -565,9 +606,8 @@ namespace StandIn
             if (source == null)
                 return original;
             var map = new Dictionary<Object, Object>();
-            List<Component> made = deferred;
+            bool outer = deferred == null;
             deferred = deferred ?? new List<Component>();
-            bool outer = made == null;
             GameObject copy = CopyTree(source, map);
             if (parent != null)
                 copy.transform.SetParent(parent, false);
@@ -591,15 +631,10 @@ namespace StandIn
             }
             if (outer)
             {
-                List<Component> toWake = deferred;
+                List<Component> made = deferred;
                 deferred = null;
                 if (!copy.isAsset)
-                {
-                    foreach (Component c in toWake)
-                        FillFields(c);
-                    foreach (Component c in toWake)
-                        Wake(c);
-                }
+                    WakeAll(made);
             }
             if (original is GameObject)
                 return copy;
@@ -707,18 +742,17 @@ namespace StandIn
             Scene previous = activeScene;
             activeScene = scene;
             deferred = new List<Component>();
+            building = true;
             try
             {
                 builder.build();
             }
             finally
             {
-                List<Component> toWake = deferred;
+                building = false;
+                List<Component> made = deferred;
                 deferred = null;
-                foreach (Component c in toWake)
-                    FillFields(c);
-                foreach (Component c in toWake)
-                    Wake(c);
+                WakeAll(made);
             }
             if (mode == LoadSceneMode.Additive)
                 activeScene = previous;
