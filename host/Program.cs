@@ -39,7 +39,7 @@ namespace Host
         /// <summary>What the player does when the app is opened: a save folder, the boot scene, its first frames.</summary>
         public static void Start(string dataFolder)
         {
-            Engine.Reset();
+            Engine.Reset(typeof(Tapitalist.GameLoader).Assembly);
             Engine.DataPath = Path.GetFullPath(dataFolder);
             Directory.CreateDirectory(Engine.DataPath);
             Scenes.Register();

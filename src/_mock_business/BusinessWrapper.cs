@@ -202,7 +202,7 @@ namespace Tapitalist
 					}
 				}
 			}
-			if (!isStartCompleted) {
+			if (!isStartCompleted && business != null) {
 				Init();
 			}
 			BusinessUnlocked.businessUnlocked += UnlockBusiness;
@@ -218,7 +218,7 @@ namespace Tapitalist
 			Zero.Instance.resetBuildings += ResetBuildingStatus;
 			ManagerChangeBusiness.repaintBar += RepaintProgressBar;
 			ManagerChangeBusiness.managerWasReassigned += CheckBusinessPanel;
-			UpdateUpgradeButton(null, null);
+			if (business != null) UpdateUpgradeButton(null, null);
 		}
 
 		private void OnEnable()

@@ -52,14 +52,6 @@ namespace UnityEngine
             time += deltaTime;
             frameCount++;
         }
-
-        internal static void Reset()
-        {
-            deltaTime = 0;
-            time = 0;
-            frameCount = 0;
-            timeScale = 1f;
-        }
     }
 
     public enum RuntimePlatform
@@ -192,13 +184,6 @@ namespace UnityEngine
             if (!pressed)
                 current = new Touch[0];
         }
-
-        internal static void Reset()
-        {
-            down = pressed = up = false;
-            current = new Touch[0];
-            mousePosition = Vector3.zero;
-        }
     }
 
     public static class PlayerPrefs
@@ -224,11 +209,6 @@ namespace UnityEngine
                 }
                 return values;
             }
-        }
-
-        internal static void Unload()
-        {
-            values = null;
         }
 
         private static void Set(string key, object value)
@@ -335,11 +315,6 @@ namespace UnityEngine
     public static class Resources
     {
         private static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
-
-        internal static void Unload()
-        {
-            loaded.Clear();
-        }
 
         public static T Load<T>(string path) where T : Object
         {

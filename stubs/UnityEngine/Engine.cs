@@ -76,8 +76,11 @@ namespace StandIn
             Log.WriteLine("error: " + message);
         }
 
-        /// <summary>Forgets every object, scene and setting: a new start of the player.</summary>
-        public static void Reset()
+        /// <summary>
+        /// Forgets every object, scene and setting: a new start of the player, as a new process would be. The static
+        /// state of the stand-ins and of the given assemblies (the game's) goes back to its first values.
+        /// </summary>
+        public static void Reset(params Assembly[] game)
         {
             foreach (GameObject go in objects.ToList())
                 go.destroyed = true;
@@ -89,11 +92,43 @@ namespace StandIn
             activeScene = new Scene("", 0);
             Errors.Clear();
             Records.Clear();
-            Time.Reset();
-            Input.Reset();
-            PlayerPrefs.Unload();
-            Resources.Unload();
-            SceneManager.ClearEvents();
+            foreach (Assembly a in game.Prepend(typeof(Engine).Assembly))
+                foreach (Type t in a.GetTypes())
+                    if (t != typeof(Engine) && !t.IsGenericTypeDefinition && !t.ContainsGenericParameters)
+                        ResetStatics(t);
+        }
+
+        private static readonly Dictionary<FieldInfo, object> firstValues = new Dictionary<FieldInfo, object>();
+
+        // The first call notes each static field's first value; later calls put it back (an empty collection anew).
+        private static void ResetStatics(Type t)
+        {
+            FieldInfo[] fields = t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (fields.All(f => f.IsLiteral))
+                return;
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+            foreach (FieldInfo f in fields)
+            {
+                if (f.IsLiteral)
+                    continue;
+                if (!firstValues.TryGetValue(f, out object first))
+                {
+                    firstValues[f] = f.GetValue(null);
+                    continue;
+                }
+                bool emptyCollection = first is ICollection c && c.Count == 0 && first.GetType().GetConstructor(Type.EmptyTypes) != null;
+                if (f.IsInitOnly)
+                {
+                    if (emptyCollection && f.GetValue(null) is IList list)
+                        list.Clear();
+                    else if (emptyCollection && f.GetValue(null) is IDictionary dict)
+                        dict.Clear();
+                }
+                else
+                {
+                    f.SetValue(null, emptyCollection ? Activator.CreateInstance(first.GetType()) : first);
+                }
+            }
         }
 
         /// <summary>The host's builder of a scene, by the name or path the game loads it with.</summary>

@@ -50,12 +50,6 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
 
-        internal static void ClearEvents()
-        {
-            sceneLoaded = null;
-            sceneUnloaded = null;
-        }
-
         internal static void RaiseLoaded(Scene scene, LoadSceneMode mode)
         {
             sceneLoaded?.Invoke(scene, mode);
