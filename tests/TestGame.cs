@@ -21,11 +21,11 @@ public sealed class TestGame
         commands = new Commands(Output);
     }
 
-    /// <summary>A first start, past the intro comics: the city.</summary>
+    /// <summary>A first start, past the intro comics and the terms: the city.</summary>
     public static TestGame InCity()
     {
         TestGame game = new TestGame();
-        game.Run("wait 5", "tap IntroComics/mainButton", "wait 1");
+        game.Run("wait 5", "tap IntroComics/mainButton", "wait 1", "tap GameLoader/ModalManager/TermsOfUseModal/agreeBtn", "wait 1");
         return game;
     }
 

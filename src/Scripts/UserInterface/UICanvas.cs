@@ -199,7 +199,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
             Discount.discountEvent += DeactivateFirstSellOut;
         }
 
-        if (GameLoader.Instance.scenesStack.Peek() != (int)ScreenName.Locations || GameLoader.Instance.ModalIsShowing)
+        if (GameLoader.Instance.scenesStack.Peek() != (int)ScreenName.Locations)
         {
             gameObject.SetActive(false);
         }
