@@ -97,7 +97,16 @@ namespace Host
             if (button != null)
             {
                 if (button.interactable && button.enabled)
-                    button.onClick.Invoke();
+                {
+                    try
+                    {
+                        button.onClick.Invoke();
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
+                }
                 else
                     output.WriteLine("the button at " + path + " is not interactable");
             }

@@ -375,10 +375,11 @@ namespace StandIn
                 foreach (FieldInfo f in SerializedFields(c.GetType()))
                 {
                     Type ft = f.FieldType;
-                    // Unity's serializer never leaves a serialized array or list null: it is empty at least.
-                    if ((ft.IsArray || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) && f.GetValue(c) == null)
+                    // Unity's serializer never leaves a serialized field of a serializable class, array or list null.
+                    if (!typeof(Object).IsAssignableFrom(ft) && Serializable(ft))
                     {
-                        f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+                        if (f.GetValue(c) == null)
+                            f.SetValue(c, Blank(ft, 0));
                         continue;
                     }
                     bool isComponent = typeof(Component).IsAssignableFrom(ft) || ft.IsInterface;
@@ -450,6 +451,49 @@ namespace StandIn
                     filling.RemoveAt(filling.Count - 1);
                 }
             }
+        }
+
+        private static bool Serializable(Type t)
+        {
+            if (t.IsArray)
+                return t.GetArrayRank() == 1 && SerializableElement(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                return SerializableElement(t.GetGenericArguments()[0]);
+            return t.IsClass && !t.IsAbstract && !t.IsGenericType && t != typeof(string) && !typeof(Delegate).IsAssignableFrom(t)
+                && t.IsDefined(typeof(SerializableAttribute), false);
+        }
+
+        private static bool SerializableElement(Type t)
+        {
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+                || t.Namespace == "UnityEngine" && t.IsValueType || (t.IsValueType || t.IsClass) && t.IsDefined(typeof(SerializableAttribute), false);
+        }
+
+        // The blank value Unity's serializer gives a serialized field: an empty array or list, or an instance whose
+        // own serialized fields are blank in turn (to Unity's depth of seven).
+        private static object Blank(Type t, int depth)
+        {
+            if (t.IsArray)
+                return Array.CreateInstance(t.GetElementType(), 0);
+            if (t.IsGenericType)
+                return Activator.CreateInstance(t);
+            object o = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            if (depth < 7)
+            {
+                for (Type b = t; b != null && b != typeof(object); b = b.BaseType)
+                {
+                    foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(NonSerializedAttribute)))
+                            continue;
+                        if (f.GetValue(o) == null && !typeof(Object).IsAssignableFrom(f.FieldType) && Serializable(f.FieldType))
+                            f.SetValue(o, Blank(f.FieldType, depth + 1));
+                    }
+                }
+            }
+            return o;
         }
 
         private static Component SceneObject(Type type)
