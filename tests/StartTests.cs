@@ -32,3 +32,72 @@ public class StartTests
         Assert.NotNull(GameLoader.Instance);
     }
 }
+
+public class SaveTests
+{
+    private const string Hotdog = "GameLoader/Locations/Pool1/Businesses/LocationUICanvas/UI0/MainButton";
+
+    [Fact]
+    public void ProgressIsSavedEveryTenSecondsAndOnQuitAndReadBack()
+    {
+        TestGame game = TestGame.InCity().Run("tap " + Hotdog, "tap " + Hotdog, "tap " + Hotdog, "wait 11");
+        string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(game.Folder, "playerConfigTemp"));
+        Assert.Equal(3, SimpleJSON.JSON.Parse(saved)["balance"].AsLong);
+
+        game.Run("tap " + Hotdog, "tap " + Hotdog);
+        game = game.Restart();
+
+        Assert.Equal(5, GameLoader.Instance.player.Balance);
+        Assert.Contains("UICanvas/balanceText: $ 5", game.Show("UICanvas"));
+    }
+
+    [Fact]
+    public void ComingBackAfterTimeAwayOffersTheOfflineRewardAndCollectAddsIt()
+    {
+        TestGame game = TestGame.InCity();
+        for (int i = 0; i < 12; i++)
+            game.Run("tap " + Hotdog);
+        game.Run("tap GameLoader/Locations/Pool1/Businesses/LocationUICanvas/UI1/MainButton", "wait 1",
+            "tap GameLoader/ModalManager/BuyBusinessModal1/buyWithBacksButton", "wait 8", "pause");
+        GameLoader.Instance.lastSeen -= 600;
+        game.Run("resume", "wait 1");
+
+        long before = GameLoader.Instance.player.Balance;
+        Assert.True(GameLoader.Instance.reward > 0);
+        Assert.Contains("GreetingModal/rewardText: $" + GameLoader.Instance.reward, game.Show("GameLoader/ModalManager"));
+        game.Run("tap GameLoader/ModalManager/GreetingModal/gatherButton", "wait 1");
+        Assert.Equal(before + GameLoader.Instance.reward, GameLoader.Instance.player.Balance);
+        Assert.Empty(StandIn.Engine.Errors);
+    }
+}
+
+public class ScreenTests
+{
+    [Theory]
+    [InlineData("UICanvas/bankButton", ScreenName.Bank)]
+    [InlineData("UICanvas/menuButton", ScreenName.Menu)]
+    [InlineData("UICanvas/playerAvatarButton", ScreenName.PlayerInfo)]
+    public void HudButtonsPushTheirScreenAndBackPopsIt(string button, ScreenName screen)
+    {
+        TestGame game = TestGame.InCity().Run("tap " + button, "wait 1");
+        Assert.Equal((int)screen, GameLoader.Instance.scenesStack.Peek());
+        Assert.True(GameLoader.Instance.scenesArray[(int)screen].activeSelf);
+        Assert.False(GameLoader.Instance.scenesArray[(int)ScreenName.Locations].activeSelf);
+
+        GameLoader.Instance.PopScreen();
+        game.Run("wait 1");
+        Assert.Equal((int)ScreenName.Locations, GameLoader.Instance.scenesStack.Peek());
+        Assert.False(GameLoader.Instance.scenesArray[(int)screen].activeSelf);
+        Assert.NotNull(Host.Commands.Find("UICanvas/balanceText"));
+    }
+
+    [Fact]
+    public void MenuPushesBankAndBackReturnsToTheMenu()
+    {
+        TestGame game = TestGame.InCity().Run("tap UICanvas/menuButton", "wait 1", "tap GameLoader/Screens/MenuCanvas/bankButton", "wait 1");
+        Assert.Equal((int)ScreenName.Bank, GameLoader.Instance.scenesStack.Peek());
+        game.Run("tap GameLoader/Screens/PlayerInfoScreen/backButton", "wait 1");
+        Assert.Equal((int)ScreenName.Menu, GameLoader.Instance.scenesStack.Peek());
+        Assert.True(GameLoader.Instance.scenesArray[(int)ScreenName.Menu].activeSelf);
+    }
+}

@@ -98,7 +98,7 @@ namespace StandIn
                         ResetStatics(t);
         }
 
-        private static readonly Dictionary<FieldInfo, object> firstValues = new Dictionary<FieldInfo, object>();
+        private static readonly Dictionary<FieldInfo, (object value, bool empty)> firstValues = new Dictionary<FieldInfo, (object, bool)>();
 
         // The first call notes each static field's first value; later calls put it back (an empty collection anew).
         private static void ResetStatics(Type t)
@@ -111,12 +111,14 @@ namespace StandIn
             {
                 if (f.IsLiteral)
                     continue;
-                if (!firstValues.TryGetValue(f, out object first))
+                if (!firstValues.TryGetValue(f, out var noted))
                 {
-                    firstValues[f] = f.GetValue(null);
+                    object value = f.GetValue(null);
+                    firstValues[f] = (value, value is ICollection c && c.Count == 0 && value.GetType().GetConstructor(Type.EmptyTypes) != null);
                     continue;
                 }
-                bool emptyCollection = first is ICollection c && c.Count == 0 && first.GetType().GetConstructor(Type.EmptyTypes) != null;
+                object first = noted.value;
+                bool emptyCollection = noted.empty;
                 if (f.IsInitOnly)
                 {
                     if (emptyCollection && f.GetValue(null) is IList list)
