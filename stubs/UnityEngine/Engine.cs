@@ -99,6 +99,7 @@ namespace StandIn
         }
 
         private static readonly Dictionary<FieldInfo, object> firstValues = new Dictionary<FieldInfo, object>();
+        private static readonly HashSet<FieldInfo> emptyFirst = new HashSet<FieldInfo>();
 
         // The first call notes each static field's first value; later calls put it back (an empty collection anew).
         private static void ResetStatics(Type t)
@@ -114,9 +115,12 @@ namespace StandIn
                 if (!firstValues.TryGetValue(f, out object first))
                 {
                     firstValues[f] = f.GetValue(null);
+                    if (f.GetValue(null) is ICollection c && c.Count == 0)
+                        emptyFirst.Add(f);
                     continue;
                 }
-                bool emptyCollection = first is ICollection c && c.Count == 0 && first.GetType().GetConstructor(Type.EmptyTypes) != null;
+                // emptiness as first seen: the same collection may have been filled since
+                bool emptyCollection = emptyFirst.Contains(f) && first.GetType().GetConstructor(Type.EmptyTypes) != null;
                 if (f.IsInitOnly)
                 {
                     if (emptyCollection && f.GetValue(null) is IList list)
@@ -365,6 +369,29 @@ namespace StandIn
                         yield return f;
         }
 
+        private static bool IsPlainSerializable(Type t)
+        {
+            return t.IsClass && !t.IsAbstract && !t.IsArray && !t.IsGenericType && t != typeof(string)
+                && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t)
+                && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(Engine).Assembly && t.Assembly != typeof(object).Assembly;
+        }
+
+        // As Unity's serializer makes it: the parameterless constructor when there is one, else a blank object; its
+        // own serialized fields of such classes likewise, to Unity's depth limit.
+        private static object NewPlain(Type t, int depth)
+        {
+            object o = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            if (depth < 6)
+                for (Type b = t; b != null && b != typeof(object); b = b.BaseType)
+                    foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly
+                            && IsPlainSerializable(f.FieldType) && f.GetValue(o) == null)
+                            f.SetValue(o, NewPlain(f.FieldType, depth + 1));
+            return o;
+        }
+
         internal static void FillFields(Component c)
         {
             if (!(c is MonoBehaviour) || c.GetType().Assembly == typeof(Engine).Assembly || filling.Count > 6)
@@ -379,6 +406,13 @@ namespace StandIn
                     if ((ft.IsArray || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) && f.GetValue(c) == null)
                     {
                         f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+                        continue;
+                    }
+                    // Nor a field of a [Serializable] plain class: it holds an instance with the class's defaults.
+                    if (IsPlainSerializable(ft))
+                    {
+                        if (f.GetValue(c) == null)
+                            f.SetValue(c, NewPlain(ft, 0));
                         continue;
                     }
                     bool isComponent = typeof(Component).IsAssignableFrom(ft) || ft.IsInterface;

@@ -151,6 +151,7 @@ namespace Tapitalist
 				GameLevel.ExpenditureChanged += GameLevelExpenditureChanged;
 				GameLevel.BusinessActivated += GameLevelBusinessActivated;
 				levelUnlocked += SetUpEvent;
+				BusinessProcess.managerWalletFull += b => { currentBusinessSignal = b; ShowModal(ModalName.FullWallet); };
 
 				DontDestroyOnLoad(gameObject);
 
