@@ -206,23 +206,26 @@ public class ManagerTests
     [Fact]
     public void AManagedBusinessFillsTheWalletToCapacityShowsFullWalletAndATapCollects()
     {
-        TestGame game = Later(0, 0, "0:0 0:1", false, "Donut:2393:1:Donuts");
+        // the car wash (second location) earns $490 every 4 s into Donut's $2.4K wallet
+        TestGame game = Later(0, 0, "0:0 1:1", true, "Donut:1000:1:CarWash");
         game.Run("wait 4");
-        Assert.Equal(2397, M(Manager.Name.Donut).moneyBox);
-        Assert.Null(Host.Commands.Find("GameLoader/ModalManager/FullWallet"));
-
-        game.Run("wait 6");
-        Assert.Equal(2400, M(Manager.Name.Donut).moneyBox);
-        Assert.Contains("wallet at Donuts is full", game.Show("GameLoader/ModalManager/FullWallet"));
-        game.Run("tap GameLoader/ModalManager/FullWallet/visitButton", "wait 3");
+        Assert.Equal(1980, M(Manager.Name.Donut).moneyBox);
         Assert.Equal(0, GameLoader.Instance.modalsQueue.Count);
-        Assert.Equal(2400, M(Manager.Name.Donut).moneyBox);
-        Assert.Contains("Percents: 100%", game.Show(ManagerButton(1)));
 
-        game.Run("tap " + City + "1/MainButton");
-        Assert.Equal(2400 + 2, Player.Balance); // the wallet, and the tap's own income: the full wallet had stopped the timer
+        game.Run("wait 4");
+        Assert.Equal(2400, M(Manager.Name.Donut).moneyBox);
+        Assert.Contains("wallet at Car Wash is full", game.Show("GameLoader/ModalManager/FullWallet"));
+        game.Run("tap GameLoader/ModalManager/FullWallet/visitButton", "wait 4");
+        Assert.Equal(0, GameLoader.Instance.modalsQueue.Count);
+        Assert.Equal(1, GameLoader.Instance.currentLocationFocus);
+        Assert.Equal(2400, M(Manager.Name.Donut).moneyBox);
+        const string carWash = "GameLoader/Locations/Pool0/Businesses/LocationUICanvas/UI1";
+        Assert.Contains("Percents: 100%", game.Show(carWash + "/UIPanel/ManagerButton"));
+
+        game.Run("tap " + carWash + "/MainButton");
+        Assert.Equal(2400 + 490, Player.Balance); // the wallet, and the tap's own income: the full wallet had stopped the timer
         Assert.Equal(0, M(Manager.Name.Donut).moneyBox);
-        Assert.Contains("Percents: 0.00%", game.Show(ManagerButton(1)));
+        Assert.Contains("Percents: 0.00%", game.Show(carWash + "/UIPanel/ManagerButton"));
         Assert.Empty(Engine.Errors);
     }
 
