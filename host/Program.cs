@@ -11,20 +11,24 @@ namespace Host
         public static int Main(string[] args)
         {
             string data = "save";
+            int width = 1080, height = 1920;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length)
                     data = args[++i];
+                else if (args[i] == "--screen" && i + 1 < args.Length && args[i + 1].Split('x') is string[] size && size.Length == 2
+                    && int.TryParse(size[0], out width) && int.TryParse(size[1], out height))
+                    i++;
                 else if (args[i] == "--verbose")
                     Engine.Verbose = true;
                 else
                 {
-                    Console.Error.WriteLine("usage: Host [--data DIR] [--verbose]");
+                    Console.Error.WriteLine("usage: Host [--data DIR] [--screen WIDTHxHEIGHT] [--verbose]");
                     return 2;
                 }
             }
             Engine.Log = Console.Out;
-            Start(data);
+            Start(data, width, height);
             Commands commands = new Commands(Console.Out);
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -36,10 +40,12 @@ namespace Host
             return 0;
         }
 
-        /// <summary>What the player does when the app is opened: a save folder, the boot scene, its first frames.</summary>
-        public static void Start(string dataFolder)
+        /// <summary>What the player does when the app is opened: a save folder, the device's screen, the boot scene, its first frames.</summary>
+        public static void Start(string dataFolder, int screenWidth = 1080, int screenHeight = 1920)
         {
             Engine.Reset(typeof(Tapitalist.GameLoader).Assembly);
+            UnityEngine.Screen.width = screenWidth;
+            UnityEngine.Screen.height = screenHeight;
             Engine.DataPath = Path.GetFullPath(dataFolder);
             Directory.CreateDirectory(Engine.DataPath);
             Scenes.Register();

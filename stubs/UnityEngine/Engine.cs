@@ -113,7 +113,10 @@ namespace StandIn
                     continue;
                 if (!firstValues.TryGetValue(f, out object first))
                 {
-                    firstValues[f] = f.GetValue(null);
+                    // an empty collection is noted as a copy of its own: the game fills the one it was given
+                    first = f.GetValue(null);
+                    firstValues[f] = first is ICollection e && e.Count == 0 && first.GetType().GetConstructor(Type.EmptyTypes) != null
+                        ? Activator.CreateInstance(first.GetType()) : first;
                     continue;
                 }
                 bool emptyCollection = first is ICollection c && c.Count == 0 && first.GetType().GetConstructor(Type.EmptyTypes) != null;
