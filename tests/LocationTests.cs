@@ -44,7 +44,7 @@ public class LocationTests
     {
         TestGame game = TestGame.InCity().Run("wait 5", Up, "wait 2");
         Assert.Equal(480, CameraY);
-        Assert.Contains("UICanvas/locationName: Motor City", game.Show("UICanvas"));
+        Assert.Contains("UICanvas/locationAndStars/locationName: Motor City", game.Show("UICanvas"));
         string modal = game.Show(NextLevel);
         Assert.Contains("locationNameText: Motor City", modal);
         Assert.Contains("backButtonText: Back to Fast Food Street", modal);
@@ -129,15 +129,16 @@ public class LocationTests
         TestGame game = new TestGame().Run("wait 5");
         Screen.width = width;
         Screen.height = height;
-        game.Run("tap IntroComics/mainButton", "wait 1", "tap GameLoader/ModalManager/TermsOfUseModal/agreeBtn", "wait 5");
+        game.Run("tap IntroComics/mainButton", "wait 1", "tap GameLoader/ModalManager/TermsOfUseModal/agreeBtn", "wait 1");
         WideScreenAdderBehaviour adder = Object.FindObjectOfType<WideScreenAdderBehaviour>();
         Assert.Equal(extra, adder != null);
         Assert.Equal(Mathf.Max(240f, 135f * height / width), Camera.main.orthographicSize, 3);
+        Assert.Empty(Engine.Errors);
         if (!extra)
             return;
 
         OpenAllLocations();
-        game.Run(Up, "wait 2");
+        game.Run("wait 5", Up, "wait 2");
         Assert.Equal(480, CameraY);
         Transform above = adder.transform.Find("Above"), below = adder.transform.Find("Below");
         Assert.Equal(new[] { 768f, 192f }, new[] { above.position.y, below.position.y });
@@ -156,6 +157,7 @@ public class LocationTests
         TestGame.InCity().Run("wait 5", drag, "wait 2");
         Assert.Equal(0, CameraY);
         Assert.Equal(0, Loader.modalsQueue.Count);
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -170,6 +172,7 @@ public class LocationTests
         Assert.Equal("Location3/background_03", Picture(2, 2));
         Assert.Equal("Location2/background_03", Picture(1, 2));
         Assert.Equal("Location4/background_03", Picture(3, 2));
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -181,7 +184,10 @@ public class LocationTests
         Assert.Equal(29, Loader.player.Gold);
         Assert.Equal(0, Loader.gameLevels[1].activated);
         Assert.Equal((int)ScreenName.Bank, Loader.scenesStack.Peek());
+
+        game.Run("tap GameLoader/Screens/BankCanvas/backButton");
         Assert.Equal(0, Loader.currentLocationFocus);
+        Assert.Equal(0, CameraY);
         Assert.Empty(Engine.Errors);
     }
 
@@ -198,6 +204,7 @@ public class LocationTests
         Assert.Equal(30, Loader.player.Gold);
         Assert.Equal(0, Loader.modalsQueue.Count);
         Assert.Equal(480, CameraY);
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -218,13 +225,14 @@ public class LocationTests
     [Fact]
     public void AFullLocationWhileAnotherScreenIsOpenShowsItsModalOnReturn()
     {
-        TestGame game = TestGame.InCity().Run("tap UICanvas/menuButton");
+        TestGame game = TestGame.InCity().Run("tap UICanvas/bankButton");
         Loader.gameLevels[0].ActivatedBusinesses = 6;
         Assert.Equal(1, Loader.gameLevels[1].activated);
         Assert.Equal(0, Loader.modalsQueue.Count);
 
-        Loader.PopScreen();
+        game.Run("tap GameLoader/Screens/BankCanvas/backButton");
         Assert.Equal(ModalName.FullLevel, Loader.modalsQueue.First.Value);
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -236,6 +244,7 @@ public class LocationTests
         game.Run("wait 1", Up, "wait 2", "tap GameLoader/ModalManager/LastLevel/zeroButton");
         Assert.Equal((int)ScreenName.Zero, Loader.scenesStack.Peek());
         Assert.Equal(0, Loader.modalsQueue.Count);
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -246,5 +255,6 @@ public class LocationTests
         game.Restart();
         Assert.Equal(0, Loader.currentLocationFocus);
         Assert.Equal(0, CameraY);
+        Assert.Empty(Engine.Errors);
     }
 }
