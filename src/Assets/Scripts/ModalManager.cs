@@ -25,6 +25,8 @@ public class ModalManager : MonoBehaviour
 		}
 		_instance = this;
 		DontDestroyOnLoad(gameObject);
+		// окно улучшения показывает бизнес, который только что перешёл на новый уровень
+		Tapitalist.BusinessWrapper.businessUpgrade += transform.Find(ModalName.UpgradeBusinessModal.ToString()).GetComponent<UpgradeBusinessModal>().UpdateBusiness;
 
 		foreach (PopUpModals popUp in System.Enum.GetValues(typeof(PopUpModals)))
 		{
