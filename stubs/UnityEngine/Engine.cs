@@ -99,6 +99,7 @@ namespace StandIn
         }
 
         private static readonly Dictionary<FieldInfo, object> firstValues = new Dictionary<FieldInfo, object>();
+        private static readonly HashSet<FieldInfo> emptyAtFirst = new HashSet<FieldInfo>();
 
         // The first call notes each static field's first value; later calls put it back (an empty collection anew).
         private static void ResetStatics(Type t)
@@ -113,10 +114,13 @@ namespace StandIn
                     continue;
                 if (!firstValues.TryGetValue(f, out object first))
                 {
-                    firstValues[f] = f.GetValue(null);
+                    firstValues[f] = first = f.GetValue(null);
+                    if (first is ICollection c && c.Count == 0 && first.GetType().GetConstructor(Type.EmptyTypes) != null)
+                        emptyAtFirst.Add(f);
                     continue;
                 }
-                bool emptyCollection = first is ICollection c && c.Count == 0 && first.GetType().GetConstructor(Type.EmptyTypes) != null;
+                // the first value of a collection is the very object the game has filled since: note its emptiness
+                bool emptyCollection = emptyAtFirst.Contains(f);
                 if (f.IsInitOnly)
                 {
                     if (emptyCollection && f.GetValue(null) is IList list)
