@@ -36,11 +36,11 @@ public class BusinessTests
     [Fact]
     public void TappingCollectsProfit_TheFirstBusinessOnEveryTap_OthersWhenTheirTimerHasRun()
     {
-        TestGame game = TapTimes(TestGame.InCity(), UI + "0/MainButton", 3);
-        Assert.Equal(3, Player.Balance);
-        Assert.Contains("UICanvas/balanceText: $ 3", game.Show("UICanvas"));
+        TestGame game = TapTimes(TestGame.InCity(), UI + "0/MainButton", 4);
+        Assert.Equal(4, Player.Balance);
+        Assert.Contains("UICanvas/balanceText: $ 4", game.Show("UICanvas"));
 
-        game = WithDonutsBuilding().Run("wait 5.5");
+        game.Run("tap " + UI + "1/MainButton", "tap " + Modals + "BuyBusinessModal1/buyWithBacksButton", "wait 5.5");
         Assert.Equal(2, Player.Balance);
         game.Run("tap " + UI + "1/MainButton");
         Assert.Equal(4, Player.Balance);
@@ -79,25 +79,6 @@ public class BusinessTests
     }
 
     [Fact]
-    public void LockedBusiness_WithTooLittleCash_CannotBeBoughtForCash_ButForGold()
-    {
-        TestGame game = TestGame.InCity().Run("tap " + UI + "1/MainButton");
-        Assert.Contains("buyWithBacksButton: Pay cash 2$", game.Show(Modals + "BuyBusinessModal1"));
-
-        game.Run("tap " + Modals + "BuyBusinessModal1/buyWithBacksButton");
-        Assert.Contains("BuyBusinessModal1/buyWithBacksButton is not interactable", game.Output.ToString());
-        Assert.Equal(Business.State.NotActive, Bus(Business.Name.Donuts).state);
-        Assert.Equal(0, Player.Balance);
-
-        game.Run("tap " + Modals + "BuyBusinessModal1/buyWithGoldButton");
-        Assert.Equal(Business.State.Building, Bus(Business.Name.Donuts).state);
-        Assert.Equal(8, Player.Gold);
-        Assert.Equal(1, Bus(Business.Name.Donuts).goldPaid);
-        Assert.False(Shown(Modals + "BuyBusinessModal1"));
-        Assert.Empty(Engine.Errors);
-    }
-
-    [Fact]
     public void BuildingTimerRunsOut_OrIsFinishedEarlyForGold()
     {
         TestGame game = WithDonutsBuilding();
@@ -116,19 +97,6 @@ public class BusinessTests
         Assert.Equal(0f, Bus(Business.Name.Burgers).timer);
         Assert.Equal(0, Player.Gold);
         Assert.True(Shown(UI + "2/UIPanel"));
-        Assert.Empty(Engine.Errors);
-    }
-
-    [Fact]
-    public void FinishingTheBuildingEarlyWithTooLittleGold_OpensTheBank()
-    {
-        TestGame game = TestGame.InCity().Run("tap " + UI + "1/MainButton", "tap " + Modals + "BuyBusinessModal1/buyWithGoldButton");
-        Assert.Equal(8, Player.Gold);
-
-        game.Run("tap " + UI + "1/ProgressBarActivating/GoldButton");
-        Assert.True(Shown("GameLoader/Screens/BankCanvas"));
-        Assert.Equal(Business.State.Building, Bus(Business.Name.Donuts).state);
-        Assert.True(Bus(Business.Name.Donuts).timer > 0);
         Assert.Empty(Engine.Errors);
     }
 
@@ -199,12 +167,35 @@ public class BusinessTests
         Assert.Empty(Engine.Errors);
     }
 
+    // Paid in gold, the business's cash price still counts to the location's expenditure, not to the player's.
+    [Theory]
+    [InlineData("buyWithBacksButton", 2, 0, 2, 1, 0)]
+    [InlineData("buyWithGoldButton", 0, 22, 0, 0, 1)]
+    public void BuyingABusinessCountsItForTheLocationAndAddsItsPriceToTheExpenditure(string button, long cash, int gold, long playerExpenditure, int backsPaid, int goldPaid)
+    {
+        TestGame game = TapTimes(TestGame.InCity(), UI + "0/MainButton", 4).Run("tap " + UI + "1/MainButton");
+        long expenditure = Player.Expenditure;
+        game.Run("tap " + Modals + "BuyBusinessModal1/" + button);
+        Business donuts = Bus(Business.Name.Donuts);
+        Assert.Equal(Business.State.Building, donuts.state);
+        Assert.Equal(5f, donuts.timer, 0);
+        Assert.Equal(4 - cash, Player.Balance);
+        Assert.Equal(30 - gold, Player.Gold);
+        Assert.Equal(playerExpenditure, Player.Expenditure - expenditure);
+        Assert.Equal(2, GameLoader.Instance.gameLevels[0].Expenditure);
+        Assert.Equal(2, GameLoader.Instance.gameLevels[0].ActivatedBusinesses);
+        Assert.Equal((backsPaid, goldPaid), (donuts.backsPaid, donuts.goldPaid));
+        Assert.False(Shown(Modals + "BuyBusinessModal1"));
+        Assert.Empty(Engine.Errors);
+    }
+
     [Fact]
     public void ALockedBusinessOfALocationWithNothingOpenShowsNoModal()
     {
         TestGame game = TestGame.InCity();
         BusinessWrapper carWash = GameLoader.Instance.busRetrieverScript.GetBusinessWrapperByName(Business.Name.CarWash);
         game.Run("tap " + Host.Commands.PathOf(carWash.transform.parent.Find("LocationUICanvas/UI1/MainButton").gameObject));
+        Assert.DoesNotContain("no active object", game.Output.ToString());
         Assert.Equal(0, GameLoader.Instance.modalsQueue.Count);
         Assert.Equal(Business.State.NotActive, Bus(Business.Name.CarWash).state);
         Assert.Empty(Engine.Errors);

@@ -202,7 +202,7 @@ namespace Tapitalist
 					}
 				}
 			}
-			if (!isStartCompleted && business != null) {
+			if (!isStartCompleted) {
 				Init();
 			}
 			BusinessUnlocked.businessUnlocked += UnlockBusiness;
@@ -218,7 +218,7 @@ namespace Tapitalist
 			Zero.Instance.resetBuildings += ResetBuildingStatus;
 			ManagerChangeBusiness.repaintBar += RepaintProgressBar;
 			ManagerChangeBusiness.managerWasReassigned += CheckBusinessPanel;
-			if (business != null) UpdateUpgradeButton(null, null);
+			UpdateUpgradeButton(null, null);
 		}
 
 		private void OnEnable()
