@@ -38,17 +38,17 @@ public class Ads : MonoBehaviour
 
 	public void Booster2X(GameAnalytics.RewardedVideoType t)
 	{
-		ShowRewardedVideo(t, () => BuyBooster(GameLoader.Instance.booster2X));
+		ShowRewardedVideo(t, () => GameLoader.Instance.BuyBooster(0, false));
 	}
 
 	public void BoosterReward(GameAnalytics.RewardedVideoType t)
 	{
-		ShowRewardedVideo(t, () => BuyBooster(GameLoader.Instance.boosterPercent));
+		ShowRewardedVideo(t, () => GameLoader.Instance.BuyBooster(1, false));
 	}
 
 	public void Booster300Percents(GameAnalytics.RewardedVideoType t)
 	{
-		ShowRewardedVideo(t, () => BuyBooster(GameLoader.Instance.booster300Percents));
+		ShowRewardedVideo(t, () => GameLoader.Instance.BuyBooster(2, false));
 	}
 
 	public void Booster2XEvent(GameAnalytics.RewardedVideoType t)
