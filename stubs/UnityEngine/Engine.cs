@@ -99,8 +99,10 @@ namespace StandIn
         }
 
         private static readonly Dictionary<FieldInfo, (object value, bool empty)> firstValues = new Dictionary<FieldInfo, (object, bool)>();
+        private static readonly Dictionary<FieldInfo, FieldInfo[]> firstEmptyInside = new Dictionary<FieldInfo, FieldInfo[]>();
 
-        // The first call notes each static field's first value; later calls put it back (an empty collection anew).
+        // The first call notes each static field's first value; later calls put it back (an empty collection anew; a
+        // readonly object, such as an event hub, has the lists it held empty at first emptied again).
         private static void ResetStatics(Type t)
         {
             FieldInfo[] fields = t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
@@ -115,6 +117,9 @@ namespace StandIn
                 {
                     object value = f.GetValue(null);
                     firstValues[f] = (value, value is ICollection c && c.Count == 0 && value.GetType().GetConstructor(Type.EmptyTypes) != null);
+                    if (f.IsInitOnly && value != null && !(value is ICollection) && !value.GetType().IsValueType)
+                        firstEmptyInside[f] = value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                            .Where(i => i.GetValue(value) is ICollection ic && ic.Count == 0).ToArray();
                     continue;
                 }
                 object first = noted.value;
@@ -125,6 +130,12 @@ namespace StandIn
                         list.Clear();
                     else if (emptyCollection && f.GetValue(null) is IDictionary dict)
                         dict.Clear();
+                    else if (firstEmptyInside.TryGetValue(f, out FieldInfo[] inside))
+                        foreach (FieldInfo i in inside)
+                            if (i.GetValue(first) is IList l)
+                                l.Clear();
+                            else if (i.GetValue(first) is IDictionary d)
+                                d.Clear();
                 }
                 else
                 {
