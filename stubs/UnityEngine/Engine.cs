@@ -99,6 +99,7 @@ namespace StandIn
         }
 
         private static readonly Dictionary<FieldInfo, object> firstValues = new Dictionary<FieldInfo, object>();
+        private static readonly HashSet<FieldInfo> emptyFirst = new HashSet<FieldInfo>();
 
         // The first call notes each static field's first value; later calls put it back (an empty collection anew).
         private static void ResetStatics(Type t)
@@ -114,21 +115,36 @@ namespace StandIn
                 if (!firstValues.TryGetValue(f, out object first))
                 {
                     firstValues[f] = f.GetValue(null);
+                    if (firstValues[f] is ICollection c && c.Count == 0 && c.GetType().GetConstructor(Type.EmptyTypes) != null)
+                        emptyFirst.Add(f);
                     continue;
                 }
-                bool emptyCollection = first is ICollection c && c.Count == 0 && first.GetType().GetConstructor(Type.EmptyTypes) != null;
+                bool emptyCollection = emptyFirst.Contains(f);
                 if (f.IsInitOnly)
                 {
                     if (emptyCollection && f.GetValue(null) is IList list)
                         list.Clear();
                     else if (emptyCollection && f.GetValue(null) is IDictionary dict)
                         dict.Clear();
+                    else if (first != null && !(first is ICollection) && !first.GetType().IsValueType && first.GetType().Assembly != typeof(Engine).Assembly
+                        && first.GetType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                        Renew(first);
                 }
                 else
                 {
                     f.SetValue(null, emptyCollection ? Activator.CreateInstance(first.GetType()) : first);
                 }
             }
+        }
+
+        // A readonly static holding an object of the game's own (e.g. an event hub with its subscribers) can't be set
+        // again: its instance fields take those of a new one, as a new process would have.
+        private static void Renew(object target)
+        {
+            object fresh = Activator.CreateInstance(target.GetType(), true);
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(target, f.GetValue(fresh));
         }
 
         /// <summary>The host's builder of a scene, by the name or path the game loads it with.</summary>
