@@ -34,6 +34,7 @@ namespace StandIn
         private static readonly List<Behaviour> behaviours = new List<Behaviour>();
         private static readonly List<(Object obj, float due)> destroyQueue = new List<(Object, float)>();
         private static readonly Dictionary<string, (Action build, string name)> builders = new Dictionary<string, (Action, string)>();
+        private static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         private static List<Component> deferred;
         private static bool building;
@@ -98,8 +99,7 @@ namespace StandIn
                         ResetStatics(t);
         }
 
-        private static readonly Dictionary<FieldInfo, object> firstValues = new Dictionary<FieldInfo, object>();
-        private static readonly HashSet<FieldInfo> emptyFirst = new HashSet<FieldInfo>();
+        private static readonly Dictionary<FieldInfo, (object value, bool empty)> firstValues = new Dictionary<FieldInfo, (object, bool)>();
 
         // The first call notes each static field's first value; later calls put it back (an empty collection anew).
         private static void ResetStatics(Type t)
@@ -112,14 +112,14 @@ namespace StandIn
             {
                 if (f.IsLiteral)
                     continue;
-                if (!firstValues.TryGetValue(f, out object first))
+                if (!firstValues.TryGetValue(f, out var noted))
                 {
-                    firstValues[f] = f.GetValue(null);
-                    if (firstValues[f] is ICollection c && c.Count == 0 && c.GetType().GetConstructor(Type.EmptyTypes) != null)
-                        emptyFirst.Add(f);
+                    object value = f.GetValue(null);
+                    firstValues[f] = (value, value is ICollection c && c.Count == 0 && value.GetType().GetConstructor(Type.EmptyTypes) != null);
                     continue;
                 }
-                bool emptyCollection = emptyFirst.Contains(f);
+                object first = noted.value;
+                bool emptyCollection = noted.empty;
                 if (f.IsInitOnly)
                 {
                     if (emptyCollection && f.GetValue(null) is IList list)
@@ -151,6 +151,21 @@ namespace StandIn
         public static void RegisterScene(string name, Action builder, string sceneName = null)
         {
             builders[name] = (builder, sceneName ?? Path.GetFileName(name));
+        }
+
+        /// <summary>
+        /// The host's builder of a prefab the code instantiates and never looks into (what the prefab file would have
+        /// held): it fills the blank asset when Resources first loads it.
+        /// </summary>
+        public static void RegisterPrefab(string path, Action<GameObject> builder)
+        {
+            prefabs[path] = builder;
+        }
+
+        internal static void BuildPrefab(string path, GameObject asset)
+        {
+            if (prefabs.TryGetValue(path, out Action<GameObject> builder))
+                builder(asset);
         }
 
         public static IEnumerable<GameObject> Roots
