@@ -137,6 +137,8 @@ namespace Host
 
         public void Show(string path)
         {
+            if (string.IsNullOrEmpty(path) && GUI.lastLabel != null)
+                output.WriteLine("GUI: " + GUI.lastLabel);
             foreach (GameObject root in Under(path))
                 foreach (Text t in root.GetComponentsInChildren<Text>())
                     if (t.enabled && !string.IsNullOrEmpty(t.text))

@@ -510,7 +510,7 @@ namespace StandIn
 
         // ---- frames ----
 
-        /// <summary>Runs one frame of game time: Start, Update, coroutines, invokes, LateUpdate, destruction.</summary>
+        /// <summary>Runs one frame of game time: Start, Update, coroutines, invokes, LateUpdate, OnGUI, destruction.</summary>
         public static void Frame(float dt)
         {
             Time.Advance(dt);
@@ -531,6 +531,9 @@ namespace StandIn
             }
             foreach (Behaviour b in Live())
                 Send(b, "LateUpdate");
+            GUI.lastLabel = null;
+            foreach (Behaviour b in Live())
+                Send(b, "OnGUI");
             foreach (AsyncOperation op in operations.ToList())
             {
                 operations.Remove(op);
