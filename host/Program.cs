@@ -8,6 +8,9 @@ namespace Host
 {
     public static class Program
     {
+        /// <summary>The device's system language (--language NAME), set on each start; null keeps the stand-in's.</summary>
+        public static UnityEngine.SystemLanguage? Language;
+
         public static int Main(string[] args)
         {
             string data = "save";
@@ -17,9 +20,14 @@ namespace Host
                     data = args[++i];
                 else if (args[i] == "--verbose")
                     Engine.Verbose = true;
+                else if (args[i] == "--language" && i + 1 < args.Length && Enum.TryParse(args[i + 1], out UnityEngine.SystemLanguage language))
+                {
+                    Language = language;
+                    i++;
+                }
                 else
                 {
-                    Console.Error.WriteLine("usage: Host [--data DIR] [--verbose]");
+                    Console.Error.WriteLine("usage: Host [--data DIR] [--language NAME] [--verbose]");
                     return 2;
                 }
             }
@@ -42,6 +50,8 @@ namespace Host
             Engine.Reset(typeof(Tapitalist.GameLoader).Assembly);
             Engine.DataPath = Path.GetFullPath(dataFolder);
             Directory.CreateDirectory(Engine.DataPath);
+            if (Language.HasValue)
+                UnityEngine.Application.systemLanguage = Language.Value;
             Scenes.Register();
             UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Boot);
             Engine.Run(1f);

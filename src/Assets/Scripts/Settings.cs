@@ -2,13 +2,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using Tapitalist;
 
-// экран настроек: звук, уведомления, язык
+// экран настроек: звук, уведомления, язык, вход в Facebook и выход из него
 public class Settings : MonoBehaviour
 {
 	private const string SOUND_SAVE = "soundSave";
 	private const string NOTIFICATIONS_SAVE = "notificSave";	// его читает LocalNotificationsController
 	private const string LANGUAGE_SAVE = "languageSave";		// 0 - en, 1 - ru, как в LocalizationController
 	private const string DISABLE_NOTIFICATIONS_MODAL = "Modals/DisableNotifications";
+	private const string FACEBOOK_LOGOUT_MODAL = "Modals/FacebookLogout";
 
 	private bool _soundOn;
 	private bool _notificationsOn;
@@ -20,6 +21,14 @@ public class Settings : MonoBehaviour
 		transform.Find("SoundButton").GetComponent<Button>().onClick.AddListener(SoundButtonClicked);
 		transform.Find("NotificationsButton").GetComponent<Button>().onClick.AddListener(NotificationsButtonClicked);
 		transform.Find("LanguageButton").GetComponent<Button>().onClick.AddListener(LanguageButtonClicked);
+		transform.Find("FacebookButton").GetComponent<Button>().onClick.AddListener(FacebookButtonClicked);
+		FacebookConnetion.Instance.loggedIn += FacebookLoggedIn;
+	}
+
+	void OnDestroy()
+	{
+		if (FacebookConnetion.Instance != null)
+			FacebookConnetion.Instance.loggedIn -= FacebookLoggedIn;
 	}
 
 	public void LoadPrefs()
@@ -83,11 +92,31 @@ public class Settings : MonoBehaviour
 		UpdateView();
 	}
 
+	private void FacebookButtonClicked()
+	{
+		GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
+		if (FacebookConnetion.Instance.isLogged)
+		{
+			// выход подтверждает окно FacebookLogout
+			Instantiate(Resources.Load<GameObject>(FACEBOOK_LOGOUT_MODAL));
+		}
+		else
+		{
+			FacebookConnetion.Instance.CallFBLogin();
+		}
+	}
+
+	private void FacebookLoggedIn(bool isLogged)
+	{
+		UpdateView();
+	}
+
 	private void UpdateView()
 	{
 		SetSwitch("SoundButton/On", "SoundButton/Off", _soundOn);
 		SetSwitch("NotificationsButton/On", "NotificationsButton/Off", _notificationsOn);
 		SetSwitch("LanguageButton/Ru", "LanguageButton/En", _isRussian);
+		SetSwitch("FacebookButton/LogOut", "FacebookButton/LogIn", FacebookConnetion.Instance.isLogged);
 	}
 
 	private void SetSwitch(string onPath, string offPath, bool isOn)
