@@ -33,5 +33,6 @@ public enum ModalName
 	RateGameModal,		// окна подсказок TipsController
 	ResetGameModal,
 	FacebookJoinModal,
-	SellStuff			// продажа вещи из футера домашней локации (SellStuff)
+	SellStuff,			// продажа вещи из футера домашней локации (SellStuff)
+	ApologyModal		// извинение со ссылкой в банк (ApologyModal закрывается через CloseModal)
 }
