@@ -39,6 +39,13 @@ namespace Host
                     else
                         Drag(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]));
                     break;
+                case "hold":
+                    int space = rest.LastIndexOf(' ');
+                    if (space < 0 || !float.TryParse(rest.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds))
+                        output.WriteLine("usage: hold PATH SECONDS");
+                    else
+                        Hold(rest.Substring(0, space), seconds);
+                    break;
                 case "wait":
                     Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture));
                     break;
@@ -60,20 +67,32 @@ namespace Host
                     Engine.ApplicationQuit();
                     return false;
                 default:
-                    output.WriteLine("unknown command: " + words[0] + " (tap, drag, wait, show, tree, pause, resume, quit)");
+                    output.WriteLine("unknown command: " + words[0] + " (tap, hold, drag, wait, show, tree, pause, resume, quit)");
                     break;
             }
             return true;
         }
 
-        /// <summary>The active object at a path of names from its root, joined with '/'.</summary>
+        /// <summary>
+        /// The active object at a path of names from its root, joined with '/'; a name followed by [N] is the N-th
+        /// (from 0) of the active objects there with that name (e.g. the clones of one prefab).
+        /// </summary>
         public static GameObject Find(string path)
         {
             string[] parts = path.Trim('/').Split('/');
-            GameObject found = Engine.Roots.FirstOrDefault(r => r.activeInHierarchy && r.name == parts[0]);
+            GameObject found = Nth(Engine.Roots, parts[0]);
             for (int i = 1; i < parts.Length && found != null; i++)
-                found = found.transform.Cast<Transform>().Select(c => c.gameObject).FirstOrDefault(c => c.activeInHierarchy && c.name == parts[i]);
+                found = Nth(found.transform.Cast<Transform>().Select(c => c.gameObject), parts[i]);
             return found;
+        }
+
+        private static GameObject Nth(IEnumerable<GameObject> objects, string part)
+        {
+            int n = 0;
+            int open = part.LastIndexOf('[');
+            if (part.EndsWith("]") && open > 0 && int.TryParse(part.Substring(open + 1, part.Length - open - 2), out n))
+                part = part.Substring(0, open);
+            return objects.Where(o => o.activeInHierarchy && o.name == part).Skip(n).FirstOrDefault();
         }
 
         public static string PathOf(GameObject go)
@@ -120,6 +139,29 @@ namespace Host
             }
             Engine.Frame(Engine.FrameTime);
             EventSystem.current.SetSelectedGameObject(null);
+        }
+
+        /// <summary>
+        /// A finger pressed on an object in the world (where the camera shows it) and held there for the seconds given:
+        /// the object gets OnMouseDown when pressed and OnMouseUpAsButton when let go.
+        /// </summary>
+        public void Hold(string path, float seconds)
+        {
+            GameObject go = Find(path);
+            if (go == null)
+            {
+                output.WriteLine("no active object at " + path);
+                return;
+            }
+            Vector3 screen = Camera.main.WorldToScreenPoint(go.transform.position);
+            Input.SetFinger(new Vector2(screen.x, screen.y), true);
+            foreach (Component c in go.GetComponents<Component>().ToList())
+                Engine.Send(c, "OnMouseDown");
+            Engine.Run(seconds);
+            Input.SetFinger(new Vector2(screen.x, screen.y), false);
+            foreach (Component c in go.GetComponents<Component>().ToList())
+                Engine.Send(c, "OnMouseUpAsButton");
+            Engine.Frame(Engine.FrameTime);
         }
 
         public void Drag(Vector2 from, Vector2 to)

@@ -40,7 +40,7 @@ public class SellStuff : MonoBehaviour {
 	private void Sell()
 	{
 		stuff.purchased = Structures.PurchseStatus.selling;
-		Tapitalist.GameLoader.Instance.player.Balance += stuff.price;
+		Tapitalist.GameLoader.Instance.player.Balance += stuff.price/2;
 
 		GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
 		_playSound = false;

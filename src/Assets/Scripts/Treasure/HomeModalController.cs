@@ -75,10 +75,11 @@ public class HomeModalController : MonoBehaviour
         CloseModal(ModalType.TreasureSearch);
     }
 
-    // выдаём награду, клад снова ждёт
+    // выдаём награду, клад снова ждёт; полученная награда продвигает таблицу вероятностей и после перезапуска
     private void GetReward()
     {
         treasureSignal.ActivateReward();
+        ListOfProbabilities.IncreaseDrawCount();
         switch (treasureSignal.RewardType)
         {
             case Treasure.TreasureRewardType.Bucks:

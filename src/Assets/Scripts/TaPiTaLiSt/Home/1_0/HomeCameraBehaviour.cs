@@ -49,7 +49,7 @@ public class HomeCameraBehaviour : MonoBehaviour {
     }
 
     void LateUpdate () {
-        if (HomeManager.Instance.PauseInput)
+        if (HomeManager.Instance == null || HomeManager.Instance.PauseInput)     //сцена домашней локации ещё загружается
             return;
         if (Input.touchCount == 2) {
             Zoom();
