@@ -1018,6 +1018,7 @@ namespace Tapitalist
 
 		private void CheckBusinessPanel()
 		{
+			if (business == null) return;
 			if (extra == null) {
 				Debug.Log (business.name);
 				Debug.Log ("Extra is error");

@@ -363,6 +363,7 @@ namespace UnityEngine
         {
             GameObject go = new GameObject(Path.GetFileName(path));
             go.isAsset = true;
+            Engine.BuildPrefab(path, go);
             return go;
         }
 

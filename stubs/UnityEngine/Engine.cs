@@ -34,6 +34,7 @@ namespace StandIn
         private static readonly List<Behaviour> behaviours = new List<Behaviour>();
         private static readonly List<(Object obj, float due)> destroyQueue = new List<(Object, float)>();
         private static readonly Dictionary<string, (Action build, string name)> builders = new Dictionary<string, (Action, string)>();
+        private static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         private static List<Component> deferred;
         private static bool building;
@@ -135,6 +136,21 @@ namespace StandIn
         public static void RegisterScene(string name, Action builder, string sceneName = null)
         {
             builders[name] = (builder, sceneName ?? Path.GetFileName(name));
+        }
+
+        /// <summary>
+        /// The host's builder of a prefab the code instantiates and never looks into (what the prefab file would have
+        /// held): it fills the blank asset when Resources first loads it.
+        /// </summary>
+        public static void RegisterPrefab(string path, Action<GameObject> builder)
+        {
+            prefabs[path] = builder;
+        }
+
+        internal static void BuildPrefab(string path, GameObject asset)
+        {
+            if (prefabs.TryGetValue(path, out Action<GameObject> builder))
+                builder(asset);
         }
 
         public static IEnumerable<GameObject> Roots
