@@ -100,6 +100,7 @@ namespace StandIn
         }
 
         private static readonly Dictionary<FieldInfo, object> firstValues = new Dictionary<FieldInfo, object>();
+        private static readonly HashSet<FieldInfo> emptyFirst = new HashSet<FieldInfo>();
 
         // The first call notes each static field's first value; later calls put it back (an empty collection anew).
         private static void ResetStatics(Type t)
@@ -114,22 +115,38 @@ namespace StandIn
                     continue;
                 if (!firstValues.TryGetValue(f, out object first))
                 {
-                    firstValues[f] = f.GetValue(null);
+                    first = f.GetValue(null);
+                    firstValues[f] = first;
+                    if (first is ICollection c && c.Count == 0 && first.GetType().GetConstructor(Type.EmptyTypes) != null)
+                        emptyFirst.Add(f);
                     continue;
                 }
-                bool emptyCollection = first is ICollection c && c.Count == 0 && first.GetType().GetConstructor(Type.EmptyTypes) != null;
+                // (the first collection itself may have been filled since: whether it was empty is noted at first)
+                bool emptyCollection = emptyFirst.Contains(f);
                 if (f.IsInitOnly)
                 {
                     if (emptyCollection && f.GetValue(null) is IList list)
                         list.Clear();
                     else if (emptyCollection && f.GetValue(null) is IDictionary dict)
                         dict.Clear();
+                    else if (first != null && !(first is ICollection) && first.GetType().Assembly == t.Assembly && first.GetType().GetConstructor(Type.EmptyTypes) != null)
+                        Renew(first);
                 }
                 else
                 {
                     f.SetValue(null, emptyCollection ? Activator.CreateInstance(first.GetType()) : first);
                 }
             }
+        }
+
+        // An object a static readonly field holds (such as a pub/sub event with its handlers) goes back to how a new
+        // one of its type is.
+        private static void Renew(object obj)
+        {
+            object fresh = Activator.CreateInstance(obj.GetType());
+            for (Type t = obj.GetType(); t != null && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(obj, f.GetValue(fresh));
         }
 
         /// <summary>The host's builder of a scene, by the name or path the game loads it with.</summary>
