@@ -241,6 +241,20 @@ public class OilEventTests
         Assert.Empty(Engine.Errors);
     }
 
+    // OilEventNotificationController: the oil pump's manager alert shows once the oil held pays its manager (200).
+    [Theory]
+    [InlineData(19, false)]
+    [InlineData(20, true)]
+    public void TheManagerAlertShowsWhenTheResourceHeldPaysForIt(int taps, bool shown)
+    {
+        const string Alert = "EventLocation/Businesses/0/managerAlert";
+        TestGame game = InEvent(gold: 0);
+        for (int i = 0; i < taps; i++)
+            game.Run("tap " + UI + "0/MainButton");
+        Assert.Equal(shown, Host.Commands.Find(Alert) != null);
+        Assert.Empty(Engine.Errors);
+    }
+
     // A managed oil pump (10 oil a second, a 3000 wallet) while the game was closed for so many seconds.
     [Theory]
     [InlineData(100, 1000)]
