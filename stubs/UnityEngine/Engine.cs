@@ -121,7 +121,7 @@ namespace StandIn
                         emptyFirst.Add(f);
                     continue;
                 }
-                // (the first collection itself may have been filled since: whether it was empty is noted at first)
+                // whether it was an empty collection is noted when first seen: the same collection may be filled since
                 bool emptyCollection = emptyFirst.Contains(f);
                 if (f.IsInitOnly)
                 {
