@@ -39,18 +39,11 @@ namespace UnityEngine
     {
         public static float deltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float realtimeSinceStartup { get { return time; } }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float fixedDeltaTime { get { return deltaTime; } }
-        public static int frameCount { get; private set; }
-        public static float timeScale = 1f;
 
         internal static void Advance(float dt)
         {
-            deltaTime = dt * timeScale;
-            time += deltaTime;
-            frameCount++;
+            deltaTime = dt;
+            time += dt;
         }
     }
 
@@ -80,7 +73,6 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage = SystemLanguage.English;
         public static int targetFrameRate = -1;
         public static bool isPlaying = true;
-        public static string version = "1.0";
 
         public static string persistentDataPath
         {
@@ -95,18 +87,12 @@ namespace UnityEngine
         {
             Engine.Record("open url: " + url);
         }
-
-        public static void Quit()
-        {
-            Engine.Record("application: quit");
-        }
     }
 
     public static class Screen
     {
         public static int width = 1080;
         public static int height = 1920;
-        public static float dpi = 320;
     }
 
     public enum TouchPhase
@@ -234,24 +220,12 @@ namespace UnityEngine
                 Save();
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
             return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetInt32() : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
         }
 
         public static string GetString(string key, string defaultValue = "")
@@ -283,7 +257,6 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length = 1f;
     }
 
     public class Shader : Object
@@ -382,11 +355,6 @@ namespace UnityEngine
     {
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute
-    {
-    }
-
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class HeaderAttribute : Attribute
     {
@@ -403,22 +371,6 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : Attribute
-    {
-        public TooltipAttribute(string tooltip)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute
-    {
-        public RangeAttribute(float min, float max)
-        {
-        }
-    }
-
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
@@ -430,8 +382,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
-        public Color backgroundColor = Color.black;
 
         public static Camera main
         {
@@ -445,11 +395,6 @@ namespace UnityEngine
         public int pixelWidth
         {
             get { return Screen.width; }
-        }
-
-        public int pixelHeight
-        {
-            get { return Screen.height; }
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 p)
@@ -467,15 +412,9 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace
-    }
-
     public class Canvas : Behaviour
     {
         public Camera worldCamera;
-        public RenderMode renderMode;
         public int sortingOrder;
         public string sortingLayerName = "Default";
     }
@@ -484,14 +423,12 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
         public Material material = new Material(new Shader { name = "Sprites/Default" });
-        public Material sharedMaterial;
         public int sortingOrder;
         public string sortingLayerName = "Default";
     }
@@ -500,7 +437,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
     }
 
     public class ParticleSystemRenderer : Renderer
@@ -513,15 +449,11 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
-        public Vector2 offset;
     }
 
     public class AnimationState
     {
         public float time;
-        public float speed = 1f;
-        public string name;
     }
 
     public class Animation : Behaviour
@@ -540,7 +472,7 @@ namespace UnityEngine
             get
             {
                 if (!states.TryGetValue(name, out AnimationState s))
-                    states[name] = s = new AnimationState { name = name };
+                    states[name] = s = new AnimationState();
                 return s;
             }
         }
@@ -566,11 +498,6 @@ namespace UnityEngine
         {
             playingUntil = -1f;
         }
-
-        public bool IsPlaying(string animation)
-        {
-            return isPlaying && lastPlayed == animation;
-        }
     }
 
     public class Animator : Behaviour
@@ -585,19 +512,9 @@ namespace UnityEngine
             bools[name] = value;
         }
 
-        public bool GetBool(string name)
-        {
-            return bools.TryGetValue(name, out bool v) && v;
-        }
-
         public void SetTrigger(string name)
         {
             triggers.Add(name);
-        }
-
-        public void ResetTrigger(string name)
-        {
-            triggers.Remove(name);
         }
 
         public void Play(string stateName)

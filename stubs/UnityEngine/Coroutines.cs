@@ -21,24 +21,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float seconds;
-
-        public WaitForSecondsRealtime(float seconds)
-        {
-            this.seconds = seconds;
-        }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     public sealed class WaitUntil : YieldInstruction
     {
         internal readonly Func<bool> predicate;
@@ -49,29 +31,11 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitWhile : YieldInstruction
-    {
-        internal readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         private Action work;
 
         public bool isDone { get; private set; }
-        public bool allowSceneActivation = true;
-
-        public float progress
-        {
-            get { return isDone ? 1f : 0f; }
-        }
-
-        public event Action<AsyncOperation> completed;
 
         internal AsyncOperation(Action work)
         {
@@ -84,7 +48,6 @@ namespace UnityEngine
             isDone = true;
             work?.Invoke();
             work = null;
-            completed?.Invoke(this);
         }
     }
 
@@ -118,12 +81,9 @@ namespace UnityEngine
                 case null:
                     return true;
                 case WaitForSeconds _:
-                case WaitForSecondsRealtime _:
                     return Time.time + 1e-4f >= resumeAt;
                 case WaitUntil w:
                     return w.predicate();
-                case WaitWhile w:
-                    return !w.predicate();
                 case AsyncOperation op:
                     return op.isDone;
                 case Coroutine c:
@@ -189,8 +149,6 @@ namespace UnityEngine
                 waitingFor = current;
                 if (current is WaitForSeconds ws)
                     resumeAt = Time.time + ws.seconds;
-                else if (current is WaitForSecondsRealtime wr)
-                    resumeAt = Time.time + wr.seconds;
                 return;
             }
         }

@@ -16,24 +16,9 @@ namespace UnityEngine
         }
 
         public static Vector2 zero { get { return new Vector2(0, 0); } }
-        public static Vector2 one { get { return new Vector2(1, 1); } }
-        public static Vector2 up { get { return new Vector2(0, 1); } }
-        public static Vector2 down { get { return new Vector2(0, -1); } }
-        public static Vector2 left { get { return new Vector2(-1, 0); } }
-        public static Vector2 right { get { return new Vector2(1, 0); } }
 
         public float sqrMagnitude { get { return x * x + y * y; } }
         public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
-
-        public Vector2 normalized
-        {
-            get
-            {
-                Vector2 v = this;
-                v.Normalize();
-                return v;
-            }
-        }
 
         public void Normalize()
         {
@@ -51,7 +36,6 @@ namespace UnityEngine
         }
 
         public static float SqrMagnitude(Vector2 v) { return v.sqrMagnitude; }
-        public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
@@ -90,31 +74,11 @@ namespace UnityEngine
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
         public static Vector3 up { get { return new Vector3(0, 1, 0); } }
-        public static Vector3 down { get { return new Vector3(0, -1, 0); } }
-        public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
-        public static Vector3 right { get { return new Vector3(1, 0, 0); } }
-        public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
 
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
 
-        public Vector3 normalized
-        {
-            get
-            {
-                float m = magnitude;
-                return m > 1e-5f ? this / m : zero;
-            }
-        }
-
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDelta)
-        {
-            Vector3 d = target - current;
-            float m = d.magnitude;
-            return m <= maxDelta || m == 0 ? target : current + d / m * maxDelta;
-        }
-        public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
@@ -192,18 +156,6 @@ namespace UnityEngine
         }
 
         public static Color white { get { return new Color(1, 1, 1, 1); } }
-        public static Color black { get { return new Color(0, 0, 0, 1); } }
-        public static Color clear { get { return new Color(0, 0, 0, 0); } }
-        public static Color red { get { return new Color(1, 0, 0, 1); } }
-        public static Color green { get { return new Color(0, 1, 0, 1); } }
-        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
-        public static Color yellow { get { return new Color(1, 0.92f, 0.016f, 1); } }
-
-        public static Color Lerp(Color x, Color y, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-        }
 
         public static implicit operator Color(Color32 c)
         {
@@ -254,22 +206,11 @@ namespace UnityEngine
 
         public float xMin { get { return x; } set { width += x - value; x = value; } }
         public float yMin { get { return y; } set { height += y - value; y = value; } }
-        public float xMax { get { return x + width; } set { width = value - x; } }
         public float yMax { get { return y + height; } set { height = value - y; } }
-        public Vector2 size { get { return new Vector2(width, height); } }
-        public Vector2 center { get { return new Vector2(x + width / 2, y + height / 2); } }
-
-        public bool Contains(Vector2 p)
-        {
-            return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-        }
     }
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-        public const float Infinity = float.PositiveInfinity;
-        public const float Epsilon = float.Epsilon;
 
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int f) { return Math.Abs(f); }
@@ -282,27 +223,13 @@ namespace UnityEngine
         public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-        public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
-        public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
-        public static float Round(float f) { return (float)Math.Round(f); }
-        public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-        public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-        public static float Sign(float f) { return f >= 0 ? 1f : -1f; }
-        public static float Sin(float f) { return (float)Math.Sin(f); }
-        public static float Cos(float f) { return (float)Math.Cos(f); }
 
         public static float SmoothStep(float from, float to, float t)
         {
             t = Clamp01(t);
             t = -2f * t * t * t + 3f * t * t;
             return to * t + from * (1f - t);
-        }
-
-        public static float MoveTowards(float current, float target, float maxDelta)
-        {
-            return Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;
         }
     }
 
@@ -314,11 +241,6 @@ namespace UnityEngine
         public static void InitState(int seed)
         {
             random = new System.Random(seed);
-        }
-
-        public static float value
-        {
-            get { return (float)random.NextDouble(); }
         }
 
         public static float Range(float min, float max)

@@ -381,11 +381,6 @@ namespace UnityEngine
             return c;
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine((IEnumerator)Engine.Call(this, methodName));
-        }
-
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (Coroutine c in coroutines.ToList())
@@ -399,12 +394,6 @@ namespace UnityEngine
                 routine.Stop();
         }
 
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in coroutines.ToList())
-                c.Stop();
-        }
-
         public void Invoke(string methodName, float time)
         {
             invocations.Add(new Engine.Invocation(methodName, Time.time + time, -1f));
@@ -415,11 +404,6 @@ namespace UnityEngine
             invocations.Add(new Engine.Invocation(methodName, Time.time + time, repeatRate));
         }
 
-        public void CancelInvoke()
-        {
-            invocations.Clear();
-        }
-
         public void CancelInvoke(string methodName)
         {
             invocations.RemoveAll(i => i.method == methodName);
@@ -428,11 +412,6 @@ namespace UnityEngine
         public bool IsInvoking(string methodName)
         {
             return invocations.Any(i => i.method == methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return invocations.Count > 0;
         }
 
         public static void print(object message)

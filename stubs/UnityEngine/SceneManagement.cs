@@ -33,12 +33,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public GameObject[] GetRootGameObjects()
-        {
-            int h = handle;
-            return Engine.Roots.Where(r => r.scene.handle == h).ToArray();
-        }
-
         public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
         public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
         public override bool Equals(object other) { return other is Scene s && s.handle == handle; }
@@ -48,7 +42,6 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
 
         internal static void RaiseLoaded(Scene scene, LoadSceneMode mode)
         {
@@ -83,12 +76,7 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
-            return new AsyncOperation(() =>
-            {
-                Scene s = Engine.Roots.Select(r => r.scene).FirstOrDefault(r => r.name == System.IO.Path.GetFileName(sceneName));
-                Engine.Unload(sceneName);
-                sceneUnloaded?.Invoke(s);
-            });
+            return new AsyncOperation(() => Engine.Unload(sceneName));
         }
     }
 }

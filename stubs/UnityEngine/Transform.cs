@@ -48,18 +48,6 @@ namespace UnityEngine
             set { localRotation = value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 s = lossyScale;
@@ -120,11 +108,6 @@ namespace UnityEngine
             return t;
         }
 
-        public Transform FindChild(string path)
-        {
-            return Find(path);
-        }
-
         public Transform GetChild(int index)
         {
             while (children.Count <= index)
@@ -143,24 +126,6 @@ namespace UnityEngine
                 return;
             _parent.children.Remove(this);
             _parent.children.Insert(System.Math.Max(0, System.Math.Min(index, _parent.children.Count)), this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t._parent)
-                if (t == p)
-                    return true;
-            return false;
         }
 
         public IEnumerator GetEnumerator()

@@ -33,11 +33,6 @@ namespace UnityEngine.Events
             listeners.Clear();
         }
 
-        public int ListenerCount
-        {
-            get { return listeners.Count; }
-        }
-
         public void Invoke()
         {
             foreach (UnityAction call in listeners.ToArray())
@@ -112,32 +107,18 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public Material material;
-        public bool raycastTarget = true;
     }
 
-    public class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text = "";
         public int fontSize = 14;
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite;
         public float fillAmount = 1f;
-        public bool preserveAspect;
-
-        public void SetNativeSize()
-        {
-        }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
     }
 
     public class Selectable : EventSystems.UIBehaviour
@@ -165,12 +146,6 @@ namespace UnityEngine.UI
     {
         public float value;
         public float size = 1f;
-    }
-
-    public class ScrollRect : EventSystems.UIBehaviour
-    {
-        public float verticalNormalizedPosition = 1f;
-        public float horizontalNormalizedPosition;
     }
 
     public class GraphicRaycaster : Behaviour
