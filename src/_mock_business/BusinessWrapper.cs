@@ -480,7 +480,7 @@ namespace Tapitalist
 
 		protected void UpdateUpgradeButton(object sender, Player.StringEventArgs e)
 		{
-			if(business.currentLevel != business.upgradingLevelsCount)
+			if(business != null && business.currentLevel != business.upgradingLevelsCount)
 			{
 				upgradePriceText.text = "$" + MyUtils.FormatMoney(business.levels[business.currentLevel].price);
 				if(GameLoader.Instance.player.Balance >= business.levels[business.currentLevel].price && business.state >= Business.State.Level1)
@@ -1249,7 +1249,7 @@ namespace Tapitalist
 
 		public void RepaintLockSprite(object sender = null, Player.StringEventArgs e = null)
 		{
-			if(business.state != Business.State.NotActive)
+			if(business == null || business.state != Business.State.NotActive)
 				return;
 			if(GameLoader.Instance.gameLevels[business.gameLevel].activated == 0)
 			{

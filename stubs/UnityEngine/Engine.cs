@@ -381,6 +381,14 @@ namespace StandIn
                         f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
                         continue;
                     }
+                    // Nor a serialized field of a [Serializable] plain class of the game's: it holds a default instance.
+                    if (ft.IsClass && ft.IsSerializable && !ft.IsAbstract && !ft.IsArray && !ft.IsGenericType && !typeof(Object).IsAssignableFrom(ft)
+                        && !typeof(Delegate).IsAssignableFrom(ft) && ft.Assembly != typeof(object).Assembly && ft.Assembly != typeof(Engine).Assembly)
+                    {
+                        if (f.GetValue(c) == null)
+                            f.SetValue(c, ft.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(ft) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft));
+                        continue;
+                    }
                     bool isComponent = typeof(Component).IsAssignableFrom(ft) || ft.IsInterface;
                     if (!isComponent && ft != typeof(GameObject))
                         continue;

@@ -26,6 +26,9 @@ public class ModalManager : MonoBehaviour
 		_instance = this;
 		DontDestroyOnLoad(gameObject);
 
+		// окно улучшения показывает бизнес, который только что улучшили
+		Tapitalist.BusinessWrapper.businessUpgrade += transform.Find(ModalName.UpgradeBusinessModal.ToString()).GetComponent<UpgradeBusinessModal>().UpdateBusiness;
+
 		foreach (PopUpModals popUp in System.Enum.GetValues(typeof(PopUpModals)))
 		{
 			GameObject popUpObject = transform.Find(popUp.ToString()).gameObject;
