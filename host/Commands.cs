@@ -101,6 +101,10 @@ namespace Host
                 else
                     output.WriteLine("the button at " + path + " is not interactable");
             }
+            else if (go.GetComponents<Collider2D>().Length > 0 && go.GetComponents<Collider2D>().All(c => !c.enabled))
+            {
+                output.WriteLine("the object at " + path + " takes no taps: its collider is off");
+            }
             else
             {
                 foreach (Component c in go.GetComponents<Component>().ToList())
