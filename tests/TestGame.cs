@@ -44,6 +44,14 @@ public sealed class TestGame
         return writer.ToString();
     }
 
+    /// <summary>Quits (the game saves), lets the caller change the saved files in the folder, and starts again.</summary>
+    public TestGame Restart(Action<string> changeSaves)
+    {
+        commands.Run("quit");
+        changeSaves(Folder);
+        return new TestGame(Folder).Run("wait 1");
+    }
+
     /// <summary>Quits (the game saves) and starts again on the same save folder.</summary>
     public TestGame Restart()
     {

@@ -98,9 +98,10 @@ namespace StandIn
                         ResetStatics(t);
         }
 
-        private static readonly Dictionary<FieldInfo, object> firstValues = new Dictionary<FieldInfo, object>();
+        private static readonly Dictionary<FieldInfo, (object value, bool empty)> firstValues = new Dictionary<FieldInfo, (object, bool)>();
 
-        // The first call notes each static field's first value; later calls put it back (an empty collection anew).
+        // The first call notes each static field's first value, and whether it was an empty collection then (the game
+        // fills that same object later); later calls put it back (an empty collection anew).
         private static void ResetStatics(Type t)
         {
             FieldInfo[] fields = t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
@@ -111,22 +112,22 @@ namespace StandIn
             {
                 if (f.IsLiteral)
                     continue;
-                if (!firstValues.TryGetValue(f, out object first))
+                if (!firstValues.TryGetValue(f, out var first))
                 {
-                    firstValues[f] = f.GetValue(null);
+                    object value = f.GetValue(null);
+                    firstValues[f] = (value, value is ICollection c && c.Count == 0 && value.GetType().GetConstructor(Type.EmptyTypes) != null);
                     continue;
                 }
-                bool emptyCollection = first is ICollection c && c.Count == 0 && first.GetType().GetConstructor(Type.EmptyTypes) != null;
                 if (f.IsInitOnly)
                 {
-                    if (emptyCollection && f.GetValue(null) is IList list)
+                    if (first.empty && f.GetValue(null) is IList list)
                         list.Clear();
-                    else if (emptyCollection && f.GetValue(null) is IDictionary dict)
+                    else if (first.empty && f.GetValue(null) is IDictionary dict)
                         dict.Clear();
                 }
                 else
                 {
-                    f.SetValue(null, emptyCollection ? Activator.CreateInstance(first.GetType()) : first);
+                    f.SetValue(null, first.empty ? Activator.CreateInstance(first.value.GetType()) : first.value);
                 }
             }
         }

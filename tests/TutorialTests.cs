@@ -1,0 +1,111 @@
+using System.Linq;
+using Host;
+using StandIn;
+using Tapitalist;
+using Xunit;
+using Step = TutorialManager.TutorialStep;
+
+public class TutorialTests
+{
+    private const string Ui = "GameLoader/Locations/Pool1/Businesses/LocationUICanvas/UI";
+
+    private static string Window(Step step)
+    {
+        return "GameLoader/Tutorial/Tutorial" + step + "(Clone)";
+    }
+
+    // Each step with window: what brings it up when it waits for the player, then the taps its file codes.
+    private static readonly (Step step, string[] before, string[] taps)[] Walk =
+    {
+        (Step.Zero, new string[0], new[] { "tap #", "tap #", "tap #", "tap #", "tap #", "wait 1", "tap #/step1/upgradeButton", "wait 2", "tap #" }),
+        (Step.FirstBuy, new string[0], new[] { "tap #/step0/buyButton", "tap #/step1/next1Button", "tap #/step2/backsButton", "tap #/step3/next3Button" }),
+        (Step.FirstLockedDialog, new string[0], new[] { "tap #/step0/buyBusinessButton", "tap #/step1/buyBacksButton", "tap #/step2/toMarketButton", "wait 1" }),
+        (Step.TeachToBuyStuff, new string[0], new[] { "tap #/step0/next0Button", "tap #/step1/buyStuffButton" }),
+        (Step.TeachToBuyBooster50Percents,
+            new[] { "tap GameLoader/Screens/PlayerInfoScreen/locationButton", "wait 1", "tap " + Ui + "2/MainButton", "wait 1",
+                "tap GameLoader/ModalManager/BuyBusinessModal1/buyWithBacksButton", "wait 21", "tap " + Ui + "2/MainButton" },
+            new[] { "tap #/step0/boosterButton", "wait 1", "tap #/step1/goldButton", "tap #/step2/next2Button" }),
+        (Step.TeachToAccelerateBusinessTimer, new string[0], new[] { "tap #/step0/goldButton" }),
+        (Step.TeachToHireManager_1, new string[0], new[] { "tap #/menuButton", "wait 1" }),
+        (Step.TeachToHireManager_2, new string[0], new[] { "tap #/managersMenuButton", "wait 1" }),
+        (Step.TeachToHireManager_3, new string[0], new[] { "tap #/step0/hireManagerButton", "wait 1" }),
+        (Step.Booster2X, new[] { "drag 540 1700 540 300", "wait 2", "tap GameLoader/ModalManager/NextLevel/buyGoldButton", "wait 1" }, new[] { "tap #/boosterButton" }),
+        (Step.Walkthrough_2_1, new string[0], new[] { "tap #/step0/nextButton", "drag 540 1700 540 300", "wait 2", "tap #/step2/buyBusinessButton", "tap #/step3/payBacksButton" }),
+        (Step.ManagerPressed, new string[0], new[] { "tap #" }),
+        (Step.TeachToUpgradeManagerWallet_1, new string[0], new[] { "tap #/walletBtn" }),
+        (Step.TeachToUpgradeManagerWallet_2, new string[0], new[] { "tap #/managersMenuButton", "wait 1" }),
+        (Step.RebuyManager, new string[0], new[] { "tap #/step0/buyGoldButton", "wait 1" }),
+        (Step.TeachToResetGameProgress_1, new string[0], new[] { "tap #/menuButton", "wait 1" }),
+        (Step.TeachToResetGameProgress_2, new string[0], new[] { "tap #/zeroMenuButton", "wait 1" }),
+        (Step.SecondLocation_RebuyGame, new string[0], new[] { "tap #/nextButton", "wait 1" }),
+    };
+
+    private static TestGame Play(TestGame game, (Step step, string[] before, string[] taps) s)
+    {
+        game.Run(s.before);
+        Assert.Equal(s.step, TutorialManager.Instance.Step);
+        Assert.NotNull(Commands.Find(Window(s.step)));
+        return game.Run(s.taps.Select(t => t.Replace("#", Window(s.step))).ToArray());
+    }
+
+    private static int Index(Step step)
+    {
+        return System.Array.FindIndex(Walk, s => s.step == step);
+    }
+
+    /// <summary>A later start on a saved city at a tutorial step, with the businesses of the first location in the
+    /// states given (by number) and the money given.</summary>
+    public static TestGame AtStep(Step step, long balance, int gold, params (int business, Business.State state)[] businesses)
+    {
+        return Saves.Start(folder =>
+        {
+            Saves.GameLevels(folder, save =>
+            {
+                save["tutorialStep"] = (int)step;
+                foreach (var b in businesses)
+                    save["gameLevels"][0]["businesses"][b.business]["state"] = (int)b.state;
+                save["gameLevels"][0]["activatedBusinesses"] = 1 + businesses.Count(b => b.state >= Business.State.Level1);
+            });
+            Saves.Balance(folder, balance, gold);
+        });
+    }
+
+    [Fact]
+    public void FromAnEmptySaveTheFirstStepsPlayInOrderAndARestartResumesAtTheSavedStep()
+    {
+        TestGame game = TestGame.InCity();
+        Assert.Null(Commands.Find(Window(Step.FirstBuy)));
+        Play(game, Walk[0]);
+        Assert.Equal(Step.FirstBuy, TutorialManager.Instance.Step);
+        Assert.Equal(Business.State.Level2, GameLoader.Instance.businesses[Business.Name.Hotdog].state);
+        Assert.Equal(2, GameLoader.Instance.player.Balance);
+
+        game = game.Restart();
+        Assert.Equal(2, GameLoader.Instance.businesses[Business.Name.Donuts].openingPriceBacks);
+        for (int i = Index(Step.FirstBuy); i <= Index(Step.TeachToBuyStuff); i++)
+            Play(game, Walk[i]);
+        Assert.Equal(Step.TeachToBuyBooster50Percents, TutorialManager.Instance.Step);
+        Assert.Equal(Business.State.Building, GameLoader.Instance.businesses[Business.Name.Pizzeria].state);
+        Assert.Null(Commands.Find("GameLoader/Tutorial/Tutorial" + Step.TeachToBuyBooster50Percents + "(Clone)"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void FromTheBoosterLessonTheStepsPlayInOrderToTheEnd()
+    {
+        TestGame game = AtStep(Step.TeachToBuyBooster50Percents, 5, 30, (2, Business.State.Level1));
+        game.Run("tap " + Ui + "0/MainButton", "wait 1");
+        Assert.Null(Commands.Find(Window(Step.TeachToBuyBooster50Percents)));
+        var lesson = Walk[Index(Step.TeachToBuyBooster50Percents)];
+        Play(game, (lesson.step, new[] { "tap " + Ui + "2/MainButton" }, lesson.taps));
+        for (int i = Index(Step.TeachToBuyBooster50Percents) + 1; i < Walk.Length; i++)
+            Play(game, Walk[i]);
+        Assert.Equal(Step.Finished, TutorialManager.Instance.Step);
+        Assert.Empty(TutorialManager.Instance.transform.Cast<UnityEngine.Transform>().Where(t => t.name.StartsWith("Tutorial")));
+        Assert.Equal(Manager.Name.Mustard, GameLoader.Instance.businesses[Business.Name.Hotdog].managerName);
+        Assert.Equal(Business.State.Level1, GameLoader.Instance.businesses[Business.Name.CarPress].state);
+        Assert.Empty(Engine.Errors);
+        game.Restart();
+        Assert.Equal(Step.Finished, TutorialManager.Instance.Step);
+    }
+}
