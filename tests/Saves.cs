@@ -16,6 +16,8 @@ public static class Saves
         Directory.CreateDirectory(folder);
         foreach (string file in Directory.GetFiles(city))
             File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+        // the player comes back at once: no offline earnings to greet
+        GameLevels(folder, save => save["lastSeen"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds());
         change(folder);
         return new TestGame(folder).Run("wait 1");
     }

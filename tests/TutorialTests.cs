@@ -108,4 +108,97 @@ public class TutorialTests
         game.Restart();
         Assert.Equal(Step.Finished, TutorialManager.Instance.Step);
     }
+
+    private static UnityEngine.Vector3? Hint()
+    {
+        UnityEngine.GameObject click = Commands.Find("GameLoader/Tutorial/tutorClick(Clone)");
+        return click == null ? (UnityEngine.Vector3?)null : click.transform.position;
+    }
+
+    private static BusinessWrapper Wrapper(Business.Name name)
+    {
+        return GameLoader.Instance.busRetrieverScript.GetBusinessWrapperByName(name);
+    }
+
+    // Between steps the hint points at the dearest business the player can open, else at an upgrade; the buy modal's
+    // arrow shows only when the business is affordable; both hide while a modal is up.
+    [Theory]
+    [InlineData(18, Business.Name.Burgers, true)]
+    [InlineData(10, Business.Name.Donuts, false)]
+    [InlineData(3, Business.Name.Hotdog, false)]
+    public void BetweenStepsTheHintPointsAtTheNextActionAndTheBuyModalArrowAtWhatIsAffordable(long balance, Business.Name target, bool arrow)
+    {
+        TestGame game = AtStep(Step.TeachToBuyBooster50Percents, balance, 30);
+        game.Run("tap UICanvas/menuButton", "wait 0.5", "tap GameLoader/Screens/PlayerInfoScreen/locationButton", "wait 1.5");
+        Assert.Equal(target == Business.Name.Hotdog ? Wrapper(target).GetUpgradeBtnTextPosition() : Wrapper(target).GetLockButtonPosition(), Hint());
+
+        game.Run("tap " + Ui + "2/MainButton", "wait 0.5");
+        Assert.Null(Hint());
+        Assert.Equal(arrow, Commands.Find("GameLoader/ModalManager/BuyBusinessModal1/arrowBusinessModal1(Clone)") != null);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AfterTheTutorialAdviceShowsAfterThreeIdleSecondsAndATouchHidesIt()
+    {
+        TestGame game = AtStep(Step.Finished, 18, 30);
+        game.Run("tap UICanvas/menuButton", "wait 0.5", "tap GameLoader/Screens/PlayerInfoScreen/locationButton", "wait 2.5");
+        Assert.Null(Hint());
+        game.Run("wait 1");
+        Assert.Equal(Wrapper(Business.Name.Burgers).GetLockButtonPosition(), Hint());
+        game.Run("drag 540 900 545 905");
+        Assert.Null(Hint());
+
+        game.Run("tap " + Ui + "2/MainButton", "wait 0.5");
+        Assert.NotNull(Commands.Find("GameLoader/ModalManager/BuyBusinessModal1"));
+        Assert.Null(Commands.Find("GameLoader/ModalManager/BuyBusinessModal1/arrowBusinessModal1(Clone)"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    // Opening the second location for gold ends the first location's lessons: the booster step plays at once.
+    [Theory]
+    [InlineData(30, true)]
+    [InlineData(10, false)]
+    public void OpeningTheSecondLocationForGoldPlaysTheBoosterStep(int gold, bool paid)
+    {
+        TestGame game = AtStep(Step.TeachToBuyBooster50Percents, 0, gold);
+        game.Run("wait 3", "drag 540 1700 540 300", "wait 2", "tap GameLoader/ModalManager/NextLevel/buyGoldButton", "wait 1");
+        Assert.Equal(paid, Commands.Find(Window(Step.Booster2X)) != null);
+        Assert.Equal(paid ? Step.Booster2X : Step.TeachToBuyBooster50Percents, TutorialManager.Instance.Step);
+        Assert.Equal(paid, GameLoader.Instance.gameLevels[1].activated == 1);
+        Assert.Equal(!paid, Commands.Find("GameLoader/Screens/BankCanvas") != null);
+        Assert.Empty(Engine.Errors);
+    }
+
+    // Filling a location after the tutorial offers the rating tip, unless the player has rated the game already.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AFullLocationShowsTheRatingTipUntilTheGameIsRated(bool rated)
+    {
+        var open = Business.State.Level1;
+        TestGame game = Saves.Start(folder =>
+        {
+            Saves.GameLevels(folder, save =>
+            {
+                save["tutorialStep"] = (int)Step.Finished;
+                for (int b = 2; b < 6; b++)
+                    save["gameLevels"][0]["businesses"][b]["state"] = (int)open;
+                save["gameLevels"][0]["activatedBusinesses"] = 5;
+            });
+            Saves.Balance(folder, 10, 30);
+            Saves.Edit(folder, "PlayerPrefs.json", prefs => prefs["rateApp"] = rated ? 1 : 0);
+        });
+        game.Run("tap " + Ui + "1/MainButton", "wait 0.5", "tap GameLoader/ModalManager/BuyBusinessModal1/buyWithBacksButton", "wait 1",
+            "tap GameLoader/ModalManager/FullLevel/nextButton", "wait 1");
+        Assert.Equal(!rated, Commands.Find("UICanvas/tipBtn") != null);
+        if (!rated)
+        {
+            game.Run("tap UICanvas/tipBtn", "wait 0.5", "tap GameLoader/ModalManager/RateGameModal/star5", "wait 1");
+            Assert.Contains("market://details?id=ru.torvibex.fingame", string.Join("\n", Engine.Records));
+            Assert.Null(Commands.Find("UICanvas/tipBtn"));
+            Assert.Null(Commands.Find("GameLoader/ModalManager/RateGameModal"));
+        }
+        Assert.Empty(Engine.Errors);
+    }
 }
