@@ -16,8 +16,8 @@ public static class Saves
         Directory.CreateDirectory(folder);
         foreach (string file in Directory.GetFiles(city))
             File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
-        // the player comes back at once: no offline earnings to greet
-        GameLevels(folder, save => save["lastSeen"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+        // the player comes back at once: no offline time passes, not even the seconds the start takes
+        GameLevels(folder, save => save["lastSeen"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 60);
         change(folder);
         return new TestGame(folder).Run("wait 1");
     }
