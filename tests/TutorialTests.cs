@@ -201,4 +201,30 @@ public class TutorialTests
         }
         Assert.Empty(Engine.Errors);
     }
+
+    // After the tutorial the second business of a location brings the Facebook button of the tips bar, until the
+    // player has joined the page once.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ASecondBusinessShowsTheFacebookButtonUntilThePlayerJoined(bool joined)
+    {
+        TestGame game = Saves.Start(folder =>
+        {
+            Saves.GameLevels(folder, save => save["tutorialStep"] = (int)Step.Finished);
+            Saves.Balance(folder, 10, 30);
+            Saves.Edit(folder, "PlayerPrefs.json", prefs => prefs["facebookJoinPressed"] = joined ? 1 : 0);
+        });
+        game.Run("tap " + Ui + "1/MainButton", "wait 0.5", "tap GameLoader/ModalManager/BuyBusinessModal1/buyWithBacksButton", "wait 1");
+        Assert.Equal(!joined, Commands.Find("UICanvas/facebookBtn") != null);
+        if (!joined)
+        {
+            game.Run("tap UICanvas/facebookBtn", "wait 0.5", "tap GameLoader/ModalManager/FacebookJoinModal/joinBtn", "wait 2");
+            Assert.Contains("example-game-page", string.Join("\n", Engine.Records));
+            Assert.Equal(37, GameLoader.Instance.player.Gold);
+            Assert.Null(Commands.Find("UICanvas/facebookBtn"));
+            Assert.Null(Commands.Find("GameLoader/ModalManager/FacebookJoinModal"));
+        }
+        Assert.Empty(Engine.Errors);
+    }
 }
