@@ -101,7 +101,7 @@ public class TutorialTests
         for (int i = Index(Step.TeachToBuyBooster50Percents) + 1; i < Walk.Length; i++)
             Play(game, Walk[i]);
         Assert.Equal(Step.Finished, TutorialManager.Instance.Step);
-        Assert.Empty(TutorialManager.Instance.transform.Cast<UnityEngine.Transform>().Where(t => t.name.StartsWith("Tutorial")));
+        Assert.DoesNotContain(TutorialManager.Instance.transform.Cast<UnityEngine.Transform>(), t => t.name.StartsWith("Tutorial"));
         Assert.Equal(Manager.Name.Mustard, GameLoader.Instance.businesses[Business.Name.Hotdog].managerName);
         Assert.Equal(Business.State.Level1, GameLoader.Instance.businesses[Business.Name.CarPress].state);
         Assert.Empty(Engine.Errors);

@@ -383,7 +383,7 @@ namespace StandIn
                         continue;
                     }
                     // Nor a serialized field of a [Serializable] plain class of the game's: it holds a default instance.
-                    if (ft.IsClass && ft.IsSerializable && !ft.IsAbstract && !ft.IsArray && !ft.IsGenericType && !typeof(Object).IsAssignableFrom(ft)
+                    if (ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsAbstract && !ft.IsArray && !ft.IsGenericType && !typeof(Object).IsAssignableFrom(ft)
                         && !typeof(Delegate).IsAssignableFrom(ft) && ft.Assembly != typeof(object).Assembly && ft.Assembly != typeof(Engine).Assembly)
                     {
                         if (f.GetValue(c) == null)
