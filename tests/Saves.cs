@@ -31,6 +31,33 @@ public static class Saves
         return new TestGame(folder).Run("wait 1");
     }
 
+    /// <summary>A later start on the saved city of a first start, as it was (no time away), changed first as given.</summary>
+    public static TestGame Start(Action<string> change)
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "tapitalist-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        foreach (string file in Directory.GetFiles(firstStart.Value))
+            File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+        GameLevels(folder, save => save["lastSeen"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 60);
+        change(folder);
+        return new TestGame(folder).Run("wait 1");
+    }
+
+    /// <summary>The saved city: tutorial step, locations with their stars and businesses.</summary>
+    public static void GameLevels(string folder, Action<JsonNode> change)
+    {
+        Edit(folder, "gameLevelsTemp", change);
+    }
+
+    public static void Balance(string folder, long balance, int gold)
+    {
+        Edit(folder, "playerConfigTemp", p =>
+        {
+            p["balance"] = balance;
+            p["gold"] = gold;
+        });
+    }
+
     // The save folder of a first start past the comics and the terms, made once and copied for each test.
     private static readonly Lazy<string> firstStart = new Lazy<string>(() => TestGame.InCity().Run("quit").Folder);
 
