@@ -23,6 +23,6 @@ public class TutorialStep8Part1 : MonoBehaviour
 	{
 		GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
 		TutorialManager.Instance.DidFinishTutorialStep();
-		Tapitalist.GameLoader.Instance.PushScreen(0);
+		Tapitalist.GameLoader.Instance.PushScreen((int)Tapitalist.ScreenName.Menu);
 	}
 }
