@@ -465,7 +465,7 @@ public sealed class MarketCanvas : MonoBehaviour
             tutorialArrowSwitch(-1, false, transform);
         }
 
-        if (TutorialManager.Instance == null || TutorialManager.Instance.Step > TutorialManager.TutorialStep.WaterAd || GameLoader.Instance.currentBusinessSignal == null)
+        if (TutorialManager.Instance == null || TutorialManager.Instance.Step > TutorialManager.TutorialStep.WaterAd)
         {
             return;
         }
