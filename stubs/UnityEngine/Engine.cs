@@ -171,10 +171,6 @@ namespace StandIn
             get { return objects.Where(o => !o.destroyed && !o.isAsset && o.transform.parent == null).ToList(); }
         }
 
-        public static GameObject FindRoot(string name)
-        {
-            return Roots.FirstOrDefault(o => o.name == name);
-        }
 
         // ---- objects ----
 
@@ -315,10 +311,6 @@ namespace StandIn
             return mi;
         }
 
-        public static bool Has(Component c, string message)
-        {
-            return Method(c.GetType(), message) != null;
-        }
 
         /// <summary>Calls a message on a component by name, as Unity does; an exception is logged, not thrown.</summary>
         public static object Send(Component c, string message, params object[] args)

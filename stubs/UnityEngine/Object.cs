@@ -58,11 +58,6 @@ namespace UnityEngine
             Engine.QueueDestroy(obj, 0f);
         }
 
-        public static void Destroy(Object obj, float t)
-        {
-            Engine.QueueDestroy(obj, t);
-        }
-
         public static void DestroyImmediate(Object obj)
         {
             Engine.DestroyNow(obj);
@@ -119,7 +114,6 @@ namespace UnityEngine
         private bool _activeSelf = true;
 
         public string tag = "Untagged";
-        public int layer;
         public Transform transform { get; }
 
         public GameObject() : this("New Game Object")
@@ -250,11 +244,6 @@ namespace UnityEngine
         {
             return Engine.FindActive(name);
         }
-
-        public bool CompareTag(string t)
-        {
-            return tag == t;
-        }
     }
 
     public class Component : Object
@@ -291,11 +280,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return _gameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return _gameObject.GetComponent(type);
         }
 
         public T GetComponentInChildren<T>()
@@ -363,8 +347,6 @@ namespace UnityEngine
     {
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal readonly List<Engine.Invocation> invocations = new List<Engine.Invocation>();
-
-        public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
