@@ -1,5 +1,5 @@
 // Stand-in for the Amplitude analytics SDK (Amplitude.Instance), written from the game's callers (GameAnalytics.cs):
-// it records what it is asked on the host's log and keeps the events and user properties for tests to read.
+// it records what it is asked on the host's log (Engine.Records).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -9,12 +9,6 @@ using StandIn;
 public class Amplitude
 {
     private static Amplitude instance;
-
-    /// <summary>The events logged, as "name {key=value, ...}".</summary>
-    public static readonly List<string> Events = new List<string>();
-
-    /// <summary>The user properties as last set (addUserProperty adds to the number kept).</summary>
-    public static readonly Dictionary<string, object> UserProperties = new Dictionary<string, object>();
 
     public bool logging;
 
@@ -38,26 +32,21 @@ public class Amplitude
         string entry = evt;
         if (properties != null && properties.Count > 0)
             entry += " {" + string.Join(", ", properties.Select(p => p.Key + "=" + Convert.ToString(p.Value, CultureInfo.InvariantCulture))) + "}";
-        Events.Add(entry);
         Engine.Record("amplitude: event " + entry);
     }
 
     public void setUserProperty(string property, int value)
     {
-        UserProperties[property] = value;
         Engine.Record("amplitude: set " + property + "=" + value.ToString(CultureInfo.InvariantCulture));
     }
 
     public void setUserProperty(string property, string value)
     {
-        UserProperties[property] = value;
         Engine.Record("amplitude: set " + property + "=" + value);
     }
 
     public void addUserProperty(string property, int value)
     {
-        UserProperties.TryGetValue(property, out object old);
-        UserProperties[property] = (old is int n ? n : 0) + value;
         Engine.Record("amplitude: add " + property + "+=" + value.ToString(CultureInfo.InvariantCulture));
     }
 }
