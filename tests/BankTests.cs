@@ -22,10 +22,7 @@ public class BankTests
     private static TestGame RestartWithSave(TestGame game, Action<JsonNode> change)
     {
         game.Run("quit");
-        string file = Path.Combine(game.Folder, "gameLevelsTemp");
-        JsonNode save = JsonNode.Parse(File.ReadAllText(file));
-        change(save);
-        File.WriteAllText(file, save.ToJsonString());
+        Saves.GameLevels(game.Folder, change);
         return new TestGame(game.Folder).Run("wait 1");
     }
 

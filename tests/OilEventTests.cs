@@ -16,19 +16,11 @@ public class OilEventTests
 
     // ---- the save a player brings: the third location open, the game's tutorial done ----
 
-    private static void EditSave(string folder, string file, Action<JsonNode> edit)
-    {
-        string path = Path.Combine(folder, file);
-        JsonNode node = JsonNode.Parse(File.ReadAllText(path));
-        edit(node);
-        File.WriteAllText(path, node.ToJsonString());
-    }
-
     /// <summary>Starts again on the save after the edit (the game saved when it quit).</summary>
     private static TestGame StartWith(TestGame game, string file, Action<JsonNode> edit)
     {
         game.Run("quit");
-        EditSave(game.Folder, file, edit);
+        Saves.Edit(game.Folder, file, edit);
         return new TestGame(game.Folder).Run("wait 1");
     }
 
@@ -36,15 +28,15 @@ public class OilEventTests
     private static TestGame EventOn(int gold = 100, bool eventTutorialDone = true)
     {
         TestGame game = TestGame.InCity().Run("quit");
-        EditSave(game.Folder, "gameLevelsTemp", d =>
+        Saves.Edit(game.Folder, "gameLevelsTemp", d =>
         {
             d["gameLevels"][1]["activated"] = 1;
             d["gameLevels"][2]["activated"] = 1;
             d["tutorialStep"] = (int)TutorialManager.TutorialStep.Finished;
         });
-        EditSave(game.Folder, "playerConfigTemp", d => d["gold"] = gold);
+        Saves.Edit(game.Folder, "playerConfigTemp", d => d["gold"] = gold);
         if (eventTutorialDone)
-            EditSave(game.Folder, "PlayerPrefs.json", d => d["oilEventTutorialStatus"] = 1);
+            Saves.Edit(game.Folder, "PlayerPrefs.json", d => d["oilEventTutorialStatus"] = 1);
         return new TestGame(game.Folder).Run("wait 1");
     }
 
