@@ -229,6 +229,17 @@ public class ManagerTests
         Assert.Empty(Engine.Errors);
     }
 
+    [Fact]
+    public void AWorkingManagersWalletPercentageRisesWhileTimePasses()
+    {
+        // Donut earns $2 every 3 s on Donuts into a $2.4K wallet
+        TestGame game = Later(0, 0, "0:0 0:1", false, "Donut:0:1:Donuts");
+        game.Run("wait 1");
+        Assert.Contains("Percents: 0.00%", game.Show(ManagerButton(1)));
+        game.Run("wait 10");
+        Assert.Matches(@"Percents: 0\.[1-9]\d%", game.Show(ManagerButton(1)));
+    }
+
     [Theory]
     [InlineData(1, 0, 25, 2, 2)]
     [InlineData(1, 1, 40, 3, 3)]
