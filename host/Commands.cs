@@ -113,7 +113,9 @@ namespace Host
             }
             EventSystem.current.SetSelectedGameObject(go);
             Button button = go.GetComponents<Button>().FirstOrDefault();
-            if (button != null)
+            if (button != null && !Raycast(go))
+                output.WriteLine("the object at " + path + " takes no taps: its canvas's raycaster is off");
+            else if (button != null)
             {
                 if (button.interactable && button.enabled)
                 {
@@ -143,6 +145,19 @@ namespace Host
             }
             Engine.Frame(Engine.FrameTime);
             EventSystem.current.SetSelectedGameObject(null);
+        }
+
+        // Unity's event system finds a Button through the GraphicRaycaster of the Canvas it is drawn on (the nearest one
+        // above it): none takes the tap while that raycaster is off.
+        private static bool Raycast(GameObject go)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                GraphicRaycaster raycaster = t.GetComponents<GraphicRaycaster>().FirstOrDefault();
+                if (raycaster != null)
+                    return raycaster.enabled;
+            }
+            return true;
         }
 
         /// <summary>

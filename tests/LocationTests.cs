@@ -121,6 +121,26 @@ public class LocationTests
         Assert.Empty(Engine.Errors);
     }
 
+    [Fact]
+    public void TheHudTakesNoTapUnderTheFullLevelModalThatFollowsTheBuyingModal()
+    {
+        TestGame game = Saves.Start(f =>
+        {
+            Saves.Balance(f, 1000, 100);
+            Saves.GameLevels(f, g =>
+            {
+                g["tutorialStep"] = (int)TutorialManager.TutorialStep.Finished;
+                foreach (int b in new[] { 0, 2, 3, 4, 5 })
+                    g["gameLevels"][0]["businesses"][b]["state"] = (int)Business.State.Level1;
+                g["gameLevels"][0]["activatedBusinesses"] = 5;
+            });
+        });
+        game.Run("tap GameLoader/Locations/Pool1/Businesses/LocationUICanvas/UI1/MainButton", "wait 1",
+            "tap GameLoader/ModalManager/BuyBusinessModal1/buyWithBacksButton", "wait 1", "tap UICanvas/menuButton");
+        Assert.Equal(ModalName.FullLevel, Loader.modalsQueue.First.Value);
+        Assert.Contains("the object at UICanvas/menuButton takes no taps", game.Output.ToString());
+    }
+
     [Theory]
     [InlineData(1080, 1920, false)]
     [InlineData(1080, 2340, true)]

@@ -175,6 +175,18 @@ public class RewardTests
         Assert.Empty(Engine.Errors);
     }
 
+    [Fact]
+    public void TheHudTakesNoTapWhileTheWelcomeBackModalIsUp()
+    {
+        TestGame game = Later(away: 3600, levels: l => l["gameLevels"][0]["businesses"][1]["state"] = (int)Business.State.Level1);
+        game.Run("tap UICanvas/menuButton", "wait 1");
+        Assert.Contains("the object at UICanvas/menuButton takes no taps", game.Output.ToString());
+        Assert.Equal((int)ScreenName.Locations, GameLoader.Instance.scenesStack.Peek());
+
+        game.Run("tap " + Modals + "GreetingModal/gatherButton", "wait 2", "tap UICanvas/menuButton", "wait 1");
+        Assert.Equal((int)ScreenName.Menu, GameLoader.Instance.scenesStack.Peek());
+    }
+
     [Theory]
     [InlineData(600, 0, 0, 3)]
     [InlineData(0, 600, 0, 8)]

@@ -1014,6 +1014,7 @@ namespace Tapitalist
 			if (modalsQueue.Count > 0)
 			{
 				_modalIsShowing = true;
+				SwitchBackgroundGriphicRaycaster(false);
 				if (touchCamera != null)
 				{ touchCamera.enabled = false; } 
 

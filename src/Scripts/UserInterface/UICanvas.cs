@@ -203,6 +203,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
         {
             gameObject.SetActive(false);
         }
+        EnableGraphicRaycaster(!GameLoader.Instance.ModalIsShowing);
 
         StartUpEvent();
     }
