@@ -109,6 +109,21 @@ public class TutorialTests
         Assert.Equal(Step.Finished, TutorialManager.Instance.Step);
     }
 
+    // The hiring window stands on the managers screen: a restart there takes the lesson again from its first part.
+    [Fact]
+    public void ARestartAtTheHiringStepIsFinishedByHiring()
+    {
+        TestGame game = AtStep(Step.TeachToHireManager_1, 5, 30, (2, Business.State.Level1));
+        Play(game, Walk[Index(Step.TeachToHireManager_1)]);
+        Play(game, Walk[Index(Step.TeachToHireManager_2)]);
+        game = game.Restart();
+        for (int i = Index(Step.TeachToHireManager_1); i <= Index(Step.TeachToHireManager_3); i++)
+            Play(game, Walk[i]);
+        Assert.Equal(Step.Booster2X, TutorialManager.Instance.Step);
+        Assert.Equal(Manager.Name.Mustard, GameLoader.Instance.businesses[Business.Name.Hotdog].managerName);
+        Assert.Empty(Engine.Errors);
+    }
+
     private static UnityEngine.Vector3? Hint()
     {
         UnityEngine.GameObject click = Commands.Find("GameLoader/Tutorial/tutorClick(Clone)");

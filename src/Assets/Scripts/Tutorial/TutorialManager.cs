@@ -73,6 +73,14 @@ public class TutorialManager : MonoBehaviour
 		TutorialStep.TeachToResetGameProgress_2
 	};
 
+	// окно этих шагов стоит на экране, который открыл предыдущий шаг: после перезапуска урок идёт с первой части
+	private static readonly Dictionary<TutorialStep, TutorialStep> restartSteps = new Dictionary<TutorialStep, TutorialStep>
+	{
+		{ TutorialStep.TeachToHireManager_3, TutorialStep.TeachToHireManager_1 },
+		{ TutorialStep.RebuyManager, TutorialStep.TeachToUpgradeManagerWallet_1 },
+		{ TutorialStep.SecondLocation_RebuyGame, TutorialStep.TeachToResetGameProgress_1 }
+	};
+
 	private static TutorialManager _instance;
 	public static TutorialManager Instance
 	{
@@ -101,6 +109,10 @@ public class TutorialManager : MonoBehaviour
 
 	void Start()
 	{
+		if (restartSteps.ContainsKey(Step))
+		{
+			Step = restartSteps[Step];
+		}
 		if (Step != TutorialStep.Finished && !stepBehaviours.ContainsKey(Step))
 		{
 			NextStep();
