@@ -76,7 +76,6 @@ public class ScreenTests
     [Theory]
     [InlineData("UICanvas/bankButton", ScreenName.Bank)]
     [InlineData("UICanvas/menuButton", ScreenName.Menu)]
-    [InlineData("UICanvas/playerAvatarButton", ScreenName.PlayerInfo)]
     public void HudButtonsPushTheirScreenAndBackPopsIt(string button, ScreenName screen)
     {
         TestGame game = TestGame.InCity().Run("tap " + button, "wait 1");
@@ -89,6 +88,17 @@ public class ScreenTests
         Assert.Equal((int)ScreenName.Locations, GameLoader.Instance.scenesStack.Peek());
         Assert.False(GameLoader.Instance.scenesArray[(int)screen].activeSelf);
         Assert.NotNull(Host.Commands.Find("UICanvas/balanceText"));
+    }
+
+    [Fact]
+    public void TheHudsHomeButtonReachesTheHomeLocationAndItsBackButtonTheCity()
+    {
+        TestGame game = Saves.Start(1000, 30).Run("tap UICanvas/homeLocationButton", "wait 2");
+        Assert.Contains("UICanvas/locationName: My Home", game.Show("UICanvas"));
+        game.Run("tap UICanvas/footerBackButton", "wait 2");
+        Assert.Equal((int)ScreenName.Locations, GameLoader.Instance.scenesStack.Peek());
+        Assert.Contains("UICanvas/balanceText: $ 1K", game.Show("UICanvas"));
+        Assert.Empty(StandIn.Engine.Errors);
     }
 
     [Fact]

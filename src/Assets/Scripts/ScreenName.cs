@@ -9,14 +9,13 @@ namespace Tapitalist
 		Managers = 3,
 		Zero = 4,
 		Settings = 5,
-		PlayerInfo = 6,
+		TreasureGetModal = 6,
 		Bosting = 7,
 		Locations = 8,
 		HomeLocation = 9,
 		EventLocation = 10,
 		EventShop = 11,
 		Friends = 12,
-		GetMoney = 13,
-		TreasureGetModal = 14
+		GetMoney = 13
 	}
 }

@@ -109,7 +109,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
         playerAvatarButton.onClick.AddListener( () =>
         {
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-            GameLoader.Instance.PushScreen((int)ScreenName.PlayerInfo);
+            GameLoader.Instance.PushScreen((int)ScreenName.HomeLocation);
         } );
         bankButton.onClick.AddListener( () =>
         {
@@ -129,7 +129,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
         homeLocationButton.onClick.AddListener(() =>
         {
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-            GameLoader.Instance.PushScreen((int)ScreenName.PlayerInfo);
+            GameLoader.Instance.PushScreen((int)ScreenName.HomeLocation);
         });
         SpawnHomeLocationBtnArrow();
         booster2XButton.onClick.AddListener(() => { TryActivateBooster(0); });

@@ -62,7 +62,7 @@ public class PlayerInfoBehaviour : MonoBehaviour
         playerAvatarButton.onClick.AddListener(() =>
         {
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-            GameLoader.Instance.PushScreen((int)ScreenName.PlayerInfo);
+            GameLoader.Instance.PushScreen((int)ScreenName.HomeLocation);
         });
         bankButton.onClick.AddListener(BankButtonClicked);
         goldButtonText = bankButton.GetComponentInChildren<Text>();
@@ -70,7 +70,7 @@ public class PlayerInfoBehaviour : MonoBehaviour
         homeButton.onClick.AddListener(() =>
         {
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-            GameLoader.Instance.PushScreen((int)ScreenName.PlayerInfo);
+            GameLoader.Instance.PushScreen((int)ScreenName.HomeLocation);
         });
         locationButton.onClick.AddListener((() => { GameLoader.Instance.ClearScreenStack(); }));
         locationButton.onClick.AddListener((() => { GameLoader.Instance.LoadLocation(GameLoader.Instance.currentLocationFocus); }));
