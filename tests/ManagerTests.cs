@@ -280,6 +280,20 @@ public class ManagerTests
         Assert.Contains("walletSizeBigText: Wallet: $ 7.2K", game.Show(Item));
     }
 
+    [Fact]
+    public void TheManagersScreenTakesTapsAgainAfterItsWalletModalIsClosedOrAWalletBought()
+    {
+        TestGame game = Later(0, 50, "0:0 0:1", true, "Donut:0:1:Donuts");
+        string[] open = { "tap UICanvas/menuButton", "tap GameLoader/Screens/MenuCanvas/managersButton", "tap " + Screen + "/MyManagersButton" };
+        game.Run(open);
+        game.Run("tap " + Item + "/buyWalletButton", "tap " + BuyWallet + "/closeButton", "tap " + Screen + "/AllManagersButton",
+            "tap " + Screen + "/MyManagersButton", "tap " + Item + "/buyWalletButton", "tap " + BuyWallet + "/contentListPanel/ItemListBuyWallet(Clone)/BuyButton");
+        game.Run(open);
+        Assert.Contains("walletSizeText: Wallet: $ 4.8K", game.Show(Item));
+        Assert.DoesNotContain("takes no taps", game.Output.ToString());
+        Assert.Empty(Engine.Errors);
+    }
+
     // ---- alerts ----
 
     [Fact]

@@ -985,6 +985,8 @@ namespace Tapitalist
                     }
 
                     locationUICanvases[currentLocationFocus].SetActive(true);
+					if (ManagersCanvas.Instance != null)
+						ManagersCanvas.Instance.GetComponent<GraphicRaycaster>().enabled = true;
 				}
 				else
 				{
