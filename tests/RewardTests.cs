@@ -271,6 +271,19 @@ public class RewardTests
         Assert.Equal(reward > 0, Shown(Modals + "NewPlayerLevel"));
     }
 
+    // The HUD's bar fills toward the spending that takes the player up a level; spending past the last price stops at the
+    // last level.
+    [Theory]
+    [InlineData(1, 24, 1, 0.5f)]
+    [InlineData(58, 700000000000000000, 59, 0f)]
+    public void TheLevelBarFillsTowardTheNextLevelUpToTheLast(int level, long spent, int nowLevel, float fill)
+    {
+        Later(player: p => { p["currentPlayerLevel"] = level; p["expenditure"] = spent; });
+        Assert.Equal(nowLevel, Me.CurrentPlayerLevel);
+        Assert.Equal(fill, Host.Commands.Find("UICanvas/levelProgressBar").GetComponent<UnityEngine.UI.Image>().fillAmount, 3);
+        Assert.Empty(Engine.Errors);
+    }
+
     // ---- location stars ----
 
     [Theory]

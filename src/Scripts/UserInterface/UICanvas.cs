@@ -448,7 +448,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
 
         if (GameLoader.Instance.player.CurrentPlayerLevel + 1 != GameLoader.Instance.player.levels.Count)
         {
-            for (int i = GameLoader.Instance.player.levels.Count - 1; i >= 0 && i >= GameLoader.Instance.player.CurrentPlayerLevel && !playerUpgrade; i--)
+            for (int i = GameLoader.Instance.player.levels.Count - 2; i >= 0 && i >= GameLoader.Instance.player.CurrentPlayerLevel && !playerUpgrade; i--)
             {
                 if (GameLoader.Instance.player.Expenditure >= GameLoader.Instance.player.levels[i].price)
                 {
@@ -475,7 +475,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
     {
         if (GameLoader.Instance.player.CurrentPlayerLevel + 1 != GameLoader.Instance.player.levels.Count)
         {
-            float k = (float)GameLoader.Instance.player.Expenditure / (float)GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel + 1].price;
+            float k = (float)GameLoader.Instance.player.Expenditure / (float)GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel].price;
             levelProgressBarImage.fillAmount = k;
         }
     }

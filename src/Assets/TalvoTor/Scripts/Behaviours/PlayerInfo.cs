@@ -66,7 +66,7 @@ public sealed class PlayerWrapper: MonoBehaviour
         { 
             //If we have the required money for the next level, complete it
             //Start checking in descending order -> Checking if more than one level are completed
-            for (int i = GameLoader.Instance.player.levels.Count - 1; i >=0 && i >=GameLoader.Instance.player.CurrentPlayerLevel && !isCompleted; i--)
+            for (int i = GameLoader.Instance.player.levels.Count - 2; i >=0 && i >=GameLoader.Instance.player.CurrentPlayerLevel && !isCompleted; i--)
             {
                 if (GameLoader.Instance.player.Expenditure >= GameLoader.Instance.player.levels[i].price)
                 {
@@ -97,7 +97,7 @@ public sealed class PlayerWrapper: MonoBehaviour
         {
             var remap = 
                 (float) GameLoader.Instance.player.Expenditure /
-                (float) GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel+1].price;
+                (float) GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel].price;
             levelProgressBarImage.fillAmount = remap;
         }
     }

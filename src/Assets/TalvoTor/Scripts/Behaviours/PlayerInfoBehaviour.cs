@@ -156,7 +156,7 @@ public class PlayerInfoBehaviour : MonoBehaviour
         {
             var remap =
                     (float) GameLoader.Instance.player.Expenditure /
-                    (float) GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel + 1].price;
+                    (float) GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel].price;
                 progressImage.fillAmount = remap;
         }
     }
