@@ -80,6 +80,26 @@ public class BankTests
         Assert.Empty(Engine.Errors);
     }
 
+    // A bank made again (as a scene made again holds a new one) grants a paid pack once, and the old one, gone, is not
+    // touched when the sell-out ends.
+    [Fact]
+    public void ABankMadeAgainGrantsAPaidPackOnceAndTheOldOneIsLeftAlone()
+    {
+        TestGame game = TestGame.InCity().Run("tap UICanvas/bankButton", "tap " + Bank + "backButton");
+        GameObject old = GameLoader.Instance.scenesArray[(int)ScreenName.Bank];
+        GameObject usual = old.transform.Find("Header/usualHeader").gameObject;
+        GameLoader.Instance.scenesArray[(int)ScreenName.Bank] = UnityEngine.Object.Instantiate(old, old.transform.parent);
+        UnityEngine.Object.Destroy(old);
+        game.Run("wait 0.1", "tap UICanvas/bankButton");
+        CodelessIAPStoreListener.PayNextPurchaseForTest();
+        // [1]: the pack the new bank made; the copy of the old one's pack has no store answer wired
+        game.Run("tap " + Bank + "goldSmall/discountObject1(Clone)[1]/PurchaseButton", "wait 0.1");
+        Assert.Equal(30 + 720, GameLoader.Instance.player.Gold);
+        Assert.False(FirstSellOut.isActive);
+        Assert.False(usual.activeSelf);
+        Assert.Empty(Engine.Errors);
+    }
+
     // The saved end of a sell-out that ran: kept if near, cut to a day if far, over if past, and offered again for a
     // day once it has been over for more than four days.
     [Theory]

@@ -18,6 +18,7 @@ namespace Tapitalist {
         [SerializeField]
         private List<Text> purchaseLabels;
         private List<System.Tuple<int, int>> price = new List<System.Tuple<int, int>>();
+        private Subscription purchaseSub;
 
         private const int GOLD_MINI_VALUE = 70;
         private const int GOLD_SMALL_VALUE = 360;
@@ -28,7 +29,12 @@ namespace Tapitalist {
         private void Awake() {
             backButton.onClick.AddListener(BackButtonClicked);
             
-            EventAggregator.SuccessfullValidationProduct.Subscribe((PurchaseData buyProduct) => { ResultOfPurchasing(buyProduct); });
+            purchaseSub = EventAggregator.SuccessfullValidationProduct.Subscribe((PurchaseData buyProduct) => { ResultOfPurchasing(buyProduct); });
+        }
+
+        private void OnDestroy() {
+            purchaseSub.Unsubscribe();
+            Discount.discountEvent -= CheckDiscount;
         }
 
 		private void OnEnable() {
