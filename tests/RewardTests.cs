@@ -127,6 +127,21 @@ public class RewardTests
         Assert.Equal(!paid, Shown(BoosterModal));
     }
 
+    [Fact]
+    public void ABoosterModalMadeAgainRunsAPaidBoosterOnce()
+    {
+        TestGame game = Later().Run("tap UICanvas/booster300Percents");
+        UnityEngine.GameObject old = Host.Commands.Find(BoosterModal);
+        game.Run("tap " + BoosterModal + "closeButton");
+        UnityEngine.Object.Instantiate(old, old.transform.parent);
+        UnityEngine.Object.Destroy(old);
+        game.Run("wait 0.1", "tap UICanvas/booster300Percents");
+        CodelessIAPStoreListener.PayNextPurchaseForTest();
+        game.Run("tap " + BoosterModal + "purchaseButton");
+        Assert.InRange(GameLoader.Instance.booster300Percents.Timer, 6 * 3600 - 1, 6 * 3600);
+        Assert.Empty(Engine.Errors);
+    }
+
     // ---- free gold ----
 
     [Fact]

@@ -30,6 +30,7 @@ public class BoosterModalBase : MonoBehaviour {
     private List<Sprite> boosterSprites;
 
     private IEnumerator productRoutine;
+    private Subscription purchaseSub;
 
     private static Booster _booster;
 
@@ -52,7 +53,7 @@ public class BoosterModalBase : MonoBehaviour {
         purchaseButton.GetComponent<IAPButton>().onPurchaseComplete.RemoveAllListeners();
         purchaseButton.GetComponent<IAPButton>().onPurchaseComplete.AddListener(PurchaseCompleted);
         CodelessIAPStoreListener.productInfo += ProductInfoRecieved;
-        EventAggregator.SuccessfullValidationProduct.Subscribe((PurchaseData buyProduct) => ResultOfPurchasing(buyProduct));
+        purchaseSub = EventAggregator.SuccessfullValidationProduct.Subscribe((PurchaseData buyProduct) => ResultOfPurchasing(buyProduct));
     }
 
     public virtual void OnEnable()
@@ -73,7 +74,6 @@ public class BoosterModalBase : MonoBehaviour {
         transform.position = new Vector3(0, Camera.main.transform.position.y, 10);
         GameResources.Instance.PlaySound(GameResources.SoundsType.ModalOpened);
         transform.position = new Vector3(0, Camera.main.transform.position.y, 10);
-        GameResources.Instance.PlaySound(GameResources.SoundsType.ModalOpened);
         if (Ads.Instance.IsReady)
         {
             showAdButton.interactable = true;
@@ -204,5 +204,7 @@ public class BoosterModalBase : MonoBehaviour {
     void OnDestroy()
     {
         Ads.rewardVideoFinished -= AdsEventCompleted;
+        CodelessIAPStoreListener.productInfo -= ProductInfoRecieved;
+        purchaseSub?.Unsubscribe();
     }
 }
