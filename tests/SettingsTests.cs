@@ -3,6 +3,7 @@ using Facebook.Unity;
 using StandIn;
 using Tapitalist;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class SettingsTests
@@ -33,6 +34,17 @@ public class SettingsTests
         Assert.True(Shown(Settings + "SoundButton/Off") && Shown(Settings + "NotificationsButton/Off") && Shown(Settings + "LanguageButton/Ru"));
         Assert.Equal("ru", LocalizationController.GetCurrentLanguageCode());
         Assert.Contains("Войдите через Facebook", game.Run("tap " + Settings + "BackButton").Show(Menu));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void APromoTakenAwayIsNotWrittenByALanguageChange()
+    {
+        TestGame game = TestGame.InCity().Run("tap UICanvas/menuButton");
+        Text promo = Host.Commands.Find(Menu + "promoScript/promoText").GetComponent<Text>();
+        Object.Destroy(promo.transform.parent.gameObject);
+        game.Run("wait 0.1", "tap " + Menu + "settingsButton", "tap " + Settings + "LanguageButton");
+        Assert.StartsWith("Log in with Facebook", promo.text);
         Assert.Empty(Engine.Errors);
     }
 

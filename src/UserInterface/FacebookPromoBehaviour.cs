@@ -28,4 +28,9 @@ public class FacebookPromoBehaviour : MonoBehaviour {
 			goldIcon.anchoredPosition = new Vector2 (23.4f, -0.99f);
 		}
 	}
+
+	void OnDestroy()
+	{
+		LocalizationController.languageChanged -= SetText;
+	}
 }
