@@ -73,6 +73,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
 
     public Transform levelProgressBar;
     private Image levelProgressBarImage;
+    private Coroutine disableBalanceTextRoutine;
 
     private GameObject eventTag;
 
@@ -422,7 +423,10 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
             playerBalanceAnimatableText.gameObject.SetActive(true);
             Animator animationController = playerBalanceAnimatableText.GetComponent<Animator>();
             if (gameObject.activeSelf) {
-                StartCoroutine(DisableBalanceTextAnimation());
+                if (disableBalanceTextRoutine != null) {
+                    StopCoroutine(disableBalanceTextRoutine);
+                }
+                disableBalanceTextRoutine = StartCoroutine(DisableBalanceTextAnimation());
             }
         }
     }

@@ -16,13 +16,18 @@ public sealed class PlayerWrapper: MonoBehaviour
     [SerializeField] private Text playerBalanceAnimatableText;
     public Transform levelProgressBar;
     private Image levelProgressBarImage;
+    private Coroutine disableBalanceTextRoutine;
 
     private void BalanceChanged(object sender, Player.StringEventArgs e)
     {
         playerBalanceAnimatableText.text = "+ " + e.Value;
         playerBalanceAnimatableText.gameObject.SetActive(true);
         Animator textAnimator = playerBalanceAnimatableText.GetComponent<Animator>();
-        StartCoroutine(DisableBalanceTextAnimation());
+        if (disableBalanceTextRoutine != null)
+        {
+            StopCoroutine(disableBalanceTextRoutine);
+        }
+        disableBalanceTextRoutine = StartCoroutine(DisableBalanceTextAnimation());
     }
     
     void Start()
