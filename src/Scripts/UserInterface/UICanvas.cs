@@ -249,6 +249,8 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
 
     private void UpButtonClicked()
     {
+        if (GameLoader.Instance.currentLocationFocus >= GameLoader.Instance.gameLevels.Count - 1) return;
+
         GameLoader.Instance.currentLocationFocus++;
         Camera.main.transform.position = new Vector3(0, GameLoader.Instance.currentLocationFocus * 480, -10);
     }
@@ -546,6 +548,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
         Player.ExpenditureChanged -= UpdatePlayerLevel;
         Player.GoldChanged -= UpdatePlayerGold;
         LocalizationController.languageChanged -= UpdateLevelProgressBar;
+        GameLevel.StarsUpdated -= UpdateZeroNotification;
         Discount.discountEvent -= DeactivateFirstSellOut;
         GameLoader.Instance.booster2X.boosterActivated -= ShowBooster;
         GameLoader.Instance.boosterPercent.boosterActivated -= ShowBooster;
