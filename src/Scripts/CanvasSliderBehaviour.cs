@@ -33,7 +33,7 @@ public class CanvasSliderBehaviour : MonoBehaviour
 	private float endOpaque;
     [SerializeField]
 	private bool isTurningObjectOff;
-	private float progress;
+	private float progress = 1.0f;
 
 	private SliderStatus currentStatus = SliderStatus.idle;
 	private SliderStatus previousStatus = SliderStatus.idle;
@@ -67,7 +67,7 @@ public class CanvasSliderBehaviour : MonoBehaviour
 		if (!this.isInitialized) {
 			this.Initialize ();
 		}
-        if (currentStatus != SliderStatus.idle)
+        if (currentStatus != SliderStatus.idle && currentStatus != newStatus)
         {
             progress = Mathf.Clamp01(1.0f - progress);
             currentStatus = newStatus;
