@@ -127,6 +127,21 @@ public class RewardTests
         Assert.Equal(!paid, Shown(BoosterModal));
     }
 
+    [Fact]
+    public void ABoosterModalMadeAgainRunsAPaidBoosterOnce()
+    {
+        TestGame game = Later().Run("tap UICanvas/booster300Percents");
+        UnityEngine.GameObject old = Host.Commands.Find(BoosterModal);
+        game.Run("tap " + BoosterModal + "closeButton");
+        UnityEngine.Object.Instantiate(old, old.transform.parent);
+        UnityEngine.Object.Destroy(old);
+        game.Run("wait 0.1", "tap UICanvas/booster300Percents");
+        CodelessIAPStoreListener.PayNextPurchaseForTest();
+        game.Run("tap " + BoosterModal + "purchaseButton");
+        Assert.InRange(GameLoader.Instance.booster300Percents.Timer, 6 * 3600 - 1, 6 * 3600);
+        Assert.Empty(Engine.Errors);
+    }
+
     // ---- free gold ----
 
     [Fact]
@@ -269,6 +284,19 @@ public class RewardTests
         Assert.Equal(reward, Me.Balance);
         Assert.Equal(reward == 0 ? spent : 0, Me.Expenditure);
         Assert.Equal(reward > 0, Shown(Modals + "NewPlayerLevel"));
+    }
+
+    // The HUD's bar fills toward the spending that takes the player up a level; spending past the last price stops at the
+    // last level.
+    [Theory]
+    [InlineData(1, 24, 1, 0.5f)]
+    [InlineData(58, 700000000000000000, 59, 0f)]
+    public void TheLevelBarFillsTowardTheNextLevelUpToTheLast(int level, long spent, int nowLevel, float fill)
+    {
+        Later(player: p => { p["currentPlayerLevel"] = level; p["expenditure"] = spent; });
+        Assert.Equal(nowLevel, Me.CurrentPlayerLevel);
+        Assert.Equal(fill, Host.Commands.Find("UICanvas/levelProgressBar").GetComponent<UnityEngine.UI.Image>().fillAmount, 3);
+        Assert.Empty(Engine.Errors);
     }
 
     // ---- location stars ----

@@ -73,6 +73,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
 
     public Transform levelProgressBar;
     private Image levelProgressBarImage;
+    private Coroutine disableBalanceTextRoutine;
 
     private GameObject eventTag;
 
@@ -248,6 +249,8 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
 
     private void UpButtonClicked()
     {
+        if (GameLoader.Instance.currentLocationFocus >= GameLoader.Instance.gameLevels.Count - 1) return;
+
         GameLoader.Instance.currentLocationFocus++;
         Camera.main.transform.position = new Vector3(0, GameLoader.Instance.currentLocationFocus * 480, -10);
     }
@@ -422,7 +425,10 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
             playerBalanceAnimatableText.gameObject.SetActive(true);
             Animator animationController = playerBalanceAnimatableText.GetComponent<Animator>();
             if (gameObject.activeSelf) {
-                StartCoroutine(DisableBalanceTextAnimation());
+                if (disableBalanceTextRoutine != null) {
+                    StopCoroutine(disableBalanceTextRoutine);
+                }
+                disableBalanceTextRoutine = StartCoroutine(DisableBalanceTextAnimation());
             }
         }
     }
@@ -448,7 +454,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
 
         if (GameLoader.Instance.player.CurrentPlayerLevel + 1 != GameLoader.Instance.player.levels.Count)
         {
-            for (int i = GameLoader.Instance.player.levels.Count - 1; i >= 0 && i >= GameLoader.Instance.player.CurrentPlayerLevel && !playerUpgrade; i--)
+            for (int i = GameLoader.Instance.player.levels.Count - 2; i >= 0 && i >= GameLoader.Instance.player.CurrentPlayerLevel && !playerUpgrade; i--)
             {
                 if (GameLoader.Instance.player.Expenditure >= GameLoader.Instance.player.levels[i].price)
                 {
@@ -475,7 +481,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
     {
         if (GameLoader.Instance.player.CurrentPlayerLevel + 1 != GameLoader.Instance.player.levels.Count)
         {
-            float k = (float)GameLoader.Instance.player.Expenditure / (float)GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel + 1].price;
+            float k = (float)GameLoader.Instance.player.Expenditure / (float)GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel].price;
             levelProgressBarImage.fillAmount = k;
         }
     }
@@ -542,6 +548,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
         Player.ExpenditureChanged -= UpdatePlayerLevel;
         Player.GoldChanged -= UpdatePlayerGold;
         LocalizationController.languageChanged -= UpdateLevelProgressBar;
+        GameLevel.StarsUpdated -= UpdateZeroNotification;
         Discount.discountEvent -= DeactivateFirstSellOut;
         GameLoader.Instance.booster2X.boosterActivated -= ShowBooster;
         GameLoader.Instance.boosterPercent.boosterActivated -= ShowBooster;
