@@ -294,6 +294,18 @@ public class ManagerTests
         Assert.Empty(Engine.Errors);
     }
 
+    // Another modal up (the full wallet) leaves the screen taking taps: each tap on assign asks for a business once.
+    [Fact]
+    public void EachTapOnAssignUnderAnotherModalQueuesOneBusinessChoice()
+    {
+        TestGame game = Later(0, 0, "0:0 1:1", true, "Donut:1000:1:CarWash");
+        game.Run("tap UICanvas/menuButton", "tap GameLoader/Screens/MenuCanvas/managersButton", "tap " + Screen + "/MyManagersButton", "wait 8");
+        Assert.Equal(ModalName.FullWallet, GameLoader.Instance.modalsQueue.First.Value);
+
+        game.Run("tap " + Item + "/assignManagerButton", "tap " + Item + "/assignManagerButton", "tap " + Item + "/assignManagerButton");
+        Assert.Equal(1 + 3, GameLoader.Instance.modalsQueue.Count); // the full wallet, then one business choice a tap
+    }
+
     // ---- alerts ----
 
     [Fact]

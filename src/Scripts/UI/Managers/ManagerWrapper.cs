@@ -29,7 +29,8 @@ public class ManagerWrapper : MonoBehaviour
 
     public void SetBusiness(bool isReassign)
     {
-        ManagerPurchased();
+        if (!isReassign)
+            ManagerPurchased();
         ManagersCanvas.Instance.managerName = _manager.name;
         GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
         if (ManagersCanvas.isCameFromBusiness && !isReassign)
