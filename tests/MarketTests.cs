@@ -87,4 +87,15 @@ public class MarketTests
         Assert.NotNull(Host.Commands.Find(Modals + "BuyBusinessModal1"));
         Assert.Empty(Engine.Errors);
     }
+
+    // The trailer and a tile fly to the home button together: the trailer's landing still counts as a trailer.
+    [Fact]
+    public void ATrailerBoughtWithATileRightAfterItStillShowsTheSecondCondition()
+    {
+        MarketFromPizzeria(1000, 30).Run("tap " + Content + "SectionPanel(Clone)/StuffButton(Clone)[1]", "tap " + Market + "tilesButton",
+            "tap " + Content + "SectionPanel(Clone)/StuffButton(Clone)[1]", "wait 1");
+
+        Assert.Equal(PurchseStatus.purchased, GameLoader.Instance.stuff[703].purchased);
+        Assert.NotNull(Host.Commands.Find(Modals + "secondConditionalModal"));
+    }
 }

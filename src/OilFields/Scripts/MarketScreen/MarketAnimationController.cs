@@ -11,6 +11,7 @@ public class StuffButtonAmimation
     public Vector3 startPosition;
     public Vector2 startScale;
     public float progress;
+    public Stuff.Category category;
 }
 
 public class MarketAnimationController : MonoBehaviour
@@ -21,7 +22,6 @@ public class MarketAnimationController : MonoBehaviour
     private static readonly Vector3 minTargetScale = new Vector3(0.2f, 0.2f, 0.2f);
     private RectTransform thisTransform;
     private bool isInitialized;
-    private Stuff.Category stuffCategory;
     private List<StuffButtonAmimation> buttonsList = new List<StuffButtonAmimation>();
     private float speedCoeff = 3;
 
@@ -58,7 +58,7 @@ public class MarketAnimationController : MonoBehaviour
     public void GetButton(GameObject button, Stuff.Category category)
     {
         StuffButtonAmimation animable = new StuffButtonAmimation();
-        stuffCategory = category;
+        animable.category = category;
         animable.animObject = button.GetComponent <RectTransform>();
         animable.animObject.SetParent(thisTransform);
         animable.imageRect = Instantiate(animable.animObject.Find("StuffImage"), animable.animObject).GetComponent<RectTransform>();
@@ -106,7 +106,7 @@ public class MarketAnimationController : MonoBehaviour
                     Destroy(buttonsList[i].animObject.gameObject);
                     if(stuffPurchased != null)
                     {
-                        stuffPurchased(stuffCategory);
+                        stuffPurchased(buttonsList[i].category);
                     }
                     buttonsList.RemoveAt(i);
                 }
