@@ -18,7 +18,7 @@ public class NotificationsBehaviour : MonoBehaviour {
 	}
 
 	public void Initialize(){
-		if(isInitialized) {
+		if(isInitialized || ManagerNotifications.instance == null || ZeroNotifications.instance == null || TreasureNotifications.instance == null) {
 			return;
 		}
 		

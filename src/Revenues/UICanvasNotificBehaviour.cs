@@ -11,7 +11,7 @@ public class UICanvasNotificBehaviour : MonoBehaviour {
 	}
 
 	public void Initialize(){
-		if(isInitialized){
+		if(isInitialized || (typeOfNotification == NotificationsBehaviour.TypeOfNotification.treasures ? TreasureNotifications.instance == null : ManagerNotifications.instance == null || ZeroNotifications.instance == null)){
 			return;
 		}
 		
