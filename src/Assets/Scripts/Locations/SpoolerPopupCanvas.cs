@@ -59,6 +59,10 @@ public class ManagerPopupCanvas : MonoBehaviour {
     private System.Collections.Generic.List<GameObject> busList;
     private void Update() {
         if (Input.GetMouseButtonDown(0)) {
+            busList.Clear();
+            foreach (Transform child in selectBusinessPanel.transform) {
+                busList.Add(child.gameObject);
+            }
             int i = 0;
             foreach (GameObject bus in busList) {
                 if (EventSystem.current.currentSelectedGameObject != bus) {
