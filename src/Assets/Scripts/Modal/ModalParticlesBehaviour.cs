@@ -92,10 +92,10 @@ public class ModalParticlesBehaviour : MonoBehaviour
         switch(particlesTargert)
         {
             case ModalParticlesData.ParticlesTargertTransform.Cash:
-                sizeCoeff = GOLD_SIZE_COEFF;
+                sizeCoeff = MONEY_SIZE_COEFF;
                 break;
             case ModalParticlesData.ParticlesTargertTransform.Gold:
-                sizeCoeff = MONEY_SIZE_COEFF;
+                sizeCoeff = GOLD_SIZE_COEFF;
                 break;
         }
     }

@@ -18,6 +18,7 @@ public class SellStuff : MonoBehaviour {
 	}
 
 	void OnEnable () {
+		_playSound = true;
 		transform.position = new Vector3(0f, 0f, -5f);
 	
 		stuff = UIHomeLocation.Instance.currentStuffSignal;

@@ -47,6 +47,7 @@ public class FreeGold : MonoBehaviour
 
     void OnEnable()
     {
+        _playCloseSound = true;
         fadingScript.ResetGroups();
         goldAmount.text = 4.ToString();
         bubbleText.text = string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue("freeGold_Text"),

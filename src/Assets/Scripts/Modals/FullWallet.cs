@@ -23,6 +23,7 @@ public class FullWallet : MonoBehaviour
 
     void OnEnable()
     {
+        _playSound = true;
         transform.position = new Vector3(0f, Camera.main.transform.position.y, 10f);
         business = Tapitalist.GameLoader.Instance.currentBusinessSignal;
         bubbleText.text = string.Format(LanguageManager.Instance.GetTextValue("fullWallet_Text"),

@@ -6,6 +6,7 @@ public class RateGameModal : MonoBehaviour
 {
 	[SerializeField] private Button[] starButtons;
 	[SerializeField] private Button closeButton;
+	private bool isRated;
 
 	private void Awake()
 	{
@@ -20,6 +21,7 @@ public class RateGameModal : MonoBehaviour
 
 	private void OnEnable()
 	{
+		isRated = false;
 		for (int i = 0; i < starButtons.Length; i++)
 		{
 			starButtons[i].image.color = Color.white;
@@ -36,6 +38,11 @@ public class RateGameModal : MonoBehaviour
 
 	private void StarClicked(int rating)
 	{
+		if (isRated)
+		{
+			return;
+		}
+		isRated = true;
 		GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
 		GameAnalytics.Instance.SendRatingInfo(Tapitalist.GameLoader.Instance.currentLocationFocus, rating);
 		StartCoroutine(PlayStarsAnimation(rating));
