@@ -99,6 +99,16 @@ public class ScreenTests
         Assert.Equal((int)ScreenName.Locations, GameLoader.Instance.scenesStack.Peek());
         Assert.Contains("UICanvas/balanceText: $ 1K", game.Show("UICanvas"));
         Assert.Empty(StandIn.Engine.Errors);
+
+        // The city scene, loaded again, brings its own loader: it goes at the end of the frame and starts nothing.
+        GameLoader loader = GameLoader.Instance;
+        int records = StandIn.Engine.Records.Count;
+        new UnityEngine.GameObject("GameLoader").AddComponent<GameLoader>();
+        StandIn.Engine.FlushDestroyed();
+        game.Run("wait 1");
+        Assert.Same(loader, GameLoader.Instance);
+        Assert.DoesNotContain(StandIn.Engine.Records.Skip(records), r => r.Contains("PlayerLevel"));
+        Assert.Empty(StandIn.Engine.Errors);
     }
 
     [Fact]

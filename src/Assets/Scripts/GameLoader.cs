@@ -164,6 +164,9 @@ namespace Tapitalist
 
 		void OnEnable()
 		{
+			if (_instance != this)
+				return;
+
 			scenesStack.Push((int)ScreenName.Locations);
 
 			if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
