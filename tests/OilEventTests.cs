@@ -225,7 +225,7 @@ public class OilEventTests
         game.Run("tap EventUICanvas/MainFooter/BoosterPercentButton", "tap GameLoader/ModalManager/Booster2XFaster/showAdButton");
         Assert.True(Event.boosterPercent.IsActive);
         game.Run("tap " + UI + "0/MainButton");
-        Assert.Equal(20, Event.oilAmount);                                                       // twice the 10
+        Assert.Equal(15, Event.oilAmount);                                                       // half again the 10
 
         game.Run("tap EventUICanvas/MainFooter/Booster300PercentsButton", "tap GameLoader/ModalManager/Booster2XFaster/buyGoldButton");
         Assert.False(Event.booster300Percents.IsActive);                                         // 30 gold, 5 held: the bank

@@ -60,7 +60,7 @@ public class RewardTests
         game.Run("tap UICanvas/booster2XButton", "tap " + BoosterModal + "buyGoldButton");
         Assert.Equal(30, Me.Gold);
         game.Run("tap UICanvas/boosterRewardButton");
-        Assert.Contains("descriptionText: +100% income", game.Show(BoosterModal));
+        Assert.Contains("descriptionText: +50% income", game.Show(BoosterModal));
         game.Run("tap " + BoosterModal + "showAdButton");
         game.Run("tap UICanvas/booster300Percents");
         Assert.False(Shown(BoosterModal + "showAdButton"));
@@ -75,13 +75,16 @@ public class RewardTests
         Assert.Empty(Engine.Errors);
     }
 
+    // The hotdog at level 11 earns $4 a tap: +50% and +300%, as the welcome-back reward counts them.
     [Theory]
-    [InlineData(0, 0, 1)]
-    [InlineData(600, 0, 2)]
-    [InlineData(600, 600, 5)]
+    [InlineData(0, 0, 4)]
+    [InlineData(600, 0, 6)]
+    [InlineData(600, 600, 22)]
     public void RunningBoostersMultiplyATapsIncome(int percentTimer, int threeHundredTimer, long income)
     {
-        TestGame game = Later(levels: l => { l["boosterRewardTimer"] = percentTimer; l["boosterPurseTimer"] = threeHundredTimer; });
+        TestGame game = Later(levels: l => { l["boosterRewardTimer"] = percentTimer; l["boosterPurseTimer"] = threeHundredTimer;
+            l["gameLevels"][0]["businesses"][0]["currentLevel"] = 10; });
+        Assert.Contains("ProfitText_BIG: $" + income, game.Show(Hotdog + "UIPanel"));
         game.Run("tap " + Hotdog + "MainButton");
         Assert.Equal(income, Me.Balance);
     }

@@ -173,9 +173,9 @@ namespace Tapitalist
 		{
 			get 
 			{
-				if (GameLoader.Instance.booster300Percents.IsActive && GameLoader.Instance.boosterPercent.IsActive) return 5f;
+				if (GameLoader.Instance.booster300Percents.IsActive && GameLoader.Instance.boosterPercent.IsActive) return 5.5f;
 				if (GameLoader.Instance.booster300Percents.IsActive) return 4f;
-				if (GameLoader.Instance.boosterPercent.IsActive) return 2f;
+				if (GameLoader.Instance.boosterPercent.IsActive) return 1.5f;
 				return 1f;
 			}
 		}

@@ -30,7 +30,7 @@ namespace OilEvent
             {
                 if (OilEventController.instance.booster300Percents.IsActive && OilEventController.instance.boosterPercent.IsActive)
                 {
-                    return 5;
+                    return 5.5f;
                 }
                 else if (OilEventController.instance.booster300Percents.IsActive)
                 {
@@ -38,7 +38,7 @@ namespace OilEvent
                 }
                 else if (OilEventController.instance.boosterPercent.IsActive)
                 {
-                    return 2;
+                    return 1.5f;
                 }
                 return 1;
             }

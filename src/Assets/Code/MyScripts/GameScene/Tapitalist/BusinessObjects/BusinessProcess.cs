@@ -42,7 +42,7 @@ public class BusinessProcess
             }
             if (GameLoader.Instance.booster300Percents.IsActive && GameLoader.Instance.boosterPercent.IsActive)
             {
-                return 5;
+                return 5.5f;
             }
             else if (GameLoader.Instance.booster300Percents.IsActive)
             {
@@ -50,7 +50,7 @@ public class BusinessProcess
             }
             else if (GameLoader.Instance.boosterPercent.IsActive)
             {
-                return 2;
+                return 1.5f;
             }
             return 1;
         }
