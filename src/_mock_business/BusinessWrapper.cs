@@ -364,10 +364,9 @@ namespace Tapitalist
 			{
 				cashParticleSystem = activated.Find ("cashAnimation").GetComponent<ParticleSystem>();
 				cashParticleSystem.Stop();
-
+				cashParticlesInitialPosition = cashParticleSystem.transform.localPosition;
+				cashParticlesInitialRotation = cashParticleSystem.transform.localRotation;
 			}
-			cashParticlesInitialPosition = cashParticleSystem.transform.localPosition;
-			cashParticlesInitialRotation = cashParticleSystem.transform.localRotation;
 			cashParticlesManagerPosition = transform.InverseTransformPoint(managerButton.transform.position);
 			cashParticlesManagerPosition.z = -50;
 
@@ -557,9 +556,11 @@ namespace Tapitalist
 					GameResources.Instance.PlaySound(GameResources.SoundsType.BucksAdded);
 					if (manager.moneyBox != 0) {
 						thisAnimation.Play ();
-						cashParticleSystem.transform.localPosition = cashParticlesManagerPosition;
-						cashParticleSystem.transform.localRotation = Quaternion.identity;
-						cashParticleSystem.Play();
+						if (cashParticleSystem != null) {
+							cashParticleSystem.transform.localPosition = cashParticlesManagerPosition;
+							cashParticleSystem.transform.localRotation = Quaternion.identity;
+							cashParticleSystem.Play();
+						}
 					}
 					managerWallet.GetComponent<Image>().sprite = GameResources.Instance.managerWalletSprite[0];
 					manager.moneyBox = 0;
@@ -594,13 +595,14 @@ namespace Tapitalist
 					
 						accelerateProfitGoldButton.gameObject.SetActive(false); 
 					}
+					Tick -= (TimerExpired);
 					Tick += (TimerExpired);
 					GameResources.Instance.PlaySound(GameResources.SoundsType.BucksAdded);
 					business.businessProcess.BusinessClicked();
 					business.tapped = 1;
 					thisAnimation.Play();
 
-					if (!business.HasManager) {
+					if (!business.HasManager && cashParticleSystem != null) {
 						cashParticleSystem.transform.localPosition = cashParticlesInitialPosition;
 						cashParticleSystem.transform.localRotation = cashParticlesInitialRotation;
 						cashParticleSystem.Play ();
@@ -1301,11 +1303,12 @@ namespace Tapitalist
 			    UpdateIncomeText(false);
 				if (!business.HasManager)
 				{
+					Tick -= (TimerExpired);
 					Tick += (TimerExpired);
 				}
 				business.tapped = 1;
 				thisAnimation.Play();
-				cashParticleSystem.Play();
+				if (cashParticleSystem != null) cashParticleSystem.Play();
 				managerTimerText.gameObject.SetActive(true);
 
 					managerButtonAnimator.SetBool (managerButtonAnimator_animLoopBoolId, false);
