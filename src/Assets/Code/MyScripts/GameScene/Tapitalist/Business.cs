@@ -225,7 +225,7 @@ namespace Tapitalist
                     GameLoader.Instance.managers[managerName].moneyBox = Math.Min(GameLoader.Instance.managers[managerName].capacity,
                         GameLoader.Instance.managers[managerName].moneyBox);
                     if (rewardCount > 0) {
-                        this.timer = Mathf.Abs(timePassed - rewardCount * waitingTimeForProfit);
+                        this.timer = waitingTimeForProfit - Mathf.Abs(timePassed - rewardCount * waitingTimeForProfit);
                     }
                 } else {
                     if (this.state >= State.Level1) {
@@ -238,6 +238,7 @@ namespace Tapitalist
                             GameLoader.Instance.busRetrieverScript.GetBusinessWrapperByName(this.name) == null ||
                              UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "homeLocation")
                         {
+                            this.timer = 0;
                             return;
                         }
                         GameLoader.Instance.busRetrieverScript.GetBusinessWrapperByName(this.name).ActivateState(this.state, true, false, false);

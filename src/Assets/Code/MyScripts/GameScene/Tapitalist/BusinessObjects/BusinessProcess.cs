@@ -14,7 +14,7 @@ public class BusinessProcess
     public BusinessProcess(Business business, DateTime previousDateTime)
     {
         this.business = business;
-        previousDateTime = DateTime.Now;
+        this.previousDateTime = previousDateTime;
         business.SetBusinessProcess(this);
 
         GameLoader.Instance.booster2X.boosterStatus += HandleBoosterEvents;
