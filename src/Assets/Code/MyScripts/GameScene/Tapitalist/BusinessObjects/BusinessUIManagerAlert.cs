@@ -15,6 +15,7 @@ public class BusinessUIManagerAlert : IDisposable
     
     GameObject alertIco;
     Business business;
+    bool isDisposed;
 
     public BusinessUIManagerAlert(Business business, Transform parentTransform, Transform businessTransform)
     {
@@ -50,6 +51,9 @@ public class BusinessUIManagerAlert : IDisposable
     private IEnumerator SubscribeToEventRoutine() {
         while (ManagerNotifications.instance == null) {
             yield return null;
+        }
+        if (isDisposed) {
+            yield break;
         }
         ManagerNotifications.instance.raiseLocalNotification += RaiseLocalNotificationHandler;
     }
@@ -115,6 +119,11 @@ public class BusinessUIManagerAlert : IDisposable
 
     public void Dispose()
     {
+        isDisposed = true;
+        if (ManagerNotifications.instance == null)
+        {
+            return;
+        }
         ManagerNotifications.instance.raiseLocalNotification -= RaiseLocalNotificationHandler;
         ManagerNotifications.instance.raiseNotification -= RaiseNotificationHandler;
     }
