@@ -412,7 +412,7 @@ namespace Tapitalist
 				}
 			}
 
-			if (_lastDateTime.Day != DateTime.Now.Day)
+			if (_lastDateTime.Date != DateTime.Now.Date)
 			{
 				player.freeGold.adsWatchedCount = 0;
 			}
@@ -1245,12 +1245,12 @@ namespace Tapitalist
 			if (TutorialManager.Instance.Step == TutorialManager.TutorialStep.Zero)
 			{ return false; }
 
-			if (DateTime.Now.AddDays(-1).Day == dateTime.Day)
+			if (DateTime.Now.AddDays(-1).Date == dateTime.Date)
 			{
 				daysInSequence += 1;
 				return true;
 			}
-			else if (DateTime.Now.Day != dateTime.Day)
+			else if (DateTime.Now.Date != dateTime.Date)
 			{
 				daysInSequence = 1;
 				return true;
