@@ -76,15 +76,12 @@ public class GameAnalytics : MonoBehaviour
 
     private IEnumerator SendFirstPlayerInfo()
     {
-        if (PlayerPrefs.GetInt(FIRST_SEND_SAVE, 0) == 0) 
-        {
-            PlayerPrefs.SetInt(FIRST_SEND_SAVE, 1);
-        }
-        else
+        if (PlayerPrefs.GetInt(FIRST_SEND_SAVE, 0) != 0) 
         {
             yield break;
         }
         yield return new WaitUntil(() => Tapitalist.GameLoader.Instance != null);
+        PlayerPrefs.SetInt(FIRST_SEND_SAVE, 1);
 
         UpdatePlayerLevelInfo(null, null);
         SendZeroStep();
