@@ -408,8 +408,8 @@ namespace OilEvent
         public void SaveData()
         {
             tempNode["LastDateTime"][0] = System.DateTime.Now.ToString();
-            tempNode["Resources"]["oil"] = (float)_oilAmount;
-            tempNode["Resources"]["gas"] = (float)_gasAmount;
+            tempNode["Resources"]["oil"] = _oilAmount;
+            tempNode["Resources"]["gas"] = _gasAmount;
 
             for (int i = 0; i < businessList.Count; i++)
             {
@@ -417,7 +417,7 @@ namespace OilEvent
                 tempNode["Business"][i]["currentLevel"] = businessList[i].currentLevel;
                 tempNode["Business"][i]["backsPaid"] = businessList[i].backsPaid;
                 tempNode["Business"][i]["goldPaid"] = businessList[i].goldPaid;
-                tempNode["Business"][i]["moneyCurrentLevel"] = (float)businessList[i].moneyCurrentLevel;
+                tempNode["Business"][i]["moneyCurrentLevel"] = businessList[i].moneyCurrentLevel;
                 tempNode["Business"][i]["timer"] = businessList[i].timer;
                 tempNode["Business"][i]["manager"] = businessList[i].HasManager ? businessList[i].managerName.ToString() : "none";
                 tempNode["Business"][i]["hide"] = businessList[i].hidePanel;
