@@ -129,7 +129,7 @@ public class Treasure
         // Генерируем случайную награду 
         var currentProbabilities = ListOfProbabilities.GetCurrentProbabilities();
         ListOfProbabilities.IncreaseTempDrawCount();
-        var rndAmount = UnityEngine.Random.Range(1, 101);
+        var rndAmount = UnityEngine.Random.Range(0, 100);
 
         if (rndAmount < currentProbabilities.bucks)
         {
