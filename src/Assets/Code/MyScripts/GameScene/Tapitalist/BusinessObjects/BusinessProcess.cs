@@ -14,7 +14,7 @@ public class BusinessProcess
     public BusinessProcess(Business business, DateTime previousDateTime)
     {
         this.business = business;
-        previousDateTime = DateTime.Now;
+        this.previousDateTime = previousDateTime;
         business.SetBusinessProcess(this);
 
         GameLoader.Instance.booster2X.boosterStatus += HandleBoosterEvents;
@@ -42,7 +42,7 @@ public class BusinessProcess
             }
             if (GameLoader.Instance.booster300Percents.IsActive && GameLoader.Instance.boosterPercent.IsActive)
             {
-                return 5;
+                return 5.5f;
             }
             else if (GameLoader.Instance.booster300Percents.IsActive)
             {
@@ -50,7 +50,7 @@ public class BusinessProcess
             }
             else if (GameLoader.Instance.boosterPercent.IsActive)
             {
-                return 2;
+                return 1.5f;
             }
             return 1;
         }
