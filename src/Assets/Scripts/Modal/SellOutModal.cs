@@ -48,6 +48,7 @@ public class SellOutModal : MonoBehaviour
 
 	private IEnumerator productRoutine;
 	private SellOutController.TypesOfSellOut currentSellOut;
+	private Subscription purchaseSub;
 
 	void Awake()
 	{
@@ -57,7 +58,7 @@ public class SellOutModal : MonoBehaviour
 		buyBtn.onPurchaseComplete.AddListener(PurchaseCompleted);
 
 		CodelessIAPStoreListener.productInfo += ProductInfoRecieved;
-		EventAggregator.SuccessfullValidationProduct.Subscribe(buyProduct =>
+		purchaseSub = EventAggregator.SuccessfullValidationProduct.Subscribe(buyProduct =>
 		{
 			ResultOfPurchasing(buyProduct);
 		});
@@ -200,6 +201,12 @@ public class SellOutModal : MonoBehaviour
 			StopCoroutine(productRoutine);
 			productRoutine = null;
 		}
+	}
+
+	private void OnDestroy()
+	{
+		CodelessIAPStoreListener.productInfo -= ProductInfoRecieved;
+		purchaseSub.Unsubscribe();
 	}
 }
 

@@ -155,6 +155,7 @@ public class EventModalBehaviour : MonoBehaviour
 
     void OnDestroy()
     {
+        CodelessIAPStoreListener.productInfo -= ProductInfoRecieved;
         purchaseSub.Unsubscribe();
     }
 }
