@@ -124,6 +124,19 @@ public class TutorialTests
         Assert.Empty(Engine.Errors);
     }
 
+    // The swipe is taught by the second bubble: a drag while the first one shows opens no later bubble.
+    [Fact]
+    public void ADragBeforeNextInTheSecondLocationLessonKeepsItsBubblesInOrder()
+    {
+        TestGame game = AtStep(Step.TeachToBuyBooster50Percents, 0, 30).Run("wait 3");
+        Play(game, Walk[Index(Step.Booster2X)]).Run("drag 540 1700 540 300", "wait 2");
+        Assert.NotNull(Commands.Find(Window(Step.Walkthrough_2_1) + "/step0"));
+        Assert.Null(Commands.Find(Window(Step.Walkthrough_2_1) + "/step2"));
+        Play(game, Walk[Index(Step.Walkthrough_2_1)]);
+        Assert.Equal(Business.State.Level1, GameLoader.Instance.businesses[Business.Name.CarPress].state);
+        Assert.Empty(Engine.Errors);
+    }
+
     private static UnityEngine.Vector3? Hint()
     {
         UnityEngine.GameObject click = Commands.Find("GameLoader/Tutorial/tutorClick(Clone)");

@@ -136,7 +136,6 @@ public class TutorialStep7 : MonoBehaviour
         grayAnimation.Play();
 
         int locationToMove = 0;
-        isSwiping = true;
 
         Tapitalist.GameLoader.Instance.LoadLocation(locationToMove);
         transform.parent.position = new Vector3(0, locationToMove * 480, 30);
@@ -150,6 +149,7 @@ public class TutorialStep7 : MonoBehaviour
     {
         step0.SetActive(false);
         step1.SetActive(true);
+        isSwiping = true;
     }
     #endregion
 
