@@ -33,8 +33,8 @@ namespace Host
                     Tap(rest);
                     break;
                 case "drag":
-                    float[] p = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
-                    if (p.Length != 4)
+                    float[] p = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(s => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : float.NaN).ToArray();
+                    if (p.Length != 4 || p.Any(float.IsNaN))
                         output.WriteLine("usage: drag X1 Y1 X2 Y2");
                     else
                         Drag(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]));
@@ -47,7 +47,10 @@ namespace Host
                         Hold(rest.Substring(0, space), seconds);
                     break;
                 case "wait":
-                    Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture));
+                    if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out float time))
+                        output.WriteLine("usage: wait SECONDS");
+                    else
+                        Engine.Run(time);
                     break;
                 case "show":
                     Show(rest);

@@ -33,6 +33,19 @@ public class StartTests
     }
 }
 
+public class CommandTests
+{
+    // A mistyped number prints the command's usage, and the session goes on.
+    [Fact]
+    public void AMistypedNumberPrintsTheUsageAndTheGameGoesOn()
+    {
+        TestGame game = new TestGame().Run("wait", "wait five", "drag 540 1700 x 300", "wait 5");
+        Assert.Equal(2, game.Output.ToString().Split("usage: wait SECONDS").Length - 1);
+        Assert.Contains("usage: drag X1 Y1 X2 Y2", game.Output.ToString());
+        Assert.NotNull(Host.Commands.Find("IntroComics/mainButton"));
+    }
+}
+
 public class SaveTests
 {
     private const string Hotdog = "GameLoader/Locations/Pool1/Businesses/LocationUICanvas/UI0/MainButton";
