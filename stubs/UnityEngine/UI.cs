@@ -98,6 +98,27 @@ namespace UnityEngine.EventSystems
             currentSelectedGameObject = selected;
             overUI = selected != null && selected.GetComponentInParent<UI.GraphicRaycaster>() != null;
         }
+
+        /// <summary>The UI under a screen position: nothing is drawn here, so it is the object of the host's tap while that lands on UI.</summary>
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            if (overUI)
+                raycastResults.Add(new RaycastResult());
+        }
+    }
+
+    public class PointerEventData
+    {
+        public Vector2 position { get; set; }
+
+        public PointerEventData(EventSystem eventSystem)
+        {
+        }
+    }
+
+    public struct RaycastResult
+    {
     }
 }
 

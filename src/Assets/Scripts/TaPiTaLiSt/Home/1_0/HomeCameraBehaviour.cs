@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -45,7 +46,9 @@ public class HomeCameraBehaviour : MonoBehaviour {
     }
 
     public static bool CheckUIObjectsInPosition (Vector3 screenPosition) {
-        return EventSystem.current.IsPointerOverGameObject();
+        List<RaycastResult> results = new List<RaycastResult>();
+        EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = screenPosition }, results);
+        return results.Count > 0;
     }
 
     void LateUpdate () {
