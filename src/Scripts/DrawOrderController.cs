@@ -18,6 +18,18 @@ public class DrawOrderController : MonoBehaviour
         int i = newObject.GetPosition().I;
         int j = newObject.GetPosition().J;
         int height = newObject.GetHeight();
+        dictOfLists.Remove(newObject);
+        foreach (Structures.Position position in new List<Structures.Position>(objectsList.Keys))
+        {
+            if (objectsList[position] == newObject)
+            {
+                objectsList.Remove(position);
+            }
+        }
+        if (!isAdded)
+        {
+            return;
+        }
         for (int l = 0; l < lenght; l++)
         {
             for (int m = 0; m < width; m++)
