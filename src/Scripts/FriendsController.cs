@@ -46,6 +46,7 @@ public class FriendsController : MonoBehaviour
 		for (int i = friendsObjects.Count - 1; i >= 0; --i) {
 			Destroy (friendsObjects[i]);
 		}
+		friendsObjects.Clear ();
 		currentFriend = string.Empty;
 		ClearMainLocation (false);
 	}
