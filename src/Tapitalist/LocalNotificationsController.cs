@@ -39,7 +39,7 @@ public class LocalNotificationsController : MonoBehaviour {
 	{
 		if (PlayerPrefs.HasKey(OldAndroidNotificationsKey))
 		{
-			List<int> ids = PlayerPrefs.GetString("AndroidNotificationIdList")
+			List<int> ids = PlayerPrefs.GetString(OldAndroidNotificationsKey)
 				.Split('|')
 				.Where(i => i != string.Empty)
 				.Select(int.Parse)
