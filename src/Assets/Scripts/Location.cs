@@ -89,7 +89,7 @@ public class Location : MonoBehaviour
 
     private void OnBecameVisible()
     {
-        locationUI.SetActive(true);
+        locationUI.SetActive(_locationIndex != LocationsController.Locations.sixthLocation);
     }
 
     private void OnBecameInvisible()
