@@ -108,7 +108,7 @@ public class TutorialClickController : MonoBehaviour
         {
             targetBusiness = GameLoader.Instance.businesses[firstLocationBusNames[4]];
         }
-        else if (IsShowClickOnSecondLocation())
+        else if (targetBusiness == null && IsShowClickOnSecondLocation())
         {
             targetBusiness = GameLoader.Instance.businesses[secondLocationBusNames[1]];
         }
