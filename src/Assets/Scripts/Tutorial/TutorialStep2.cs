@@ -90,7 +90,7 @@ public class TutorialStep2 : MonoBehaviour {
 		step1.SetActive(true);
 
 		ModalManager.Instance.Show(ModalName.BuyBusinessModal3, true);
-		buyBacksButton.GetComponentInChildren<Text>().text = SmartLocalization.LanguageManager.Instance.GetTextValue("payCash") + "\n" + business.openingPriceBacks.ToString() + " $";
+		buyBacksButton.GetComponentInChildren<Text>().text = SmartLocalization.LanguageManager.Instance.GetTextValue("payCash") + "\n" + MyUtils.FormatMoney(business.openingPriceBacks) + " $";
 		buyBacksButton.onClick.AddListener(BuyBucksButtonClicked);
 		grayAnimation.Play();
 	}
