@@ -324,6 +324,10 @@ public class TouchCamera : MonoBehaviour
             StopCoroutine(movingRoutine);
             movingRoutine = null;
             dragging = false;
+            if (LocationLoadingNotification.instance != null)
+            {
+                LocationLoadingNotification.instance.Hide();
+            }
         }
     }
 
