@@ -429,6 +429,7 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material material = new Material(new Shader { name = "Sprites/Default" });
+        public Material sharedMaterial { get { return material; } }
         public int sortingOrder;
         public string sortingLayerName = "Default";
     }

@@ -529,7 +529,7 @@ public class BusinessParts : IDisposable
         Material newMaterial = null;
         if (materialAction == MaterialActions.none)
         {
-            if(GameResources.Instance.defaultSpriteMaterial.shader.name == backRenderer.material.shader.name)
+            if(GameResources.Instance.defaultSpriteMaterial.shader.name == backRenderer.sharedMaterial.shader.name)
                 return; //if already right mat
             newMaterial = GameResources.Instance.defaultSpriteMaterial;
         }
@@ -537,7 +537,7 @@ public class BusinessParts : IDisposable
             newMaterial = GameResources.Instance.defaultSpriteMaterial;
         else if (materialAction == MaterialActions.changeToGray)
             newMaterial = GameResources.Instance.grayScaleMaterial;
-        if (newMaterial.shader.name == backRenderer.material.shader.name)
+        if (newMaterial.shader.name == backRenderer.sharedMaterial.shader.name)
             return; //if already right mat
 
 
