@@ -608,32 +608,32 @@ namespace OilEvent
         {
             double timeLeft = MyUtils.ToUnixTime(System.DateTime.Now) - lastSeen;
 
-            double leftTime300Percent = GameLoader.GetMinDouble(boosterPercent.Timer, timeLeft);
-            double leftTime100Percent = GameLoader.GetMinDouble(booster300Percents.Timer, timeLeft);
+            double leftTime100Percent = GameLoader.GetMinDouble(boosterPercent.Timer, timeLeft);
+            double leftTime300Percent = GameLoader.GetMinDouble(booster300Percents.Timer, timeLeft);
             double leftTime2X = GameLoader.GetMinDouble(booster2X.Timer, timeLeft);
 
             List<TimePassedCoeff> timeCoeffList = new List<TimePassedCoeff>();
 
-            double minTime = GameLoader.GetMinDouble(leftTime300Percent, leftTime100Percent);
-            if (leftTime300Percent > 0 && leftTime100Percent > 0)
+            double minTime = GameLoader.GetMinDouble(leftTime100Percent, leftTime300Percent);
+            if (leftTime100Percent > 0 && leftTime300Percent > 0)
             {
                 timeLeft -= minTime;
-                leftTime300Percent = GameLoader.GetMaxDouble(-1, leftTime300Percent - minTime);
                 leftTime100Percent = GameLoader.GetMaxDouble(-1, leftTime100Percent - minTime);
+                leftTime300Percent = GameLoader.GetMaxDouble(-1, leftTime300Percent - minTime);
 
                 CalculateBoosterCoeffs(5.5f, ref timeCoeffList, ref minTime, ref leftTime2X);
-            }
-
-            if (leftTime300Percent > 0)
-            {
-                timeLeft -= leftTime300Percent;
-                CalculateBoosterCoeffs(1.5f, ref timeCoeffList, ref leftTime300Percent, ref leftTime2X);
             }
 
             if (leftTime100Percent > 0)
             {
                 timeLeft -= leftTime100Percent;
-                CalculateBoosterCoeffs(4.0f, ref timeCoeffList, ref leftTime100Percent, ref leftTime2X);
+                CalculateBoosterCoeffs(1.5f, ref timeCoeffList, ref leftTime100Percent, ref leftTime2X);
+            }
+
+            if (leftTime300Percent > 0)
+            {
+                timeLeft -= leftTime300Percent;
+                CalculateBoosterCoeffs(4.0f, ref timeCoeffList, ref leftTime300Percent, ref leftTime2X);
             }
 
             if (leftTime2X > 0)
