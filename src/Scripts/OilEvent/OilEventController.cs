@@ -256,11 +256,11 @@ namespace OilEvent
         {
             businessList = new List<OilEventBusiness>();
 
-            string file1Content = MyUtils.GetPermFileContent(EVENT_FILE_NAME);
-            string file2Content = MyUtils.GetTempFileContent(EVENT_FILE_NAME);
+            string permContent = MyUtils.GetPermFileContent(EVENT_FILE_NAME);
+            string tempContent = MyUtils.GetTempFileContent(EVENT_FILE_NAME);
 
-            permNode = JSON.Parse(file1Content);
-            tempNode = JSON.Parse(file2Content);
+            permNode = JSON.Parse(permContent);
+            tempNode = JSON.Parse(tempContent);
 
             if(!System.DateTime.TryParse(tempNode["LastDateTime"][0].Value, out _lastDateTime))
             {
