@@ -217,11 +217,11 @@ public class LocalNotificationsController : MonoBehaviour {
 	private void SendOilEventNotification() {
 		if(OilEventController.instance == null || 
 		   !OilEventController.instance.isActive ||
-		   (OilEventController.instance.secondsTillEndLeft < 1800)
+		   (OilEventController.instance.secondsTillEndLeft < OilEventController.ALERT_START_TIME_SECONDS)
 		   )
 			return;
 
-		long secondsLeft = OilEventController.instance.secondsTillEndLeft - 1800;
+		long secondsLeft = OilEventController.instance.secondsTillEndLeft - OilEventController.ALERT_START_TIME_SECONDS;
 		string phraseInNotification = LanguageManager.Instance.GetTextValue("notificationOilEventAlert");
 		LocalNotification.SendNotification(GetAndroidNotificationId(), TimeSpan.FromSeconds(secondsLeft),
 		                                   "Tapitalist", phraseInNotification, new Color32(255, 68, 68, 255), true, true, true, 
