@@ -94,15 +94,15 @@ public class LocalNotificationsController : MonoBehaviour {
 	}
 	
 	private Manager GetManagersFillingTime() {
-		DateTime closestDate = DateTime.Now;
-		DateTime farthestDate = DateTime.Now.AddYears(5);
+		DateTime finishDate = DateTime.Now;
+		DateTime earliestDate = DateTime.Now.AddYears(5);
 		Manager returnedManager = null;
 		
 		foreach (var iManager in GameLoader.Instance.managers.Values) {
 			if(iManager.IsAttachedToBizz) {				
-				closestDate = ManagerWillFinishAtDate(iManager, GameLoader.Instance.businesses[iManager.businessName]);
-				if(closestDate > DateTime.Now && farthestDate > closestDate) {
-					farthestDate = closestDate;
+				finishDate = ManagerWillFinishAtDate(iManager, GameLoader.Instance.businesses[iManager.businessName]);
+				if(finishDate > DateTime.Now && earliestDate > finishDate) {
+					earliestDate = finishDate;
 					returnedManager = iManager;
 				}
 			}
