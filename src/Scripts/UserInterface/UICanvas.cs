@@ -518,7 +518,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
     private void SpawnHomeLocationBtnArrow(){
         if (TutorialManager.Instance.Step > TutorialManager.TutorialStep.TeachToBuyStuff) {
             if (!TutorialManager.Instance.IsHomeLocationTutorialCompleted ()) {
-                GameObject arrow = Instantiate (Resources.Load<GameObject> ("Modals/homeLocationBtnArrow"), this.homeLocationButton.transform, false);
+                Instantiate (Resources.Load<GameObject> ("Modals/homeLocationBtnArrow"), this.homeLocationButton.transform, false);
             }
         }
     }
