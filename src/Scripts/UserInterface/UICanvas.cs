@@ -529,7 +529,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
             return;
         if (OilEventController.instance.isActive && eventTag == null)
         {
-            eventTag = Instantiate(Resources.Load<GameObject>("Event/OilEventButton"), transform.Find("Footer").transform);
+            eventTag = Instantiate(Resources.Load<GameObject>("Event/OilEventButton"), transform.Find("Footer"));
         }
     }
     private void FinishEvent()
