@@ -481,8 +481,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
     {
         if (GameLoader.Instance.player.CurrentPlayerLevel + 1 != GameLoader.Instance.player.levels.Count)
         {
-            float k = (float)GameLoader.Instance.player.Expenditure / (float)GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel].price;
-            levelProgressBarImage.fillAmount = k;
+            levelProgressBarImage.fillAmount = (float)GameLoader.Instance.player.Expenditure / (float)GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel].price;
         }
     }
 
