@@ -64,7 +64,7 @@ namespace OilEvent
 
                 progressBar.fillAmount = 1 - (float)secondsLeft / (float)maxTime;
 
-                yield return new WaitForSeconds(1f);
+                yield return new WaitForSeconds(TIME_BETWEEN_UPDATES);
             }
         }
 
