@@ -57,17 +57,17 @@ public class ManagerNotifications : MonoBehaviour {
 			return;
 
 		for (int i = 0; i < listOfManagersByPrice.Count; i ++) { // проходимся по крупам бизнессов
-			int titalManagerIndex = -1; // ордер менеджера, которого нужно выделить (форматирование - в родительском метод по видимому)
+			int affordableManagerIndex = -1; // ордер менеджера, которого нужно выделить (форматирование - в родительском метод по видимому)
 
 			for (int j = 0; j < listOfManagersByPrice[i].Count; j ++) { // проходимся по менеджерам в перебираемой крупе
 				Manager man = listOfManagersByPrice[i][j];
 				if(!man.IsAttachedToBizz && man.purchased == 0 && man.price <= Tapitalist.GameLoader.Instance.player.Balance)
 				{ // если не прикреплен, не куплен и цена позволяет приобрести
-					titalManagerIndex = j; // так как менеджеры отсортированны, можем перезаписать значение
+					affordableManagerIndex = j; // так как менеджеры отсортированны, можем перезаписать значение
 				}
 			}
 
-			RaiseAlert(titalManagerIndex, i); // бросаем нотификацию, если нужно, если не нужно скидываем
+			RaiseAlert(affordableManagerIndex, i); // бросаем нотификацию, если нужно, если не нужно скидываем
 		}
 	}
 
