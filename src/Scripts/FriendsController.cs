@@ -21,11 +21,11 @@ public class FriendsController : MonoBehaviour
 			for (int i = 0; i < item.position.Count; ++i) {
 				worldPos = (Vector2)GridController.GetWorldPosition (item.position [i]);
 				if (item.structureId >= 701 && item.structureId < 900) {
-					newObject = Instantiate (Resources.Load<GameObject> ("Creators/Tiles/" + item.structureId), (Vector3)worldPos, Quaternion.identity) as GameObject;
+					newObject = Instantiate (Resources.Load<GameObject> ("Creators/Tiles/" + item.structureId), (Vector3)worldPos, Quaternion.identity);
 					newObject.GetComponent<TileBehaviour> ().SetPosition (item.position[i].I, item.position[i].J);
 					newObject.GetComponent<TileBehaviour> ().ChangeDrawOrder ();
 				} else {
-					newObject = Instantiate (HomeManager.Instance.buildScript.ChooseFab (item.structureId), (Vector3)worldPos, Quaternion.identity) as GameObject;
+					newObject = Instantiate (HomeManager.Instance.buildScript.ChooseFab (item.structureId), (Vector3)worldPos, Quaternion.identity);
 					newObject.GetComponent<BuildingBehaviour> ().SetWorldAndGridPosition (worldPos, item.position[i]);
 					newObject.GetComponent<BuildingBehaviour> ().ChangeDrawOrder ();
 				}
