@@ -34,10 +34,10 @@ public class FriendsController : MonoBehaviour
 		}
 	}
 
-	private void ClearMainLocation(bool isTrue)
+	private void ClearMainLocation(bool isHiding)
 	{
 		if (HideMainLocation != null) {
-			HideMainLocation (isTrue);
+			HideMainLocation (isHiding);
 		}
 	}
 
