@@ -94,15 +94,15 @@ public class LocalNotificationsController : MonoBehaviour {
 	}
 	
 	private Manager GetManagersFillingTime() {
-		DateTime closestDate = DateTime.Now;
-		DateTime farthestDate = DateTime.Now.AddYears(5);
+		DateTime finishDate = DateTime.Now;
+		DateTime earliestDate = DateTime.Now.AddYears(5);
 		Manager returnedManager = null;
 		
 		foreach (var iManager in GameLoader.Instance.managers.Values) {
 			if(iManager.IsAttachedToBizz) {				
-				closestDate = ManagerWillFinishAtDate(iManager, GameLoader.Instance.businesses[iManager.businessName]);
-				if(closestDate > DateTime.Now && farthestDate > closestDate) {
-					farthestDate = closestDate;
+				finishDate = ManagerWillFinishAtDate(iManager, GameLoader.Instance.businesses[iManager.businessName]);
+				if(finishDate > DateTime.Now && earliestDate > finishDate) {
+					earliestDate = finishDate;
 					returnedManager = iManager;
 				}
 			}
@@ -217,11 +217,11 @@ public class LocalNotificationsController : MonoBehaviour {
 	private void SendOilEventNotification() {
 		if(OilEventController.instance == null || 
 		   !OilEventController.instance.isActive ||
-		   (OilEventController.instance.secondsTillEndLeft < 1800)
+		   (OilEventController.instance.secondsTillEndLeft < OilEventController.ALERT_START_TIME_SECONDS)
 		   )
 			return;
 
-		long secondsLeft = OilEventController.instance.secondsTillEndLeft - 1800;
+		long secondsLeft = OilEventController.instance.secondsTillEndLeft - OilEventController.ALERT_START_TIME_SECONDS;
 		string phraseInNotification = LanguageManager.Instance.GetTextValue("notificationOilEventAlert");
 		LocalNotification.SendNotification(GetAndroidNotificationId(), TimeSpan.FromSeconds(secondsLeft),
 		                                   "Tapitalist", phraseInNotification, new Color32(255, 68, 68, 255), true, true, true, 

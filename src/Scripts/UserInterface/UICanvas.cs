@@ -481,8 +481,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
     {
         if (GameLoader.Instance.player.CurrentPlayerLevel + 1 != GameLoader.Instance.player.levels.Count)
         {
-            float k = (float)GameLoader.Instance.player.Expenditure / (float)GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel].price;
-            levelProgressBarImage.fillAmount = k;
+            levelProgressBarImage.fillAmount = (float)GameLoader.Instance.player.Expenditure / (float)GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel].price;
         }
     }
 
@@ -518,7 +517,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
     private void SpawnHomeLocationBtnArrow(){
         if (TutorialManager.Instance.Step > TutorialManager.TutorialStep.TeachToBuyStuff) {
             if (!TutorialManager.Instance.IsHomeLocationTutorialCompleted ()) {
-                GameObject arrow = Instantiate (Resources.Load<GameObject> ("Modals/homeLocationBtnArrow"), this.homeLocationButton.transform, false);
+                Instantiate (Resources.Load<GameObject> ("Modals/homeLocationBtnArrow"), this.homeLocationButton.transform, false);
             }
         }
     }
@@ -529,7 +528,7 @@ public class UICanvas : MonoBehaviour, IUITargetPosition
             return;
         if (OilEventController.instance.isActive && eventTag == null)
         {
-            eventTag = Instantiate(Resources.Load<GameObject>("Event/OilEventButton"), transform.Find("Footer").transform);
+            eventTag = Instantiate(Resources.Load<GameObject>("Event/OilEventButton"), transform.Find("Footer"));
         }
     }
     private void FinishEvent()
