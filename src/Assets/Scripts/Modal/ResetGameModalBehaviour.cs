@@ -25,7 +25,7 @@ public class ResetGameModalBehaviour : MonoBehaviour
 	{
 		ZeroNotifications.instance.RaiseNotification(false);
 		Tapitalist.GameLoader.Instance.CloseModal();
-		Tapitalist.GameLoader.Instance.PushScreen(4);
+		Tapitalist.GameLoader.Instance.PushScreen((int)Tapitalist.ScreenName.Zero);
 		GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
 		Camera.main.GetComponent<TouchCamera>().enabled = false;
 		TipsController.Instance.CloseTip();
