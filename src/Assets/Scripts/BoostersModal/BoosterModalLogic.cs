@@ -96,7 +96,7 @@ public class BoosterModalLogic {
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
 
             // open the bank screen
-            Tapitalist.GameLoader.Instance.PushScreen(1);
+            Tapitalist.GameLoader.Instance.PushScreen((int)Tapitalist.ScreenName.Bank);
 
             Close();
             UICanvas.Instance.gameObject.SetActive(false);
