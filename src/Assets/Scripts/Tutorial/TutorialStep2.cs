@@ -58,7 +58,7 @@ public class TutorialStep2 : MonoBehaviour {
 	{
 		GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
 		TutorialManager.Instance.DidFinishTutorialStep();
-		GameLoader.Instance.PushScreen(2);
+		GameLoader.Instance.PushScreen((int)ScreenName.Market);
 		GameLoader.Instance.player.Balance -= business.openingPriceBacks;
 		GameLoader.Instance.player.Expenditure += business.openingPriceBacks;
 		GameLoader.Instance.gameLevels[business.gameLevel].Expenditure += business.openingPriceBacks;
