@@ -21,6 +21,6 @@ public class TutorialStep8Part2 : MonoBehaviour {
 		GameObject.Find("PlayerInfoScreen").GetComponent<GraphicRaycaster>().enabled = true;
 		GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
 		TutorialManager.Instance.DidFinishTutorialStep();
-		Tapitalist.GameLoader.Instance.PushScreen(3);
+		Tapitalist.GameLoader.Instance.PushScreen((int)Tapitalist.ScreenName.Managers);
 	}
 }
