@@ -49,9 +49,9 @@ public class FreeGold : MonoBehaviour
     {
         _playCloseSound = true;
         fadingScript.ResetGroups();
-        goldAmount.text = 4.ToString();
+        goldAmount.text = Player.FREE_GOLD_AMOUNT.ToString();
         bubbleText.text = string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue("freeGold_Text"),
-            4
+            Player.FREE_GOLD_AMOUNT
             );
         transform.position = new Vector3(0f, Camera.main.transform.position.y, 10f);
         GameResources.Instance.PlaySound(GameResources.SoundsType.ModalOpened);
