@@ -48,7 +48,7 @@ public class TutorialStep3 : MonoBehaviour {
 	void BuyStuffButtonClicked()
 	{
 		GameResources.Instance.PlaySound(GameResources.SoundsType.SpendBucks);
-		GameLoader.Instance.stuff[1200].purchased = Structures.PurchseStatus.purchased;
+		GameLoader.Instance.stuff[(int)Stuff.StuffID.Trailer].purchased = Structures.PurchseStatus.purchased;
 		GameLoader.Instance.gameLevels[0].ActivatedBusinesses += 1;
 		BusinessWrapper wrapper = GameLoader.Instance.busRetrieverScript.GetBusinessWrapperByName(business.name);
 		Business.State toState = ++business.state;
