@@ -43,7 +43,7 @@ public class TutorialStep4 : MonoBehaviour {
 
 	void CellButtonClicked()
 	{
-		HomeManager.Instance.buildScript.Place(1200);
+		HomeManager.Instance.buildScript.Place((int)Stuff.StuffID.Trailer);
 		PlayStep1Animations();
 	    GameAnalytics.Instance.SendTutorial4StepsEvent(1);
 	}
