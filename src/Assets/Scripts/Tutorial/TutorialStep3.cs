@@ -98,8 +98,7 @@ public class TutorialStep3 : MonoBehaviour {
 
 		grayAnimation.Play();
 
-		Transform transform = buyStuffButton.transform;
-		transform.Find("PriceText").GetComponent<Text>().text = SmartLocalization.LanguageManager.Instance.GetTextValue("free");
+		buyStuffButton.transform.Find("PriceText").GetComponent<Text>().text = SmartLocalization.LanguageManager.Instance.GetTextValue("free");
 	}
 
 	void PlayStep2Animations()
