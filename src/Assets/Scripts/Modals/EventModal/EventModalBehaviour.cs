@@ -73,7 +73,7 @@ public class EventModalBehaviour : MonoBehaviour
 
         while (true)
         {
-            var y = CodelessIAPStoreListener.Instance.GetProduct(EVENT_PRODUCT_ID);
+            var product = CodelessIAPStoreListener.Instance.GetProduct(EVENT_PRODUCT_ID);
 
             yield return new WaitForSeconds(3);
         }
