@@ -98,15 +98,15 @@ public class TreasureViewContoller : MonoBehaviour
     // Функция которая должна изменить состояние кнопки на "готов к поиску"
     public void TimeExpired(object sender, EventArgs e)
     {
-        var clickedTreasure = sender as Treasure;
+        var expiredTreasure = sender as Treasure;
 
-        if (clickedTreasure == null)
+        if (expiredTreasure == null)
             return;
 
-        if (clickedTreasure.StuffStructureId != treasure.StuffStructureId)
+        if (expiredTreasure.StuffStructureId != treasure.StuffStructureId)
             return;
 
-        switch (clickedTreasure.State)
+        switch (expiredTreasure.State)
         {
             case Treasure.TreasureState.ReadyToSearch:
                 HomeModalController.Instance.treasureSignal = treasure;
