@@ -27,7 +27,7 @@ public class ApologyModal : MonoBehaviour {
 	}
 
 	void GoToBank() {
-		Tapitalist.GameLoader.Instance.PushScreen (1);
+		Tapitalist.GameLoader.Instance.PushScreen ((int)Tapitalist.ScreenName.Bank);
 		GameResources.Instance.PlaySound (GameResources.SoundsType.Click);
 
 		Close ();
