@@ -11,7 +11,7 @@ public class ApologyModal : MonoBehaviour {
 	public const string APOLOGY_SAVE_NAME = "apologiesSaveName";
 
 	void OnEnable() {
-		mainBody = (Instantiate (Resources.Load<GameObject>("Modals/Apology/mainBody"), transform).GetComponent<RectTransform>() as RectTransform);
+		mainBody = Instantiate (Resources.Load<GameObject>("Modals/Apology/mainBody"), transform).GetComponent<RectTransform>();
 		bubbleText = mainBody.Find ("Text").GetComponent<Text> ();
 		mainBtn = mainBody.Find ("bankBtn").GetComponent<Button> ();
 		mainBtnText = mainBtn.transform.Find ("Text").GetComponent<Text> ();
