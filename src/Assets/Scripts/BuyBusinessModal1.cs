@@ -60,7 +60,7 @@ public class BuyBusinessModal1 : MonoBehaviour
         _playCloseSound = false;
         if (Tapitalist.GameLoader.Instance.player.Gold < business.openingPriceGold)
         {
-            Tapitalist.GameLoader.Instance.PushScreen(1);
+            Tapitalist.GameLoader.Instance.PushScreen((int)Tapitalist.ScreenName.Bank);
             //closing window
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
             CloseWindow();
