@@ -111,8 +111,8 @@ public class BuyBusinessModal1 : MonoBehaviour
         {
             business.timer = business.activationTime;
         }
-        Player temp = Tapitalist.GameLoader.Instance.player;
-        temp.Balance = temp.Balance;
+        Player player = Tapitalist.GameLoader.Instance.player;
+        player.Balance = player.Balance;
         CloseWindow();
 
         if (business.name == Tapitalist.Business.Name.CarPress)
