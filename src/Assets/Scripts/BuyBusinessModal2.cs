@@ -146,7 +146,7 @@ public class BuyBusinessModal2 : MonoBehaviour {
     private void ToMarket()
     {
         MarketCanvas.businessCategory = business.stuffCategory;
-        Tapitalist.GameLoader.Instance.PushScreen(2);
+        Tapitalist.GameLoader.Instance.PushScreen((int)Tapitalist.ScreenName.Market);
         Tapitalist.GameLoader.Instance.restoreModal.value = ModalName.BuyBusinessModal3;
         Tapitalist.GameLoader.Instance.CloseModal();
         UICanvas.Instance.gameObject.SetActive(false);
@@ -156,7 +156,7 @@ public class BuyBusinessModal2 : MonoBehaviour {
     {
         if (Tapitalist.GameLoader.Instance.player.Gold < stuffGoldPrice)
         {
-            Tapitalist.GameLoader.Instance.PushScreen(1);
+            Tapitalist.GameLoader.Instance.PushScreen((int)Tapitalist.ScreenName.Bank);
             //closing window
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
             Tapitalist.GameLoader.Instance.restoreModal.value = ModalName.BuyBusinessModal3;
