@@ -65,7 +65,7 @@ public class UpgradeBusinessModal : MonoBehaviour
         int businessNumber = businessToShow.number;
         int gameLevelOfCurrentBusiness = businessToShow.gameLevel + 1;
 
-        if (currentBusinessMainPartsPositions.backPosition.x < 9000f)
+        if (currentBusinessMainPartsPositions.backPosition.x < BusinessParts.MAX_POSITION_OFFSET)
         {
             businessParts.backRenderer.sprite = Resources.Load<Sprite>("Location" + gameLevelOfCurrentBusiness + "/" + businessNumber + "/" + busState + "/back");
             businessParts.backTransform.localPosition = currentBusinessMainPartsPositions.backPosition;
@@ -75,7 +75,7 @@ public class UpgradeBusinessModal : MonoBehaviour
             businessParts.backRenderer.sprite = null;
         }
 
-        if (currentBusinessMainPartsPositions.basePosition.x < 9000f)
+        if (currentBusinessMainPartsPositions.basePosition.x < BusinessParts.MAX_POSITION_OFFSET)
         {
             businessParts.baseRenderer.sprite = Resources.Load<Sprite>("Location" + gameLevelOfCurrentBusiness + "/" + businessNumber + "/" + busState + "/base");
             businessParts.baseTransform.localPosition = currentBusinessMainPartsPositions.basePosition;
@@ -85,7 +85,7 @@ public class UpgradeBusinessModal : MonoBehaviour
             businessParts.baseRenderer.sprite = null;
         }
 
-        if (currentBusinessMainPartsPositions.frontPosition.x < 9000f)
+        if (currentBusinessMainPartsPositions.frontPosition.x < BusinessParts.MAX_POSITION_OFFSET)
         {
             businessParts.frontRenderer.sprite = Resources.Load<Sprite>("Location" + gameLevelOfCurrentBusiness + "/" + businessNumber + "/" + busState + "/front");
             businessParts.frontTransform.localPosition = currentBusinessMainPartsPositions.frontPosition;
@@ -95,7 +95,7 @@ public class UpgradeBusinessModal : MonoBehaviour
             businessParts.frontRenderer.sprite = null;
         }
 
-        if (currentBusinessMainPartsPositions.mainPosition.x < 9000f)
+        if (currentBusinessMainPartsPositions.mainPosition.x < BusinessParts.MAX_POSITION_OFFSET)
         {
             businessParts.mainRenderer.sprite = Resources.Load<Sprite>("Location" + gameLevelOfCurrentBusiness + "/" + businessNumber + "/" + busState + "/main");
             businessParts.mainTransform.localPosition = currentBusinessMainPartsPositions.mainPosition;
@@ -105,7 +105,7 @@ public class UpgradeBusinessModal : MonoBehaviour
             businessParts.mainRenderer.sprite = null;
         }
 
-        if (currentBusinessMainPartsPositions.roofPosition.x < 9000f)
+        if (currentBusinessMainPartsPositions.roofPosition.x < BusinessParts.MAX_POSITION_OFFSET)
         {
             businessParts.roofRenderer.sprite = Resources.Load<Sprite>("Location" + gameLevelOfCurrentBusiness + "/" + businessNumber + "/" + busState + "/roof");
             businessParts.roofTransform.localPosition = currentBusinessMainPartsPositions.roofPosition;
