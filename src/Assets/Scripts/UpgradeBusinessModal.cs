@@ -61,7 +61,7 @@ public class UpgradeBusinessModal : MonoBehaviour
     void BusinessLoadParts(BusinessParts businessParts, int busState)
     {
         BusinessMainPartsPositions currentBusinessMainPartsPositions 
-            = LocationsDataController.BusinessPartsPositions[businessToShow.gameLevel * 6 + businessToShow.number].statePositions[busState - 1];
+            = LocationsDataController.BusinessPartsPositions[businessToShow.gameLevel * LocationsDataController.BUSINESS_COUNT + businessToShow.number].statePositions[busState - 1];
         int businessNumber = businessToShow.number;
         int gameLevelOfCurrentBusiness = businessToShow.gameLevel + 1;
 
