@@ -181,9 +181,9 @@ public class UpgradeBusinessModal : MonoBehaviour
         parentTransform.GetComponent<Animation>().Play();
     }
 
-    void PlayParticles(bool isTrue)
+    void PlayParticles(bool isPlaying)
     {
-        if (isTrue)
+        if (isPlaying)
         {
             for (int i = 0; i < particles.Length; i++)
             {
