@@ -1205,7 +1205,7 @@ namespace Tapitalist
 			{
 				go.gameObject.SetActive(false);
 			}
-			scenesArray[8].SetActive(true);
+			scenesArray[(int)ScreenName.Locations].SetActive(true);
 			scenesStack.Push((int)ScreenName.Locations);
 
 			if (cameFrom == ScreenName.Zero)
@@ -1231,7 +1231,7 @@ namespace Tapitalist
 			{
 				go.gameObject.SetActive(false);
 			}
-			scenesArray[8].SetActive(true);
+			scenesArray[(int)ScreenName.Locations].SetActive(true);
 			scenesStack.Push((int)ScreenName.Locations);
 
 			_modalIsShowing = false;
