@@ -1611,7 +1611,7 @@ namespace Tapitalist
 		/// </summary>
 		public void LevelUnlocked()
 		{
-			if (gameLevels[3].activated == 5)
+			if (gameLevels[DISCOUNT_START_LOCATION_INDEX].activated == 5)
 			{
 				DiscountController.instance.ActivateDiscount(Discount.DiscountType.startSellOut);
 			}
