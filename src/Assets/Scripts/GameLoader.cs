@@ -559,9 +559,9 @@ namespace Tapitalist
 			File.WriteAllText(Application.persistentDataPath + "/" + filename + "Temp", managerTempConf.ToString());
 		}
 
-		public void OnPause(bool cond, bool fromApplicationPause)
+		public void OnPause(bool isPaused, bool fromApplicationPause)
 		{
-			if (cond) // if was paused
+			if (isPaused) // if was paused
 			{
 				lastSeen = MyUtils.ToUnixTime(DateTime.Now);
 			}
