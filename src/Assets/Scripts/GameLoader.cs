@@ -282,14 +282,14 @@ namespace Tapitalist
 			string gameLevelContentPerm = MyUtils.GetPermFileContent(filename);
 			string gameLevelContentTemp = MyUtils.GetTempFileContent(filename);
 
-			JSONArray tempConfigGamelevels = JSON.Parse(gameLevelContentPerm)["gameLevels"].AsArray;
+			JSONArray permConfigGamelevels = JSON.Parse(gameLevelContentPerm)["gameLevels"].AsArray;
             gameLevelTempConf = JSON.Parse(gameLevelContentTemp);
             
             JsonSchemasMismatchResolver resolver = new JsonSchemasMismatchResolver();
             resolver.SynchronizeNodeWithTemplate(gameLevelTempConf, JSON.Parse(MyUtils.GetTempFileTemplate(filename)));
 
             JSONArray configGamelevels = gameLevelTempConf["gameLevels"].AsArray;
-			if (tempConfigGamelevels.Count != configGamelevels.Count)
+			if (permConfigGamelevels.Count != configGamelevels.Count)
 			{
 				Debug.LogError("Error in gamelevels config");
 				return;
@@ -344,13 +344,13 @@ namespace Tapitalist
             for (int gl = 0; gl < configGamelevels.Count; gl++)
 			{
 				Level[] starLevels = new Level[3];
-				starLevels[0] = new Level(tempConfigGamelevels[gl]["star1_waste"].AsLong, tempConfigGamelevels[gl]["star1_reward"].AsLong);
-				starLevels[1] = new Level(tempConfigGamelevels[gl]["star2_waste"].AsLong, tempConfigGamelevels[gl]["star2_reward"].AsLong);
-				starLevels[2] = new Level(tempConfigGamelevels[gl]["star3_waste"].AsLong, tempConfigGamelevels[gl]["star3_reward"].AsLong);
+				starLevels[0] = new Level(permConfigGamelevels[gl]["star1_waste"].AsLong, permConfigGamelevels[gl]["star1_reward"].AsLong);
+				starLevels[1] = new Level(permConfigGamelevels[gl]["star2_waste"].AsLong, permConfigGamelevels[gl]["star2_reward"].AsLong);
+				starLevels[2] = new Level(permConfigGamelevels[gl]["star3_waste"].AsLong, permConfigGamelevels[gl]["star3_reward"].AsLong);
 
 				GameLevel tempGameLevel = new GameLevel(
-																			tempConfigGamelevels[gl]["number"].AsInt,
-																			tempConfigGamelevels[gl]["name"].Value,
+																			permConfigGamelevels[gl]["number"].AsInt,
+																			permConfigGamelevels[gl]["name"].Value,
 																			configGamelevels[gl]["activated"].AsInt,
 																			configGamelevels[gl]["goldPaid"].AsInt,
 																			configGamelevels[gl]["expenditure"].AsLong,
@@ -362,48 +362,48 @@ namespace Tapitalist
 				gameLevelsList.Add(tempGameLevel);
 
 				JSONNode configBusinesses = configGamelevels[gl]["businesses"].AsArray;
-				JSONNode tempConfigBusinesses = tempConfigGamelevels[gl]["businesses"].AsArray;
+				JSONNode permConfigBusinesses = permConfigGamelevels[gl]["businesses"].AsArray;
 
-				if (configBusinesses.Count != tempConfigBusinesses.Count)
+				if (configBusinesses.Count != permConfigBusinesses.Count)
 				{
 					Debug.LogError("Mismatch in amount of business");
 					return;
 				}
 
-				for (int bz = 0; bz < tempConfigBusinesses.Count; bz++)
+				for (int bz = 0; bz < permConfigBusinesses.Count; bz++)
 				{
 
 					Business tempBusiness = new Business(tempGameLevel.number,
-																						MyUtils.StrToEnum<Business.Name>(tempConfigBusinesses[bz]["name"].Value),
-																						tempConfigBusinesses[bz]["number"].AsInt,
+																						MyUtils.StrToEnum<Business.Name>(permConfigBusinesses[bz]["name"].Value),
+																						permConfigBusinesses[bz]["number"].AsInt,
 																						(Business.State)configBusinesses[bz]["state"].AsInt,
-																						tempConfigBusinesses[bz]["upgradingLevelsCount"].AsInt,
-																						tempConfigBusinesses[bz]["openingPriceBacks"].AsLong, 10,
+																						permConfigBusinesses[bz]["upgradingLevelsCount"].AsInt,
+																						permConfigBusinesses[bz]["openingPriceBacks"].AsLong, 10,
 																						configBusinesses[bz]["backsPaid"].AsInt,
 																						configBusinesses[bz]["goldPaid"].AsInt,
-																						tempConfigBusinesses[bz]["firstProfit"].AsLong,
-																						tempConfigBusinesses[bz]["deltaProfitPercents"].AsInt,
-																						tempConfigBusinesses[bz]["firstUpgradePrice"].AsLong,
-																						tempConfigBusinesses[bz]["deltaUpgradePercents"].AsInt,
-																						tempConfigBusinesses[bz]["upgradeGoldPrice"].AsInt,
-																						tempConfigBusinesses[bz]["accProfitGold"].AsInt, 30,
-																						tempConfigBusinesses[bz]["activationTime"].AsInt,
-																						tempConfigBusinesses[bz]["waitingTimeForProfit"].AsFloat,
+																						permConfigBusinesses[bz]["firstProfit"].AsLong,
+																						permConfigBusinesses[bz]["deltaProfitPercents"].AsInt,
+																						permConfigBusinesses[bz]["firstUpgradePrice"].AsLong,
+																						permConfigBusinesses[bz]["deltaUpgradePercents"].AsInt,
+																						permConfigBusinesses[bz]["upgradeGoldPrice"].AsInt,
+																						permConfigBusinesses[bz]["accProfitGold"].AsInt, 30,
+																						permConfigBusinesses[bz]["activationTime"].AsInt,
+																						permConfigBusinesses[bz]["waitingTimeForProfit"].AsFloat,
 																						configBusinesses[bz]["currentLevel"].AsInt,
 																						configBusinesses[bz]["moneyCurrentLevel"].AsLong,
 																						configBusinesses[bz]["timer"].AsFloat,
 																						configBusinesses[bz]["hide"].AsInt,
 																						configBusinesses[bz]["tapped"].AsInt,
 																						configBusinesses[bz]["stuffGoldPaid"].AsInt
-																						,(Stuff.Category)tempConfigBusinesses[bz]["stuffCategory"].AsInt
+																						,(Stuff.Category)permConfigBusinesses[bz]["stuffCategory"].AsInt
 																						);
 					if (tempBusiness.name == Business.Name.OilTruck)
 					{
-						JSONNode tempBusinessLevels = tempConfigBusinesses[bz]["levels"].AsArray;
-						for (int lv = 0; lv < tempBusinessLevels.Count; lv++)
+						JSONNode permBusinessLevels = permConfigBusinesses[bz]["levels"].AsArray;
+						for (int lv = 0; lv < permBusinessLevels.Count; lv++)
 						{
-							tempBusiness.levels[lv].price = tempBusinessLevels[lv]["price"].AsLong;
-							tempBusiness.levels[lv].reward = tempBusinessLevels[lv]["reward"].AsLong;
+							tempBusiness.levels[lv].price = permBusinessLevels[lv]["price"].AsLong;
+							tempBusiness.levels[lv].reward = permBusinessLevels[lv]["reward"].AsLong;
 						}
 					}
 
