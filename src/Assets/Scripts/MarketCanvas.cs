@@ -174,9 +174,9 @@ public sealed class MarketCanvas : MonoBehaviour
 
     private GameObject CreateButton(int structureId, long price, Stuff.Category stuffCategory, bool isGold = false)
     {
-        GameObject obj = Instantiate(stuffButtonPrefab, categoryDict[stuffCategory]);
-        obj.GetComponent<StuffButtonBehaviour>().Initialize(structureId, price, stuffCategory, isGold);
-        return obj;
+        GameObject button = Instantiate(stuffButtonPrefab, categoryDict[stuffCategory]);
+        button.GetComponent<StuffButtonBehaviour>().Initialize(structureId, price, stuffCategory, isGold);
+        return button;
     }
 
     private void SwitchMarketCategory(MarketCategory category)
