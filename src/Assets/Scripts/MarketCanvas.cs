@@ -245,11 +245,11 @@ public sealed class MarketCanvas : MonoBehaviour
         ArrowRefreshRoutine();
     }
 
-    private void DestroyChilds(Transform trans)
+    private void DestroyChilds(Transform parent)
     {
-        foreach (Transform i in trans)
+        foreach (Transform child in parent)
         {
-            Destroy(i.gameObject);
+            Destroy(child.gameObject);
         }
     }
 
