@@ -33,10 +33,10 @@ public class TutorialStep12Part1 : MonoBehaviour
         if (Tapitalist.GameLoader.Instance.managers[MANAGER_NAME].IsAttachedToBizz)
         {
             Manager manager = Tapitalist.GameLoader.Instance.managers[MANAGER_NAME];
-            float money = (float)manager.moneyBox / manager.capacity;
+            float filled = (float)manager.moneyBox / manager.capacity;
 
-            if (money < 0.1f) return (money * 100).ToString("N2") + "%";
-            else return ((int)(money * 100)).ToString() + "%";
+            if (filled < 0.1f) return (filled * 100).ToString("N2") + "%";
+            else return ((int)(filled * 100)).ToString() + "%";
         } else
         {
             return 0.ToString("N2") + "%";
