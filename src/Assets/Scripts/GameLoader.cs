@@ -160,7 +160,7 @@ namespace Tapitalist
 		}
 
 		public static event SimpleBool mainLocationShowed;
-		public delegate void SimpleBool(bool isTrue);
+		public delegate void SimpleBool(bool isShowed);
 
 		void OnEnable()
 		{
