@@ -60,7 +60,7 @@ public class BuyBusinessModal1 : MonoBehaviour
         _playCloseSound = false;
         if (Tapitalist.GameLoader.Instance.player.Gold < business.openingPriceGold)
         {
-            Tapitalist.GameLoader.Instance.PushScreen(1);
+            Tapitalist.GameLoader.Instance.PushScreen((int)Tapitalist.ScreenName.Bank);
             //closing window
             GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
             CloseWindow();
@@ -111,8 +111,8 @@ public class BuyBusinessModal1 : MonoBehaviour
         {
             business.timer = business.activationTime;
         }
-        Player temp = Tapitalist.GameLoader.Instance.player;
-        temp.Balance = temp.Balance;
+        Player player = Tapitalist.GameLoader.Instance.player;
+        player.Balance = player.Balance;
         CloseWindow();
 
         if (business.name == Tapitalist.Business.Name.CarPress)
