@@ -335,7 +335,7 @@ public class TouchCamera : MonoBehaviour
     public void TutorialCameraMove()
     {
         EraseRoutine();
-        movingRoutine = MoveObject(new Vector3(0, 0, -10f), new Vector3(0, 480, -10f), LocationsController.Locations.secondLocation, speed1);
+        movingRoutine = MoveObject(new Vector3(0, 0, -10f), new Vector3(0, LocationHeight, -10f), LocationsController.Locations.secondLocation, speed1);
         StartCoroutine(movingRoutine);
     }
 
