@@ -173,7 +173,7 @@ public class TouchCamera : MonoBehaviour
             secondPressPos.x = Mathf.Min(Camera.main.pixelWidth, secondPressPos.x);
             currentSwipe = new Vector2(secondPressPos.x - firstPressPos.x, secondPressPos.y - firstPressPos.y);
 
-            Vector2 temp = currentSwipe;
+            Vector2 swipe = currentSwipe;
 
             //Нормализуем вектор
             currentSwipe.Normalize();
@@ -181,7 +181,7 @@ public class TouchCamera : MonoBehaviour
             //Движение вверх
             if (currentSwipe.y > 0)
             {
-                if (temp.magnitude > magnitude)
+                if (swipe.magnitude > magnitude)
                 {
                     if (movingRoutine != null)
                     {
@@ -200,14 +200,14 @@ public class TouchCamera : MonoBehaviour
                 }
                 else
                 {
-                    StayInTheSamePlace(temp);
+                    StayInTheSamePlace(swipe);
                 }
             }
 
             //Движение вниз
             if (currentSwipe.y < 0)
             {
-                if (temp.magnitude > magnitude)
+                if (swipe.magnitude > magnitude)
                 {
                     if (movingRoutine != null)
                     {
@@ -229,7 +229,7 @@ public class TouchCamera : MonoBehaviour
                 }
                 else
                 {
-                    StayInTheSamePlace(temp);
+                    StayInTheSamePlace(swipe);
                 }
             }
         }
@@ -237,9 +237,9 @@ public class TouchCamera : MonoBehaviour
 
 
     /// <summary> Камера остаётся в одном положении </summary>
-    private void StayInTheSamePlace(Vector2 temp)
+    private void StayInTheSamePlace(Vector2 swipe)
     {
-        if (temp.magnitude > magnitudeForTouch)
+        if (swipe.magnitude > magnitudeForTouch)
         {
             movingRoutine = MoveObject(transform.position, new Vector3(0, GameLoader.Instance.currentLocationFocus * LocationHeight, -10f), (LocationsController.Locations)GameLoader.Instance.currentLocationFocus, speed2);
             StartCoroutine(movingRoutine);
