@@ -32,7 +32,7 @@ public class TutorialClickController : MonoBehaviour
 
     void Start()
     {
-        if (TutorialManager.Instance == null || (int)TutorialManager.Instance.Step > (int)TutorialManager.TutorialStep.SecondLocation_RebuyGame)
+        if (TutorialManager.Instance == null || TutorialManager.Instance.Step > TutorialManager.TutorialStep.SecondLocation_RebuyGame)
         {
             return;
         }
@@ -61,7 +61,7 @@ public class TutorialClickController : MonoBehaviour
         Business targetBusiness = null;
         for (int locationInd = 0; locationInd < TUTORIAL_LOCATIONS_COUNT; locationInd++)
         {
-            if ((int)TutorialManager.Instance.Step <= (int)TutorialManager.TutorialStep.Walkthrough_2_1 && locationInd == 1)
+            if (TutorialManager.Instance.Step <= TutorialManager.TutorialStep.Walkthrough_2_1 && locationInd == 1)
             {
                 break;
             }
@@ -133,7 +133,7 @@ public class TutorialClickController : MonoBehaviour
         Business upgradeBusines = null;
         for (int locationInd = 0; locationInd < TUTORIAL_LOCATIONS_COUNT - 1; locationInd++)
         {
-            if ((int)TutorialManager.Instance.Step <= (int)TutorialManager.TutorialStep.Walkthrough_2_1 && locationInd == 1)
+            if (TutorialManager.Instance.Step <= TutorialManager.TutorialStep.Walkthrough_2_1 && locationInd == 1)
             {
                 break;
             }
@@ -191,7 +191,7 @@ public class TutorialClickController : MonoBehaviour
         long targetBusinessReward = -1;
         for (int locationInd = 0; locationInd < TUTORIAL_LOCATIONS_COUNT - 1; locationInd++)
         {
-            if ((int)TutorialManager.Instance.Step <= (int)TutorialManager.TutorialStep.Walkthrough_2_1 && locationInd == 1)
+            if (TutorialManager.Instance.Step <= TutorialManager.TutorialStep.Walkthrough_2_1 && locationInd == 1)
             {
                 break;
             }
@@ -216,7 +216,7 @@ public class TutorialClickController : MonoBehaviour
                 }
                 clickableBusiness = GameLoader.Instance.businesses[busNames[businessInd]];
 
-                if (businessInd == 0 && locationInd == 0 && (int)TutorialManager.Instance.Step > (int)TutorialManager.TutorialStep.FirstBuy && (int)TutorialManager.Instance.Step < (int)TutorialManager.TutorialStep.RebuyManager)
+                if (businessInd == 0 && locationInd == 0 && TutorialManager.Instance.Step > TutorialManager.TutorialStep.FirstBuy && TutorialManager.Instance.Step < TutorialManager.TutorialStep.RebuyManager)
                 {
                     continue;
                 }
@@ -287,7 +287,7 @@ public class TutorialClickController : MonoBehaviour
     /// <summary>Включаем отрисовку нажатий, если показана основная локация и шаг туториала не проигрывается</summary>
     private void LocationShowHandler(bool isActive)
     {
-        if (isActive && TutorialManager.Instance != null && (int)TutorialManager.Instance.Step <= (int)TutorialManager.TutorialStep.SecondLocation_RebuyGame && !TutorialManager.Instance.IsPlayingTutorialStep)
+        if (isActive && TutorialManager.Instance != null && TutorialManager.Instance.Step <= TutorialManager.TutorialStep.SecondLocation_RebuyGame && !TutorialManager.Instance.IsPlayingTutorialStep)
         {
             StartClicking();
         }
@@ -300,7 +300,7 @@ public class TutorialClickController : MonoBehaviour
     /// <summary> Если шаг туториала закрылся И показана основная локация, то включаем нажатия</summary>
     private void TutorialShowHandler(bool isActive)
     {
-        if (!isActive && TutorialManager.Instance != null && (int)TutorialManager.Instance.Step <= (int)TutorialManager.TutorialStep.SecondLocation_RebuyGame && GameLoader.Instance.IsMainLocationShowed())
+        if (!isActive && TutorialManager.Instance != null && TutorialManager.Instance.Step <= TutorialManager.TutorialStep.SecondLocation_RebuyGame && GameLoader.Instance.IsMainLocationShowed())
         {
             StartClicking();
         }
@@ -362,7 +362,7 @@ public class TutorialClickController : MonoBehaviour
 
     private void ShowFinger()
     {
-        if((int)TutorialManager.Instance.Step >= (int)TutorialManager.TutorialStep.FirstBuy)
+        if(TutorialManager.Instance.Step >= TutorialManager.TutorialStep.FirstBuy)
         {
             return;
         }
@@ -452,7 +452,7 @@ public class TutorialClickController : MonoBehaviour
 
     private bool IsShowClickOnSecondLocation()
     {
-        return (int)TutorialManager.Instance.Step > (int)TutorialManager.TutorialStep.Walkthrough_2_1 &&
+        return TutorialManager.Instance.Step > TutorialManager.TutorialStep.Walkthrough_2_1 &&
             GameLoader.Instance.stuff[secondLocationBusinessStuffId].price <= GameLoader.Instance.player.Balance &&
             (!GameLoader.Instance.IsStuffCategoryBought(GameLoader.Instance.businesses[secondLocationBusNames[1]].stuffCategory)
             && GameLoader.Instance.businesses[secondLocationBusNames[1]].stuffGoldPaid == 0);
