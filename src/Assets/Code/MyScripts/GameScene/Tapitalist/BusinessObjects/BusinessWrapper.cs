@@ -770,7 +770,7 @@ namespace Tapitalist
 			else
 			{
 				GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-				GameLoader.Instance.PushScreen(1);
+				GameLoader.Instance.PushScreen((int)ScreenName.Bank);
 			}
 		}
 		#endregion
@@ -864,7 +864,7 @@ namespace Tapitalist
 				else
 				{
 					GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-					GameLoader.Instance.PushScreen(1);
+					GameLoader.Instance.PushScreen((int)ScreenName.Bank);
 				}
 			}
 			else
@@ -961,7 +961,7 @@ namespace Tapitalist
 			else
 			{
 				GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-				GameLoader.Instance.PushScreen(1);
+				GameLoader.Instance.PushScreen((int)ScreenName.Bank);
 			}
 		}
 
@@ -989,7 +989,7 @@ namespace Tapitalist
 			{
 			    managerAlertScript.HideIfNoAffordableManagers();
 				ManagersCanvas.SetManagerFilter(business.number, business.name);
-				GameLoader.Instance.PushScreen(3);
+				GameLoader.Instance.PushScreen((int)ScreenName.Managers);
 			}
 		}
 
