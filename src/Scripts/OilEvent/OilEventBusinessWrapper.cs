@@ -586,7 +586,7 @@ namespace OilEvent
 
                     if (business.HasManager == false)
                     {
-                        if (SellOutController.instance != null && business.timer > 40)
+                        if (SellOutController.instance != null && business.timer > SellOutController.BUSINESS_LONG_WAIT_SEC)
                             SellOutController.instance.CheckNoWaitEvent(true);
                     }
 

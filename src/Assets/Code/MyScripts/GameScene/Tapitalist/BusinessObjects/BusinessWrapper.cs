@@ -582,7 +582,7 @@ namespace Tapitalist
 					}
 					if (!business.HasManager && SellOutController.instance != null)
 					{
-						if (business.timer > 40)
+						if (business.timer > SellOutController.BUSINESS_LONG_WAIT_SEC)
 							SellOutController.instance.CheckNoWaitEvent(true);
 					}
 					UpdateIncomeText(false);
