@@ -231,7 +231,7 @@ namespace Tapitalist
 
 		public void UpdateBusData(LocationsController.Locations locationIndex, int busIndex, bool immediately = false)
 		{
-			business = GameLoader.Instance.businessesList[((int)locationIndex * 6) + busIndex];
+			business = GameLoader.Instance.businessesList[((int)locationIndex * LocationsDataController.BUSINESS_COUNT) + busIndex];
 			if(!isStartCompleted)
 				Init();
 			UpdateBusData(immediately);
