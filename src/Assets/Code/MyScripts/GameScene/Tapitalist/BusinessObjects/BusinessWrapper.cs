@@ -784,11 +784,11 @@ namespace Tapitalist
 			{
 				if(GameLoader.Instance.player.Balance - business.levels[business.currentLevel].price >= 0 && business.state >= Business.State.Level1)
 				{
-					int temp = business.currentLevel;
+					int previousLevel = business.currentLevel;
 					UpgradeActions();
-					GameLoader.Instance.player.Balance -= business.levels[temp].price;
-					GameLoader.Instance.gameLevels[business.gameLevel].Expenditure += business.levels[temp].price;
-					GameLoader.Instance.player.Expenditure += business.levels[temp].price;
+					GameLoader.Instance.player.Balance -= business.levels[previousLevel].price;
+					GameLoader.Instance.gameLevels[business.gameLevel].Expenditure += business.levels[previousLevel].price;
+					GameLoader.Instance.player.Expenditure += business.levels[previousLevel].price;
 					GameResources.Instance.PlaySound(GameResources.SoundsType.SpendBucks);
 				}
 			}
@@ -852,10 +852,10 @@ namespace Tapitalist
 			{
 				if(GameLoader.Instance.player.Gold >= business.upgradeGoldPrice)
 				{
-					int temp = business.currentLevel; 
+					int previousLevel = business.currentLevel; 
 					UpgradeActions();
 					GameLoader.Instance.player.Gold -= business.upgradeGoldPrice;
-					GameLoader.Instance.gameLevels[business.gameLevel].Expenditure += business.levels[temp].price;
+					GameLoader.Instance.gameLevels[business.gameLevel].Expenditure += business.levels[previousLevel].price;
 					GameResources.Instance.PlaySound(GameResources.SoundsType.SpendGold);
 					GameAnalytics.Instance.SendGoldWasteTargetsInfo(GameAnalytics.GoldWasteTargetType.UpgradeBusiness, business.upgradeGoldPrice);
 					GameAnalytics.Instance.SendBusinessUpgradeGoldWasteInfo(business.name.ToString(), business.upgradeGoldPrice);
