@@ -739,7 +739,7 @@ namespace OilEvent
                     ActivateUIPanel();
                     break;
                 default:
-                    if ((int) business.state > (int) Business.State.LastLevel)
+                    if (business.state > Business.State.LastLevel)
                     {
                         business.state = Business.State.LastLevel;
                     }
