@@ -817,8 +817,7 @@ namespace OilEvent
                 if (OilEventController.instance.GetBusinessResource(businessName) -
                     business.levels[business.currentLevel].price >= 0 && business.state >= Business.State.Level1)
                 {
-                    int index = business.currentLevel;
-                    OilEventController.instance.ReduceBusinessResource(businessName, business.levels[index].price);
+                    OilEventController.instance.ReduceBusinessResource(businessName, business.levels[business.currentLevel].price);
                     UpgradeActions();
                     GameResources.Instance.PlaySound(GameResources.SoundsType.SpendBucks);
                 }
