@@ -234,7 +234,7 @@ public class AdviceController : MonoBehaviour {
     private bool CheckUnlockBusiness() {
         Business lastBusiness = null;
         int currentLocation = GameLoader.Instance.currentLocationFocus;
-        long notEnough = 0;
+        long lastPrice = 0;
         foreach (Business business in GameLoader.Instance.businesses.Values) {
             if (business.openingPriceBacks <= GameLoader.Instance.player.Balance && business.state == Business.State.NotActive && business.gameLevel >= currentLocation && business.backsPaid <= 0 && GameLoader.Instance.gameLevels[business.gameLevel].activated >= 1) {
                 if(business.number != 0 && GameLoader.Instance.gameLevels[business.gameLevel].ActivatedBusinesses == 0) {
@@ -242,10 +242,10 @@ public class AdviceController : MonoBehaviour {
                 }
                 if (lastBusiness == null) {
                     lastBusiness = business;
-                    notEnough = lastBusiness.openingPriceBacks;
-                } else if(notEnough < business.openingPriceBacks) {
+                    lastPrice = lastBusiness.openingPriceBacks;
+                } else if(lastPrice < business.openingPriceBacks) {
                     lastBusiness = business;
-                    notEnough = lastBusiness.openingPriceBacks;
+                    lastPrice = lastBusiness.openingPriceBacks;
                 }
             }
             if (business.stuffGoldPaid == 0 && business.stuffCategory != Stuff.Category.None && business.gameLevel >= currentLocation && GameLoader.Instance.gameLevels[business.gameLevel].activated >= 1 && GameLoader.Instance.gameLevels[business.gameLevel].ActivatedBusinesses >= 1 && business.state == Business.State.NotActive && !GameLoader.Instance.IsStuffCategoryBought(business.stuffCategory)) {
@@ -255,10 +255,10 @@ public class AdviceController : MonoBehaviour {
                 }
                 if (lastBusiness == null) {
                     lastBusiness = business;
-                    notEnough = price;
-                } else if (notEnough < price) {
+                    lastPrice = price;
+                } else if (lastPrice < price) {
                     lastBusiness = business;
-                    notEnough = price;
+                    lastPrice = price;
                 }
             }
         }
