@@ -36,7 +36,7 @@ public class SceneLoader:MonoBehaviour{
 
 	
 
-		for (int i = 0; !async.isDone; i++) {
+		while (!async.isDone) {
 			yield return null;
 		}
 		}
