@@ -129,9 +129,9 @@ public class SellOutController : MonoBehaviour
         }
 
         var newExpensiveUpgrades = 0;
-        foreach (var x in GameLoader.Instance.businesses.Values)
+        foreach (var business in GameLoader.Instance.businesses.Values)
         {
-            if (!(x.state <= Business.State.Building || x.levels[x.currentLevel].price <= GameLoader.Instance.player.Balance))
+            if (!(business.state <= Business.State.Building || business.levels[business.currentLevel].price <= GameLoader.Instance.player.Balance))
                 newExpensiveUpgrades++;
         }
         if (newExpensiveUpgrades >= UPGRADES_FOR_DEVELOP_EVENT 
