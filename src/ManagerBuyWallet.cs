@@ -56,15 +56,15 @@ public class ManagerBuyWallet : MonoBehaviour
             case 1:
                 //Two new wallets
                
-                GameObject ItemListBuyWallet = Instantiate(ItemListBuyWalletPrefab, new Vector3(0f, 0f, 5f), Quaternion.identity, contentListPanel);                
-                ItemListBuyWallet.transform.Find("BuyButton").GetComponent<Button>().onClick.AddListener(() => ItemClicked(0));
-                ItemListBuyWallet.transform.Find("Text").GetComponent<Text>().text = "+" + manager.capacity.FormatMoney();
-                ItemListBuyWallet.transform.Find("BuyButton").Find("PriceGoldText").GetComponent<Text>().text = ONE_PURSE_COST.ToString();
+                GameObject oneWalletItem = Instantiate(ItemListBuyWalletPrefab, new Vector3(0f, 0f, 5f), Quaternion.identity, contentListPanel);                
+                oneWalletItem.transform.Find("BuyButton").GetComponent<Button>().onClick.AddListener(() => ItemClicked(0));
+                oneWalletItem.transform.Find("Text").GetComponent<Text>().text = "+" + manager.capacity.FormatMoney();
+                oneWalletItem.transform.Find("BuyButton").Find("PriceGoldText").GetComponent<Text>().text = ONE_PURSE_COST.ToString();
                 
-                GameObject ItemListBuyWallet_2 = Instantiate(ItemListBuyWalletPrefab, new Vector3(0f, 0f, 5f), Quaternion.identity, contentListPanel);                
-                ItemListBuyWallet_2.transform.Find("BuyButton").GetComponent<Button>().onClick.AddListener(() => ItemClicked(1));
-                ItemListBuyWallet_2.transform.Find("Text").GetComponent<Text>().text = "+" + (manager.capacity * 2).FormatMoney();
-                ItemListBuyWallet_2.transform.Find("BuyButton").Find("PriceGoldText").GetComponent<Text>().text = TWO_PURSE_COST.ToString();
+                GameObject twoWalletsItem = Instantiate(ItemListBuyWalletPrefab, new Vector3(0f, 0f, 5f), Quaternion.identity, contentListPanel);                
+                twoWalletsItem.transform.Find("BuyButton").GetComponent<Button>().onClick.AddListener(() => ItemClicked(1));
+                twoWalletsItem.transform.Find("Text").GetComponent<Text>().text = "+" + (manager.capacity * 2).FormatMoney();
+                twoWalletsItem.transform.Find("BuyButton").Find("PriceGoldText").GetComponent<Text>().text = TWO_PURSE_COST.ToString();
                 
                 rect.sizeDelta = TWO_WALLETS_SIZE_DELTA;
                 rect.anchoredPosition = TWO_WALLETS_POSITION;
@@ -72,10 +72,10 @@ public class ManagerBuyWallet : MonoBehaviour
 
             case 2:
                 //CapacityUp 
-                GameObject ItemListBuyWallet_3 = Instantiate(ItemListBuyWalletPrefab, new Vector3(0f, 0f, 5f), Quaternion.identity, contentListPanel);
-                ItemListBuyWallet_3.transform.Find("BuyButton").GetComponent<Button>().onClick.AddListener(() => ItemClicked(0));
-                ItemListBuyWallet_3.transform.Find("Text").GetComponent<Text>().text = "+" + (manager.capacity / 2).FormatMoney();
-                ItemListBuyWallet_3.transform.Find("BuyButton").Find("PriceGoldText").GetComponent<Text>().text = ONE_PURSE_COST.ToString();
+                GameObject walletItem = Instantiate(ItemListBuyWalletPrefab, new Vector3(0f, 0f, 5f), Quaternion.identity, contentListPanel);
+                walletItem.transform.Find("BuyButton").GetComponent<Button>().onClick.AddListener(() => ItemClicked(0));
+                walletItem.transform.Find("Text").GetComponent<Text>().text = "+" + (manager.capacity / 2).FormatMoney();
+                walletItem.transform.Find("BuyButton").Find("PriceGoldText").GetComponent<Text>().text = ONE_PURSE_COST.ToString();
                 
                 rect.sizeDelta = ONE_WALLET_SIZE_DELTA;
                 rect.anchoredPosition = ONE_WALLET_POSITION;
