@@ -231,7 +231,7 @@ namespace Tapitalist
 
 		public void UpdateBusData(LocationsController.Locations locationIndex, int busIndex, bool immediately = false)
 		{
-			business = GameLoader.Instance.businessesList[((int)locationIndex * 6) + busIndex];
+			business = GameLoader.Instance.businessesList[((int)locationIndex * LocationsDataController.BUSINESS_COUNT) + busIndex];
 			if(!isStartCompleted)
 				Init();
 			UpdateBusData(immediately);
@@ -582,7 +582,7 @@ namespace Tapitalist
 					}
 					if (!business.HasManager && SellOutController.instance != null)
 					{
-						if (business.timer > 40)
+						if (business.timer > SellOutController.BUSINESS_LONG_WAIT_SEC)
 							SellOutController.instance.CheckNoWaitEvent(true);
 					}
 					UpdateIncomeText(false);
@@ -770,7 +770,7 @@ namespace Tapitalist
 			else
 			{
 				GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-				GameLoader.Instance.PushScreen(1);
+				GameLoader.Instance.PushScreen((int)ScreenName.Bank);
 			}
 		}
 		#endregion
@@ -784,11 +784,11 @@ namespace Tapitalist
 			{
 				if(GameLoader.Instance.player.Balance - business.levels[business.currentLevel].price >= 0 && business.state >= Business.State.Level1)
 				{
-					int temp = business.currentLevel;
+					int previousLevel = business.currentLevel;
 					UpgradeActions();
-					GameLoader.Instance.player.Balance -= business.levels[temp].price;
-					GameLoader.Instance.gameLevels[business.gameLevel].Expenditure += business.levels[temp].price;
-					GameLoader.Instance.player.Expenditure += business.levels[temp].price;
+					GameLoader.Instance.player.Balance -= business.levels[previousLevel].price;
+					GameLoader.Instance.gameLevels[business.gameLevel].Expenditure += business.levels[previousLevel].price;
+					GameLoader.Instance.player.Expenditure += business.levels[previousLevel].price;
 					GameResources.Instance.PlaySound(GameResources.SoundsType.SpendBucks);
 				}
 			}
@@ -852,10 +852,10 @@ namespace Tapitalist
 			{
 				if(GameLoader.Instance.player.Gold >= business.upgradeGoldPrice)
 				{
-					int temp = business.currentLevel; 
+					int previousLevel = business.currentLevel; 
 					UpgradeActions();
 					GameLoader.Instance.player.Gold -= business.upgradeGoldPrice;
-					GameLoader.Instance.gameLevels[business.gameLevel].Expenditure += business.levels[temp].price;
+					GameLoader.Instance.gameLevels[business.gameLevel].Expenditure += business.levels[previousLevel].price;
 					GameResources.Instance.PlaySound(GameResources.SoundsType.SpendGold);
 					GameAnalytics.Instance.SendGoldWasteTargetsInfo(GameAnalytics.GoldWasteTargetType.UpgradeBusiness, business.upgradeGoldPrice);
 					GameAnalytics.Instance.SendBusinessUpgradeGoldWasteInfo(business.name.ToString(), business.upgradeGoldPrice);
@@ -864,7 +864,7 @@ namespace Tapitalist
 				else
 				{
 					GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-					GameLoader.Instance.PushScreen(1);
+					GameLoader.Instance.PushScreen((int)ScreenName.Bank);
 				}
 			}
 			else
@@ -961,7 +961,7 @@ namespace Tapitalist
 			else
 			{
 				GameResources.Instance.PlaySound(GameResources.SoundsType.Click);
-				GameLoader.Instance.PushScreen(1);
+				GameLoader.Instance.PushScreen((int)ScreenName.Bank);
 			}
 		}
 
@@ -989,7 +989,7 @@ namespace Tapitalist
 			{
 			    managerAlertScript.HideIfNoAffordableManagers();
 				ManagersCanvas.SetManagerFilter(business.number, business.name);
-				GameLoader.Instance.PushScreen(3);
+				GameLoader.Instance.PushScreen((int)ScreenName.Managers);
 			}
 		}
 

@@ -586,7 +586,7 @@ namespace OilEvent
 
                     if (business.HasManager == false)
                     {
-                        if (SellOutController.instance != null && business.timer > 40)
+                        if (SellOutController.instance != null && business.timer > SellOutController.BUSINESS_LONG_WAIT_SEC)
                             SellOutController.instance.CheckNoWaitEvent(true);
                     }
 
@@ -739,7 +739,7 @@ namespace OilEvent
                     ActivateUIPanel();
                     break;
                 default:
-                    if ((int) business.state > (int) Business.State.LastLevel)
+                    if (business.state > Business.State.LastLevel)
                     {
                         business.state = Business.State.LastLevel;
                     }
@@ -817,8 +817,7 @@ namespace OilEvent
                 if (OilEventController.instance.GetBusinessResource(businessName) -
                     business.levels[business.currentLevel].price >= 0 && business.state >= Business.State.Level1)
                 {
-                    int index = business.currentLevel;
-                    OilEventController.instance.ReduceBusinessResource(businessName, business.levels[index].price);
+                    OilEventController.instance.ReduceBusinessResource(businessName, business.levels[business.currentLevel].price);
                     UpgradeActions();
                     GameResources.Instance.PlaySound(GameResources.SoundsType.SpendBucks);
                 }
