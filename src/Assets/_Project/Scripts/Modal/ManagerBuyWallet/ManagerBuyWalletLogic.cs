@@ -8,7 +8,7 @@ public class ManagerBuyWalletLogic
     public virtual void LoadManager(ref Manager manager, ref bool onMainLocation, ref Text headerText_1, ref Text headerText_2, ref Image resourceIcon)
     {
         resourceIcon.gameObject.SetActive(false);
-        if (GameLoader.Instance.scenesStack.Peek() == 8)
+        if (GameLoader.Instance.scenesStack.Peek() == (int)ScreenName.Locations)
         {
             manager = GameLoader.Instance.currentManagerSignal;
             onMainLocation = true;
