@@ -42,7 +42,7 @@ public class ZeroConfirm : MonoBehaviour
         yield return null;
         yield return null;
         Zero.Instance.Reset();
-        GameLoader.Instance.scenesArray[4].SetActive(false);
+        GameLoader.Instance.scenesArray[(int)ScreenName.Zero].SetActive(false);
         GameLoader.Instance.CloseModal();
         GameLoader.Instance.ClearScreenStack();
         GameLoader.Instance.ShowSplashscreen(false);
