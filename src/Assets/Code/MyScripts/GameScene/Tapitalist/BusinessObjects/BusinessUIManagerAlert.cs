@@ -65,7 +65,7 @@ public class BusinessUIManagerAlert : IDisposable
             return;
         }
 
-        alertIco = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("UI/AlertManager"), parentTransform);
+        alertIco = GameObject.Instantiate(Resources.Load<GameObject>("UI/AlertManager"), parentTransform);
 
         Vector2 position = ALERT_ICO_POSITION;
         if (business.number % 2 != 0)
