@@ -252,7 +252,7 @@ namespace Tapitalist
 
         public string GetResourcePath(int stateIndex)
         {
-            return "Location" + ( ( int )( gameLevel + 1 ) ).ToString() + "/" + name + "/" + ( stateIndex ).ToString();
+            return "Location" + ( gameLevel + 1 ).ToString() + "/" + name + "/" + ( stateIndex ).ToString();
         }
 
         public void SetBusinessProcess(BusinessProcess businessProcess) {
