@@ -137,11 +137,11 @@ namespace Tapitalist
             get { return hasManager; }
         }
 
-        private Manager.Name ___managerName;
+        private Manager.Name _managerName;
         public Manager.Name managerName
         {
-            get { return ___managerName; }
-            set { hasManager = true; ___managerName = value; }
+            get { return _managerName; }
+            set { hasManager = true; _managerName = value; }
         }
 
         public Stuff.Category stuffCategory;
