@@ -96,7 +96,7 @@ public class BusinessProcess
         }
         var deltaTime = 1f;
 
-        business.timer -= ( float )deltaTime;
+        business.timer -= deltaTime;
         business.timer = Mathf.Max(0, business.timer);
         previousDateTime = DateTime.Now;
 
@@ -113,9 +113,7 @@ public class BusinessProcess
         {
             return;
         }
-        var deltaTime = time;
-
-        business.timer -= ( float )deltaTime;
+        business.timer -= time;
         business.timer = Mathf.Max(0, business.timer);
         previousDateTime = DateTime.Now;
     }
