@@ -12,6 +12,6 @@ public class Booster2X : Booster
     protected override void DoWork()
     {
         base.DoWork();
-        CallDoWorkEvent(this, 0);
+        CallDoWorkEvent(this, (int)BoosterType.BoosterAcceleration);
     }
 }

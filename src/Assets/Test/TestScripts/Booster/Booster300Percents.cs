@@ -9,6 +9,6 @@ public class Booster300Percents : Booster
     protected override void DoWork()
     {
         base.DoWork();
-        CallDoWorkEvent(this, 2);
+        CallDoWorkEvent(this, (int)BoosterType.Booster300Percents);
     }
 }

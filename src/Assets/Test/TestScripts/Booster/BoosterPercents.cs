@@ -8,6 +8,6 @@ public class BoosterPercents : Booster
     protected override void DoWork()
     {
         base.DoWork();
-        CallDoWorkEvent(this, 1);
+        CallDoWorkEvent(this, (int)BoosterType.Booster100Percents);
     }
 }
