@@ -189,8 +189,7 @@ public class UIHomeLocation : MonoBehaviour, IUITargetPosition {
 
     void UpdatePlayerLevelProgressBar () {
         if (GameLoader.Instance.player.CurrentPlayerLevel + 1 != GameLoader.Instance.player.levels.Count) {
-            float currentFillAmout = (float)GameLoader.Instance.player.Expenditure / GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel].price;
-            levelProgressBarImage.fillAmount = currentFillAmout;
+            levelProgressBarImage.fillAmount = (float)GameLoader.Instance.player.Expenditure / GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel].price;
         }
     }
 
