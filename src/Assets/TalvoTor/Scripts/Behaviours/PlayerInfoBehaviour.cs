@@ -154,10 +154,9 @@ public class PlayerInfoBehaviour : MonoBehaviour
         progressText.text = LanguageManager.Instance.GetTextValue("level") + " " + (GameLoader.Instance.player.CurrentPlayerLevel+1).ToString();
         if (GameLoader.Instance.player.CurrentPlayerLevel + 1 != GameLoader.Instance.player.levels.Count)
         {
-            var remap =
+            progressImage.fillAmount =
                     (float) GameLoader.Instance.player.Expenditure /
                     (float) GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel].price;
-                progressImage.fillAmount = remap;
         }
     }
     
