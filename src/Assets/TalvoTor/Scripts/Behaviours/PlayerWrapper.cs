@@ -100,10 +100,9 @@ public sealed class PlayerWrapper: MonoBehaviour
     {
         if (GameLoader.Instance.player.CurrentPlayerLevel + 1 != GameLoader.Instance.player.levels.Count)
         {
-            var remap = 
+            levelProgressBarImage.fillAmount =
                 (float) GameLoader.Instance.player.Expenditure /
                 (float) GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel].price;
-            levelProgressBarImage.fillAmount = remap;
         }
     }
     
