@@ -213,13 +213,13 @@ public class UIHomeLocation : MonoBehaviour, IUITargetPosition {
         footerBackButton.transform.GetChild(0).gameObject.SetActive(true);
     }
 
-    public void AddOneShotListenerToFooterBackButton(System.Action f) {
-        UnityEngine.Events.UnityAction a = delegate { return; };
-        a = delegate {
-            f();
-            footerBackButton.onClick.RemoveListener(a);
+    public void AddOneShotListenerToFooterBackButton(System.Action action) {
+        UnityEngine.Events.UnityAction listener = delegate { return; };
+        listener = delegate {
+            action();
+            footerBackButton.onClick.RemoveListener(listener);
         };
-        footerBackButton.onClick.AddListener(a);
+        footerBackButton.onClick.AddListener(listener);
     }
     #endregion
 
