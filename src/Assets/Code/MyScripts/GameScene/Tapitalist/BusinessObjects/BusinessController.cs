@@ -111,7 +111,7 @@ public class BusinessController : MonoBehaviour
         double deltaTime = Tapitalist.MyUtils.ToUnixTime(DateTime.Now) - lastSeen;
         double boosterPercentTimer = GetMinDouble(gameLoader.boosterPercent.Timer, deltaTime);
         double booster300Percents = GetMinDouble(gameLoader.booster300Percents.Timer, deltaTime);
-        double extraProfitTimer = GetMinDouble(gameLoader.booster2X.Timer, deltaTime);
+        double booster2XTimer = GetMinDouble(gameLoader.booster2X.Timer, deltaTime);
         List<Tapitalist.TimePassedCoeff> list = new List<Tapitalist.TimePassedCoeff>();
         double time = GetMinDouble(boosterPercentTimer, booster300Percents);
         if (boosterPercentTimer > 0 && booster300Percents > 0)
@@ -119,23 +119,23 @@ public class BusinessController : MonoBehaviour
             deltaTime -= time;
             boosterPercentTimer = GetMaxDouble(-1, boosterPercentTimer - time);
             booster300Percents = GetMaxDouble(-1, booster300Percents - time);
-            CalculateBoosterCoeffs(5.5f, ref list, ref time, ref extraProfitTimer);
+            CalculateBoosterCoeffs(5.5f, ref list, ref time, ref booster2XTimer);
         }
         if (boosterPercentTimer > 0)
         {
             deltaTime -= boosterPercentTimer;
-            CalculateBoosterCoeffs(1.5f, ref list, ref boosterPercentTimer, ref extraProfitTimer);
+            CalculateBoosterCoeffs(1.5f, ref list, ref boosterPercentTimer, ref booster2XTimer);
         }
         if (booster300Percents > 0)
         {
             deltaTime -= booster300Percents;
-            CalculateBoosterCoeffs(4, ref list, ref booster300Percents, ref extraProfitTimer);
+            CalculateBoosterCoeffs(4, ref list, ref booster300Percents, ref booster2XTimer);
         }
-        if (extraProfitTimer > 0)
+        if (booster2XTimer > 0)
         {
-            deltaTime -= extraProfitTimer;
+            deltaTime -= booster2XTimer;
             list.Add(new Tapitalist.TimePassedCoeff());
-            list[list.Count - 1].Initialize(1, 2f, (float)extraProfitTimer);
+            list[list.Count - 1].Initialize(1, 2f, (float)booster2XTimer);
         }
         if (deltaTime > 0)
         {
