@@ -110,15 +110,15 @@ public class BusinessController : MonoBehaviour
         //Returns list with TimePassedCoeff objects, showing passed time in 4 different modes
         double deltaTime = Tapitalist.MyUtils.ToUnixTime(DateTime.Now) - lastSeen;
         double boosterPercentTimer = GetMinDouble(gameLoader.boosterPercent.Timer, deltaTime);
-        double booster300Percents = GetMinDouble(gameLoader.booster300Percents.Timer, deltaTime);
+        double booster300PercentsTimer = GetMinDouble(gameLoader.booster300Percents.Timer, deltaTime);
         double booster2XTimer = GetMinDouble(gameLoader.booster2X.Timer, deltaTime);
         List<Tapitalist.TimePassedCoeff> list = new List<Tapitalist.TimePassedCoeff>();
-        double time = GetMinDouble(boosterPercentTimer, booster300Percents);
-        if (boosterPercentTimer > 0 && booster300Percents > 0)
+        double time = GetMinDouble(boosterPercentTimer, booster300PercentsTimer);
+        if (boosterPercentTimer > 0 && booster300PercentsTimer > 0)
         {
             deltaTime -= time;
             boosterPercentTimer = GetMaxDouble(-1, boosterPercentTimer - time);
-            booster300Percents = GetMaxDouble(-1, booster300Percents - time);
+            booster300PercentsTimer = GetMaxDouble(-1, booster300PercentsTimer - time);
             CalculateBoosterCoeffs(5.5f, ref list, ref time, ref booster2XTimer);
         }
         if (boosterPercentTimer > 0)
@@ -126,10 +126,10 @@ public class BusinessController : MonoBehaviour
             deltaTime -= boosterPercentTimer;
             CalculateBoosterCoeffs(1.5f, ref list, ref boosterPercentTimer, ref booster2XTimer);
         }
-        if (booster300Percents > 0)
+        if (booster300PercentsTimer > 0)
         {
-            deltaTime -= booster300Percents;
-            CalculateBoosterCoeffs(4, ref list, ref booster300Percents, ref booster2XTimer);
+            deltaTime -= booster300PercentsTimer;
+            CalculateBoosterCoeffs(4, ref list, ref booster300PercentsTimer, ref booster2XTimer);
         }
         if (booster2XTimer > 0)
         {
