@@ -189,8 +189,7 @@ public class UIHomeLocation : MonoBehaviour, IUITargetPosition {
 
     void UpdatePlayerLevelProgressBar () {
         if (GameLoader.Instance.player.CurrentPlayerLevel + 1 != GameLoader.Instance.player.levels.Count) {
-            float currentFillAmout = (float)GameLoader.Instance.player.Expenditure / GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel].price;
-            levelProgressBarImage.fillAmount = currentFillAmout;
+            levelProgressBarImage.fillAmount = (float)GameLoader.Instance.player.Expenditure / GameLoader.Instance.player.levels[GameLoader.Instance.player.CurrentPlayerLevel].price;
         }
     }
 
@@ -214,13 +213,13 @@ public class UIHomeLocation : MonoBehaviour, IUITargetPosition {
         footerBackButton.transform.GetChild(0).gameObject.SetActive(true);
     }
 
-    public void AddOneShotListenerToFooterBackButton(System.Action f) {
-        UnityEngine.Events.UnityAction a = delegate { return; };
-        a = delegate {
-            f();
-            footerBackButton.onClick.RemoveListener(a);
+    public void AddOneShotListenerToFooterBackButton(System.Action action) {
+        UnityEngine.Events.UnityAction listener = delegate { return; };
+        listener = delegate {
+            action();
+            footerBackButton.onClick.RemoveListener(listener);
         };
-        footerBackButton.onClick.AddListener(a);
+        footerBackButton.onClick.AddListener(listener);
     }
     #endregion
 
