@@ -57,7 +57,7 @@ namespace OilEvent
 				clicksAmount++;
 				mainBubbleText.text = LanguageManager.Instance.GetTextValue("eventTutorial_" + clicksAmount);
 				biz.Tap();
-				if (clicksAmount == 3)
+				if (clicksAmount == AMOUNT_OF_CLICKS_STEP_1)
 				{
 					biz.ChangeDrawOrder(bringOntop: false);
 					SetUpStep2();
