@@ -41,7 +41,7 @@ namespace OilEvent
 
 		private void Start()
 		{
-			mainBubbleText.text = LanguageManager.Instance.GetTextValue("eventTutorial_" + 0);
+			mainBubbleText.text = LanguageManager.Instance.GetTextValue(TUTORIAL_TEXT_LOCALIZATION + 0);
 			SetUpStep1();
 		}
 
@@ -55,7 +55,7 @@ namespace OilEvent
 			businessBtn.onClick.AddListener(delegate
 			{
 				clicksAmount++;
-				mainBubbleText.text = LanguageManager.Instance.GetTextValue("eventTutorial_" + clicksAmount);
+				mainBubbleText.text = LanguageManager.Instance.GetTextValue(TUTORIAL_TEXT_LOCALIZATION + clicksAmount);
 				biz.Tap();
 				if (clicksAmount == AMOUNT_OF_CLICKS_STEP_1)
 				{
@@ -96,7 +96,7 @@ namespace OilEvent
 		private void SetUpStep3()
 		{
 			mainAnimator.Play("TutorialLeftDown_Appear");
-			mainBubbleText.text = LanguageManager.Instance.GetTextValue("eventTutorial_" + 4);
+			mainBubbleText.text = LanguageManager.Instance.GetTextValue(TUTORIAL_TEXT_LOCALIZATION + 4);
 			OilEventBusinessWrapper biz = OilEventLocationBehaviour.instance.GetBusinessWrapper(Tapitalist.Business.Name.GasPump);
 			biz.ChangeDrawOrder(bringOntop: true);
 			Vector3 position = biz.transform.position;
@@ -139,7 +139,7 @@ namespace OilEvent
 
 		private void SetUpStep5()
 		{
-			mainBubbleText.text = LanguageManager.Instance.GetTextValue("eventTutorial_" + 5);
+			mainBubbleText.text = LanguageManager.Instance.GetTextValue(TUTORIAL_TEXT_LOCALIZATION + 5);
 			OilEventBusinessWrapper biz = OilEventLocationBehaviour.instance.GetBusinessWrapper(Tapitalist.Business.Name.StockExchange);
 			biz.ChangeDrawOrder(bringOntop: true);
 			Vector3 position = biz.transform.position;
