@@ -72,16 +72,16 @@ namespace OilEvent
 			businessBtn.gameObject.SetActive(value: false);
 			businessBtn.onClick.RemoveAllListeners();
 			OilEventBusinessWrapper businessWrapper = OilEventLocationBehaviour.instance.GetBusinessWrapper(Tapitalist.Business.Name.GasPump);
-			RectTransform component = upgradeBtn.GetComponent<RectTransform>();
+			RectTransform upgradeBtnRect = upgradeBtn.GetComponent<RectTransform>();
 			Vector3 position = businessWrapper.GetUpgradeBtnPosition();
-			position.z = component.position.z;
-			component.position = position;
+			position.z = upgradeBtnRect.position.z;
+			upgradeBtnRect.position = position;
 			upgradeBtn.gameObject.SetActive(value: true);
 			upgradeBtn.onClick.RemoveAllListeners();
 			upgradeBtn.onClick.AddListener(UpgradeGasPump);
 			upgradeBtnText.text = OilEventController.instance.oilAmount.ToString();
 			touchFinger.gameObject.SetActive(value: true);
-			touchFinger.position = component.position;
+			touchFinger.position = upgradeBtnRect.position;
 		}
 
 		private void UpgradeGasPump()
@@ -118,10 +118,10 @@ namespace OilEvent
 		{
 			businessBtn.gameObject.SetActive(value: false);
 			OilEventBusinessWrapper businessWrapper = OilEventLocationBehaviour.instance.GetBusinessWrapper(Tapitalist.Business.Name.StockExchange);
-			RectTransform component = upgradeBtn.GetComponent<RectTransform>();
+			RectTransform upgradeBtnRect = upgradeBtn.GetComponent<RectTransform>();
 			Vector3 position = businessWrapper.GetUpgradeBtnPosition();
-			position.z = component.position.z;
-			component.position = position;
+			position.z = upgradeBtnRect.position.z;
+			upgradeBtnRect.position = position;
 			upgradeBtn.gameObject.SetActive(value: true);
 			upgradeBtn.onClick.RemoveAllListeners();
 			upgradeBtn.onClick.AddListener(UpgradeStockExchange);
