@@ -24,9 +24,9 @@ namespace OilEvent
 
 		private void Start()
 		{
-			foreach (Manager value in OilEventController.instance.managersDict.Values)
+			foreach (Manager manager in OilEventController.instance.managersDict.Values)
 			{
-				managersByCategory.Add(value.category, value);
+				managersByCategory.Add(manager.category, manager);
 			}
 			StartCoroutine(EmitFirstEvents());
 		}
