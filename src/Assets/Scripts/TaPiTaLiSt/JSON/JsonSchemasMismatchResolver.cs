@@ -74,12 +74,12 @@ public class JsonSchemasMismatchResolver {
 
     private bool nodeIsUndefined(JSONNode parentNode, string nodeName)
     {
-        bool flag = true;
+        bool isUndefined = true;
         if (parentNode.IsArray)
         {
             if (int.Parse(nodeName) < parentNode.AsArray.Count)
             {
-                flag = false;
+                isUndefined = false;
             }
         } else
         {
@@ -87,10 +87,10 @@ public class JsonSchemasMismatchResolver {
             {
                 if (item.Key == nodeName)
                 {
-                    flag = false;
+                    isUndefined = false;
                 }
             }
         }
-        return flag;
+        return isUndefined;
     }
 }
