@@ -42,7 +42,7 @@ public class LocationsDataController{
             for (int busIndex = 0; busIndex < BUSINESS_COUNT; busIndex++) {
                 // make, save and load a default business state values
                 int locIdex = locationIndex;
-                int businessIndex = busIndex + locationIndex * 6;
+                int businessIndex = busIndex + locationIndex * BUSINESS_COUNT;
                 JSONNode defBusinessStateNode = rootJSONNode["business_" + busIndex];
 
                 Vector3 notActivatedPosition = new Vector3(defBusinessStateNode["notActivated"][0].AsFloat, defBusinessStateNode["notActivated"][1].AsFloat, defBusinessStateNode["notActivated"][2].AsFloat);
@@ -73,7 +73,7 @@ public class LocationsDataController{
                                                            mascotPosition, mascotPlace, mascotScale);
 
                 }
-                _busPartsPositions[busIndex + locationIndex * 6] = defBusinessTotalPositionSet;
+                _busPartsPositions[busIndex + locationIndex * BUSINESS_COUNT] = defBusinessTotalPositionSet;
             }
         }
 
