@@ -141,20 +141,20 @@ public class BusinessParts : IDisposable
         busState = Mathf.Clamp(busState, 1, 4);
 
 
-        if (locationIndex == -1 || locationIndex > 5)
+        if (locationIndex == -1 || locationIndex > LocationsDataController.LOCATIONS_COUNT)
         {
             Debug.Log("Got ya");
             busState = 1;
         }
-        BusinessPartsPositions partPositions = LocationsDataController.BusinessPartsPositions[(locationIndex - 1) * 6 + busIndex];
-        int count = LocationsDataController.BusinessPartsPositions[(locationIndex - 1) * 6 + busIndex].statePositions.Count;
+        BusinessPartsPositions partPositions = LocationsDataController.BusinessPartsPositions[(locationIndex - 1) * LocationsDataController.BUSINESS_COUNT + busIndex];
+        int count = LocationsDataController.BusinessPartsPositions[(locationIndex - 1) * LocationsDataController.BUSINESS_COUNT + busIndex].statePositions.Count;
         if (count < busState)
         {
             Debug.Log(busWrapper.name + "out of states!");
             busState = 1;
         }
 
-        BusinessMainPartsPositions currentBusPositions = LocationsDataController.BusinessPartsPositions[(locationIndex - 1) * 6 + busIndex].statePositions[busState - 1];
+        BusinessMainPartsPositions currentBusPositions = LocationsDataController.BusinessPartsPositions[(locationIndex - 1) * LocationsDataController.BUSINESS_COUNT + busIndex].statePositions[busState - 1];
 
         graphicsTransform.localPosition = currentBusPositions.graphicsPosition;
         notActivated.localPosition = partPositions.notActivatedPosition;
@@ -302,19 +302,19 @@ public class BusinessParts : IDisposable
         busState = Mathf.Clamp(busState, 1, 4);
 
 
-        if (locationIndex == -1 || locationIndex > 5)
+        if (locationIndex == -1 || locationIndex > LocationsDataController.LOCATIONS_COUNT)
         {
             Debug.Log("Got ya");
         }
-        BusinessPartsPositions partPositions = LocationsDataController.BusinessPartsPositions[(locationIndex - 1) * 6 + busIndex];
-        int count = LocationsDataController.BusinessPartsPositions[(locationIndex - 1) * 6 + busIndex].statePositions.Count;
+        BusinessPartsPositions partPositions = LocationsDataController.BusinessPartsPositions[(locationIndex - 1) * LocationsDataController.BUSINESS_COUNT + busIndex];
+        int count = LocationsDataController.BusinessPartsPositions[(locationIndex - 1) * LocationsDataController.BUSINESS_COUNT + busIndex].statePositions.Count;
         if (count < busState)
         {
             Debug.Log(busWrapper.currentBusName + " out of states!");
             busState = 1;
         }
 
-        BusinessMainPartsPositions currentBusPositions = LocationsDataController.BusinessPartsPositions[(locationIndex - 1) * 6 + busIndex].statePositions[busState - 1];
+        BusinessMainPartsPositions currentBusPositions = LocationsDataController.BusinessPartsPositions[(locationIndex - 1) * LocationsDataController.BUSINESS_COUNT + busIndex].statePositions[busState - 1];
 
         graphicsTransform.localPosition = currentBusPositions.graphicsPosition;
         notActivated.localPosition = partPositions.notActivatedPosition;
