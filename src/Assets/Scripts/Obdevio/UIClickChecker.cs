@@ -8,8 +8,7 @@ public static class UIClickChecker
 	{
 		GameObject pointCasterObject = EventSystem.current.currentSelectedGameObject;
 		if (EventSystem.current.IsPointerOverGameObject () && pointCasterObject) {
-			bool wasButton = pointCasterObject.GetComponent<Button> () != null;
-			return wasButton;
+			return pointCasterObject.GetComponent<Button> () != null;
 		}
 
 		return false;
