@@ -39,16 +39,16 @@ public class ManagerChangeBusiness : MonoBehaviour {
 		foreach (Business bus in GameLoader.Instance.businesses.Values) {
 			Business.Name managerCategoryBizzName = bus.name;
 			if (bus.number == manager.category && bus.state >= Business.State.Level1) {
-				GameObject prefab = Instantiate(itemListSetBusinessPrefab, new Vector3(0, 0, 100), Quaternion.identity, contentListPanel);
-				prefab.GetComponent<Button> ().onClick.AddListener (() => ItemClicked(managerCategoryBizzName));
-				prefab.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("business" + bus.name.ToString());
-				prefab.transform.GetChild(0).transform.GetChild(1).GetComponent<Image>().sprite = GameResources.Instance.GetBusinessIconByName(bus.name);
+				GameObject item = Instantiate(itemListSetBusinessPrefab, new Vector3(0, 0, 100), Quaternion.identity, contentListPanel);
+				item.GetComponent<Button> ().onClick.AddListener (() => ItemClicked(managerCategoryBizzName));
+				item.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("business" + bus.name.ToString());
+				item.transform.GetChild(0).transform.GetChild(1).GetComponent<Image>().sprite = GameResources.Instance.GetBusinessIconByName(bus.name);
 				if (bus.HasManager) {
 					int managerNumber = GameLoader.Instance.managers[bus.managerName].number;
-					prefab.transform.GetChild(0).transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = GameResources.Instance.managersSprite[managerNumber];
+					item.transform.GetChild(0).transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = GameResources.Instance.managersSprite[managerNumber];
 				}
 				else {
-					prefab.transform.GetChild(0).transform.GetChild(0).gameObject.SetActive(false);
+					item.transform.GetChild(0).transform.GetChild(0).gameObject.SetActive(false);
 				}
 			}
 		}
