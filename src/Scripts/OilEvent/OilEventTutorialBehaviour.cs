@@ -41,7 +41,7 @@ namespace OilEvent
 
 		private void Start()
 		{
-			mainBubbleText.text = LanguageManager.Instance.GetTextValue("eventTutorial_" + 0);
+			mainBubbleText.text = LanguageManager.Instance.GetTextValue(TUTORIAL_TEXT_LOCALIZATION + 0);
 			SetUpStep1();
 		}
 
@@ -55,9 +55,9 @@ namespace OilEvent
 			businessBtn.onClick.AddListener(delegate
 			{
 				clicksAmount++;
-				mainBubbleText.text = LanguageManager.Instance.GetTextValue("eventTutorial_" + clicksAmount);
+				mainBubbleText.text = LanguageManager.Instance.GetTextValue(TUTORIAL_TEXT_LOCALIZATION + clicksAmount);
 				biz.Tap();
-				if (clicksAmount == 3)
+				if (clicksAmount == AMOUNT_OF_CLICKS_STEP_1)
 				{
 					biz.ChangeDrawOrder(bringOntop: false);
 					SetUpStep2();
@@ -72,16 +72,16 @@ namespace OilEvent
 			businessBtn.gameObject.SetActive(value: false);
 			businessBtn.onClick.RemoveAllListeners();
 			OilEventBusinessWrapper businessWrapper = OilEventLocationBehaviour.instance.GetBusinessWrapper(Tapitalist.Business.Name.GasPump);
-			RectTransform component = upgradeBtn.GetComponent<RectTransform>();
+			RectTransform upgradeBtnRect = upgradeBtn.GetComponent<RectTransform>();
 			Vector3 position = businessWrapper.GetUpgradeBtnPosition();
-			position.z = component.position.z;
-			component.position = position;
+			position.z = upgradeBtnRect.position.z;
+			upgradeBtnRect.position = position;
 			upgradeBtn.gameObject.SetActive(value: true);
 			upgradeBtn.onClick.RemoveAllListeners();
 			upgradeBtn.onClick.AddListener(UpgradeGasPump);
 			upgradeBtnText.text = OilEventController.instance.oilAmount.ToString();
 			touchFinger.gameObject.SetActive(value: true);
-			touchFinger.position = component.position;
+			touchFinger.position = upgradeBtnRect.position;
 		}
 
 		private void UpgradeGasPump()
@@ -96,7 +96,7 @@ namespace OilEvent
 		private void SetUpStep3()
 		{
 			mainAnimator.Play("TutorialLeftDown_Appear");
-			mainBubbleText.text = LanguageManager.Instance.GetTextValue("eventTutorial_" + 4);
+			mainBubbleText.text = LanguageManager.Instance.GetTextValue(TUTORIAL_TEXT_LOCALIZATION + 4);
 			OilEventBusinessWrapper biz = OilEventLocationBehaviour.instance.GetBusinessWrapper(Tapitalist.Business.Name.GasPump);
 			biz.ChangeDrawOrder(bringOntop: true);
 			Vector3 position = biz.transform.position;
@@ -118,10 +118,10 @@ namespace OilEvent
 		{
 			businessBtn.gameObject.SetActive(value: false);
 			OilEventBusinessWrapper businessWrapper = OilEventLocationBehaviour.instance.GetBusinessWrapper(Tapitalist.Business.Name.StockExchange);
-			RectTransform component = upgradeBtn.GetComponent<RectTransform>();
+			RectTransform upgradeBtnRect = upgradeBtn.GetComponent<RectTransform>();
 			Vector3 position = businessWrapper.GetUpgradeBtnPosition();
-			position.z = component.position.z;
-			component.position = position;
+			position.z = upgradeBtnRect.position.z;
+			upgradeBtnRect.position = position;
 			upgradeBtn.gameObject.SetActive(value: true);
 			upgradeBtn.onClick.RemoveAllListeners();
 			upgradeBtn.onClick.AddListener(UpgradeStockExchange);
@@ -139,7 +139,7 @@ namespace OilEvent
 
 		private void SetUpStep5()
 		{
-			mainBubbleText.text = LanguageManager.Instance.GetTextValue("eventTutorial_" + 5);
+			mainBubbleText.text = LanguageManager.Instance.GetTextValue(TUTORIAL_TEXT_LOCALIZATION + 5);
 			OilEventBusinessWrapper biz = OilEventLocationBehaviour.instance.GetBusinessWrapper(Tapitalist.Business.Name.StockExchange);
 			biz.ChangeDrawOrder(bringOntop: true);
 			Vector3 position = biz.transform.position;
